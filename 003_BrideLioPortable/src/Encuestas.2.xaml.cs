@@ -1,0 +1,91 @@
+using Xamarin.Forms;
+
+namespace BrideLio.Portable
+{
+    public partial class Encuestas : ContentPage
+    {
+        public Encuestas(int? tabI=null)
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Each call of the template's factory builds a fresh grid, so headers share no controls.
+        /// </summary>
+        private DataTemplate CreateHeaderTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                Grid grid = new Grid
+                {
+                    ColumnDefinitions =
+                                {
+                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
+                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
+                                },
+                    RowDefinitions =
+                                {
+                                    new RowDefinition(),
+                                    new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) },
+                                },
+                    Margin = new Thickness(0),
+
+                };
+                Grid.SetColumn(grid, 0);
+
+                Label encIcon = new Label
+                {
+                    Margin = new Thickness(5, 0, 0, 0),
+                    VerticalTextAlignment = TextAlignment.Center,
+                    IsVisible = false,
+                };
+                Grid.SetColumn(encIcon, 0);
+
+                // Binds to the page's own BindingContext, not the tab item's, so every header
+                // reads the same new-survey count whatever tab it belongs to.
+                encIcon.SetBinding(Label.TextProperty, new Binding("BindingContext.SNuevas", source: this));
+                encIcon.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
+                Setter visibleSetter = new Setter { Property = VisualElement.IsVisibleProperty, Value = true, };
+                // The trigger compares HeaderText with the literal "Todas", so renaming that tab's
+                // title silently stops the count from showing.
+                DataTrigger dataTrigger1 = new DataTrigger(typeof(Label))
+                {
+                    Binding = new Binding("HeaderText"),
+                    Value = "Todas"
+                };
+                dataTrigger1.Setters.Add(visibleSetter);
+                encIcon.Triggers.Add(dataTrigger1);
+
+
+                grid.Children.Add(encIcon);
+
+                Label label22 = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                };
+                Grid.SetColumn(label22, 1);
+                label22.SetBinding(Label.TextProperty, new Binding("HeaderText"));
+                label22.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
+                label22.TextTransform = TextTransform.Uppercase;
+                label22.VerticalOptions = LayoutOptions.Center;
+                grid.Children.Add(label22);
+
+                Telerik.XamarinForms.Primitives.RadBorder rBorder1 = new Telerik.XamarinForms.Primitives.RadBorder
+                {
+                    BorderThickness = new Thickness(2),
+                };
+                // Sits in the Auto-height second row under the title column only, so the underline
+                // spans the title and not the count.
+                Grid.SetRow(rBorder1, 1);
+                Grid.SetColumn(rBorder1, 1);
+                rBorder1.SetDynamicResource(Telerik.XamarinForms.Primitives.RadBorder.BorderColorProperty, "ColorTema17");
+                // TemplateBinding reads IsSelected from the templated tab header, so the underline
+                // follows selection without any handler code.
+                rBorder1.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("IsSelected"));
+                grid.Children.Add(rBorder1);
+
+                return grid;
+            });
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace BrideLio.Portable
+{
+    public partial class Eventos : ContentPage
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using BrideLio.Portable.Assets.ViewModels;
+using BrideLio.Portable.Assets.Code;
+using Telerik.XamarinForms.Input;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using BrideLio.Portable.Assets.Code.Https;
+using BrideLio.Portable.Assets.Code.Res;
+using Telerik.XamarinForms.ConversationalUI;
+using Telerik.XamarinForms.Primitives;
+using BrideLio.Portable.Assets.ViewModels.Items;
+using Newtonsoft.Json;
+
+namespace BrideLio.Portable
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Eventos : ContentPage
+    {
+        public Action CallBack { get; set; }
+
+        public Eventos(string id)
+        {
+            InitializeComponent();
+            EventosVM vm = new EventosVM(this, id);
+            // Keeps the view model's return action so the hardware back button can run it.
+            CallBack = vm.Regresar;
+            BindingContext = vm;
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            // Runs the view model's return action before the base handler closes the page. If
+            // CallBack is cleared or never set, the page still closes normally.
+            CallBack?.Invoke();
+            return base.OnBackButtonPressed();
+        }
+    }
+}

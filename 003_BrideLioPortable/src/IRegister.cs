@@ -1,0 +1,11 @@
+namespace BrideLio.Portable
+{
+    /// <summary>
+    /// Platform registration with a paired undo call.
+    /// </summary>
+    public interface IRegister
+    {
+        void Registrar();
+        void UnRegistrar();
+    }
+}

@@ -1,0 +1,21 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrideLio.Portable
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ImagenAntesEncuestas : ContentPage
+	{
+		/// <summary>
+		/// Page needs a view model exposing RegresarCommand, InformacionCommand, Avatar, Titulo,
+		/// FSize38, HFooter and Source.
+		/// </summary>
+		public ImagenAntesEncuestas(ImagenAntesEncuestasVM imagenAntesEncuestasVM)
+		{
+			InitializeComponent();
+			// XAML bindings, including the footer row height read through ComprobantePage, resolve
+			// against this.
+			BindingContext = imagenAntesEncuestasVM;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace BrideLio.Portable
+{
+    public partial class VacantesDet
+    {
+    }
+}
