@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using System.ComponentModel.DataAnnotations;
 using LansaNo.Xamarin.Essentials.Behaviors;
 using Xamarin.Essentials;
 using Xamarin.Forms;

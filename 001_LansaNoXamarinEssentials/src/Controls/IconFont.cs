@@ -2270,7 +2270,7 @@ namespace LansaNo.Xamarin.Essentials.Controls
         /// A C# identifier cannot start with a digit. This field therefore starts with a lowercase
         /// prefix and is the only member here not in PascalCase.
         /// </summary>
-        public string icon500px = "\uF26E";
+        public string i500px = "\uF26E";
         public string Amazon = "\uF270";
         public string CalendarPlusO = "\uF271";
         public string CalendarMinusO = "\uF272";
