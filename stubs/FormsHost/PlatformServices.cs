@@ -1,0 +1,147 @@
+// Stand-in for the Xamarin.Forms Android platform services: main thread, timers, sizes, device info, system styles.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace FormsHost
+{
+    class PlatformServices : IPlatformServices
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public bool IsInvokeRequired => false;
+
+        public string RuntimePlatform => Device.Android;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public void BeginInvokeOnMainThread(Action action) => action();
+
+        public Ticker CreateTicker() => new TimerTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input)
+        {
+            using (var md5 = MD5.Create())
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 14;
+                case NamedSize.Medium: return 17;
+                case NamedSize.Large: return 22;
+                case NamedSize.Body: return 16;
+                case NamedSize.Header: return 96;
+                case NamedSize.Title: return 24;
+                case NamedSize.Subtitle: return 16;
+                case NamedSize.Caption: return 12;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            var response = await http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
+        }
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this host.");
+
+        public void OpenUriAction(Uri uri)
+        {
+            lock (Forms.OpenedUris)
+                Forms.OpenedUris.Add(uri);
+            Console.WriteLine($"[OpenUri] {uri}");
+        }
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                if (callback())
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                else
+                    timer.Dispose();
+            }, null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+            timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        public void QuitApplication() => Forms.QuitRequested = true;
+
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+    }
+
+    class TimerTicker : Ticker
+    {
+        Timer timer;
+
+        protected override void EnableTimer() => timer = new Timer(_ => SendSignals(16), null, 16, 16);
+
+        protected override void DisableTimer()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+    }
+
+    // A 1080x2340 phone at 2.75 pixels per unit, held upright.
+    class PhoneInfo : DeviceInfo
+    {
+        public PhoneInfo()
+        {
+            CurrentOrientation = DeviceOrientation.Portrait;
+        }
+
+        public override Size PixelScreenSize => new Size(1080, 2340);
+
+        public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 2340 / ScalingFactor);
+
+        public override double ScalingFactor => 2.75;
+    }
+
+    // Xamarin.Forms asks for these while constructing each Application: the platform's text styles.
+    class SystemResources : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources()
+        {
+            if (Application.Current != null)
+                Forms.Attach(Application.Current);
+            return new ResourceDictionary
+            {
+                { Device.Styles.TitleStyleKey, TextStyle(NamedSize.Title) },
+                { Device.Styles.SubtitleStyleKey, TextStyle(NamedSize.Subtitle) },
+                { Device.Styles.BodyStyleKey, TextStyle(NamedSize.Body) },
+                { Device.Styles.CaptionStyleKey, TextStyle(NamedSize.Caption) },
+                { Device.Styles.ListItemTextStyleKey, TextStyle(NamedSize.Medium) },
+                { Device.Styles.ListItemDetailTextStyleKey, TextStyle(NamedSize.Small) },
+            };
+        }
+
+        static Style TextStyle(NamedSize size)
+        {
+            return new Style(typeof(Label))
+            {
+                Setters = { new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(size, typeof(Label)) } }
+            };
+        }
+    }
+}
