@@ -63,7 +63,7 @@ namespace FormsHost
             return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this host.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore();
 
         public void OpenUriAction(Uri uri)
         {
@@ -88,6 +88,35 @@ namespace FormsHost
         public void QuitApplication() => Forms.QuitRequested = true;
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+    }
+
+    // The app's private store (Xamarin.Forms keeps its image cache there): a folder under $BRIDELIO_DATA or the user's local data.
+    class FolderStore : IIsolatedStorageFile
+    {
+        static readonly string root = Path.Combine(Environment.GetEnvironmentVariable("BRIDELIO_DATA") is string dir && dir.Length > 0
+            ? dir : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BrideLio"), "isolated");
+
+        static string Full(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path)
+        {
+            Directory.CreateDirectory(Full(path));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
     }
 
     class TimerTicker : Ticker
