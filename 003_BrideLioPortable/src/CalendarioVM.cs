@@ -816,7 +816,7 @@ namespace BrideLio.Portable
                     if (ViewMode == CalendarViewMode.Month)
                     {
                         UsuariosSel = null;
-                        if (App.Current.MainPage.BindingContext is MenuVM viewModel)
+                        if (App.Current.MainPage.BindingContext is MenuAnteriorVM viewModel)
                         {
                             viewModel?.ActualizarMensajesSinLeer();
                         }
@@ -831,7 +831,7 @@ namespace BrideLio.Portable
                 {
                     if (ViewMode == CalendarViewMode.Month)
                     {
-                        if (App.Current.MainPage.BindingContext is MenuVM viewModel)
+                        if (App.Current.MainPage.BindingContext is MenuAnteriorVM viewModel)
                         {
                             viewModel?.ActualizarMensajesSinLeer();
                         }

@@ -463,7 +463,7 @@ namespace BrideLio.Portable
 				}
 				else
 				{
-					if (Application.Current.MainPage.BindingContext is MenuVM menu)
+					if (Application.Current.MainPage.BindingContext is MenuAnteriorVM menu)
 						menu?.ActualizarMensajesSinLeer();
 					Application.Current.MainPage.Navigation.PopModalAsync();
 				}

@@ -159,7 +159,7 @@ namespace BrideLio.Portable
 		{
 			try
 			{
-				if (Application.Current.MainPage.BindingContext is MenuVM menu)
+				if (Application.Current.MainPage.BindingContext is MenuAnteriorVM menu)
 					menu?.ActualizarMensajesSinLeer();
 				Application.Current.MainPage.Navigation.PopModalAsync();
 			}

@@ -578,7 +578,7 @@ namespace BrideLio.Portable
         {
             try
             {
-                var mvm = Application.Current.MainPage.BindingContext as MenuVM;
+                var mvm = Application.Current.MainPage.BindingContext as MenuAnteriorVM;
                 // The main menu's unread counter is refreshed before this modal closes.
                 mvm?.ActualizarMensajesSinLeer();
                 Application.Current.MainPage.Navigation.PopModalAsync();

@@ -302,7 +302,7 @@ namespace BrideLio.Portable
                 EventosClickRepository eventosRepository = new EventosClickRepository();
                 // The user is identified by employee number, or by user name when that number is
                 // 0. Every repository call here uses the same rule.
-                List<EventoClick> eventos = eventosRepository.GetEventosClick(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now.DateTime);
+                List<EventoClick> eventos = eventosRepository.GetEventosClick(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now);
                 int num = 1;
                 int SigColor = 0;
                 foreach (EventoClick e in eventos)
@@ -439,7 +439,7 @@ namespace BrideLio.Portable
         private void Nuevas()
         {
             EventosClickRepository eventosRepository = new EventosClickRepository();
-            int num = eventosRepository.SinContestar(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now.DateTime);
+            int num = eventosRepository.SinContestar(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now);
             // With no unseen events the label text is empty.
             if (num > 0)
                 SNuevas = $"{num} Nuevas";
@@ -452,7 +452,7 @@ namespace BrideLio.Portable
             try
             {
                 EventosClickRepository eventosRepository = new EventosClickRepository();
-                List<EventoClick> eventos = eventosRepository.GetEventosClick(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now.DateTime);
+                List<EventoClick> eventos = eventosRepository.GetEventosClick(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now);
                 // Counts are copied onto the existing objects by Id instead of rebuilding Tabs.
                 // Bindings update while tab membership, numbering and colors stay as they are. An
                 // event shared by several tabs is the same instance, so it is updated once per
@@ -822,7 +822,7 @@ namespace BrideLio.Portable
                 }
                 else
                 {
-                    MenuVM menuVM = Application.Current.MainPage.BindingContext as MenuVM;
+                    MenuAnteriorVM menuVM = Application.Current.MainPage.BindingContext as MenuAnteriorVM;
                     menuVM?.ActualizarMensajesSinLeer();
                     Application.Current.MainPage.Navigation.PopModalAsync();
                 }

@@ -393,7 +393,7 @@ namespace BrideLio.Portable
                                 App.Empresa = paramPlanta.Parametro2;
                         }
 
-                        Application.Current.MainPage = new Menu(true, true);
+                        Application.Current.MainPage = new MenuAnterior(true, true);
                         IsBusy = false;
                         return;
                     }
@@ -643,7 +643,7 @@ namespace BrideLio.Portable
                     }
                 }
 
-                Application.Current.MainPage = new Menu(true, false);
+                Application.Current.MainPage = new MenuAnterior(true, false);
             }
             catch (Exception ex)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BrideLio.Portable.Servicios;
 using BrideLio.Portable;
 using System.IO;
 using Xamarin.Essentials;

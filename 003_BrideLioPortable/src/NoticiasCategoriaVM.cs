@@ -50,7 +50,7 @@ namespace BrideLio.Portable
         {
             try
             {
-                MenuVM menu = Application.Current.MainPage.BindingContext as MenuVM;
+                MenuAnteriorVM menu = Application.Current.MainPage.BindingContext as MenuAnteriorVM;
                 menu?.ActualizarMensajesSinLeer();
                 Application.Current.MainPage.Navigation.PopModalAsync();
             }

@@ -609,7 +609,7 @@ namespace BrideLio.Portable
         {
             try
             {
-                var vm = App.Current.MainPage.BindingContext as MenuVM;
+                var vm = App.Current.MainPage.BindingContext as MenuAnteriorVM;
                 vm?.ActualizarMensajesSinLeer();
                 App.Current.MainPage.Navigation.PopModalAsync();
             }

@@ -5,7 +5,6 @@ using System.IO;
 using Plugin.Connectivity;
 
 using Xamarin.Forms;
-using Telerik.XamarinForms.ImageEditorRuntime;
 using Telerik.XamarinForms.Input;
 using Newtonsoft.Json;
 using Plugin.Media;
@@ -185,7 +184,7 @@ namespace BrideLio.Portable
                 // The main menu opens only after the record and preferences are both saved. Any
                 // exception keeps this screen, clears IsBusy and goes to GetError.
                 Constants.GuardarPreferencias();
-                App.Current.MainPage = new Menu(true, false);
+                App.Current.MainPage = new MenuAnterior(true, false);
                 IsBusy = false;
             }
             catch (Exception ex)

@@ -215,7 +215,7 @@ namespace BrideLio.Portable
                 // The employee key falls back to the user name when no employee number is set;
                 // Enviar saves under the same key, so both places must stay in step for earlier
                 // answers to be found.
-                var respuestas = respuestaRepository.GetRespuestas(EncuestaSel.Planta, EncuestaSel.ID, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now.DateTime);
+                var respuestas = respuestaRepository.GetRespuestas(EncuestaSel.Planta, EncuestaSel.ID, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now);
                 Preguntas = new ObservableCollection<Pregunta>(respositorioPreguntas.GetPreguntas(EncuestaSel.Planta, EncuestaSel.ID));
                 int count = 1;
                 int iII = 0;
@@ -281,7 +281,7 @@ namespace BrideLio.Portable
                     // Every question is saved again, including those already shown read-only, all
                     // with one shared capture timestamp.
                     List<Respuesta> respuestas = new List<Respuesta>();
-                    var fechaCaptura = App.Now.DateTime;
+                    var fechaCaptura = App.Now;
                     foreach (var pregunta in Preguntas)
                     {
                         Respuesta respuesta = new Respuesta()

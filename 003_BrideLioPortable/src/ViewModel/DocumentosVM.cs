@@ -10,7 +10,6 @@ using System.Net.Http;
 using System.Net;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using static BrideLio.Portable.ViewModel.MenuVM;
 
 namespace BrideLio.Portable.ViewModel
 {
