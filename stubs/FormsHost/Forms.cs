@@ -38,6 +38,8 @@ namespace FormsHost
         /// <summary>True once the app asked to quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        internal static ConcurrentQueue<Action> Pending { get; } = new ConcurrentQueue<Action>();
+
         public static void Init()
         {
             if (initialized)
@@ -94,7 +96,11 @@ namespace FormsHost
             app.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage) && app.MainPage != null)
+                {
                     Show(app.MainPage);
+                    while (Pending.TryDequeue(out var action))
+                        action();
+                }
             };
             app.ModalPushing += (s, e) => Top(app)?.SendDisappearing();
             app.ModalPushed += (s, e) => Show(e.Modal);

@@ -23,7 +23,14 @@ namespace FormsHost
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action) => action();
+        // While the app is still building its first page the main thread is busy: the action runs once that page shows.
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            if (Application.Current != null && Application.Current.MainPage == null)
+                Forms.Pending.Enqueue(action);
+            else
+                action();
+        }
 
         public Ticker CreateTicker() => new TimerTicker();
 
