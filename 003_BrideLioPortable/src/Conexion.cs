@@ -1346,7 +1346,7 @@ namespace BrideLio.Portable
             // An unsuccessful reply is turned into an exception carrying the server's Error text;
             // a successful reply with a null DataObj yields default(T), which is null for classes
             // and lists.
-            Data data = Newtonsoft.Json.JsonConvert.DeserializeObject<Data>(respuesta);
+            Data data = Newtonsoft.Json.JsonConvert.DeserializeObject<Data>(respuesta, new Newtonsoft.Json.JsonSerializerSettings { DateParseHandling = Newtonsoft.Json.DateParseHandling.None });
             if (data.Response)
             {
                 if (data.DataObj != null)
@@ -1494,7 +1494,7 @@ namespace BrideLio.Portable
                 // Example continued: the index goes back to 22, hour text "-06" gives -6, minute
                 // text at 26 gives "00", so the offset is -360 minutes and 10:20:30 becomes
                 // 04:20:30.
-                if (indiceHoraZona > 0)
+                if (indiceHoraZona >= 0)
                 {
                     indiceHoraZona = indiceHoraZona + 19;
 

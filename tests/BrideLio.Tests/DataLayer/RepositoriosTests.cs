@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using BrideLio.Portable;
+using Xunit;
+
+namespace BrideLio.Tests.DataLayer
+{
+    // The repositories of the login and the menu against the HR service stand-in (its seed.json).
+    [Collection(EstadoGlobal.Nombre)]
+    public class RepositoriosTests : IClassFixture<Portal>
+    {
+        private readonly Portal portal;
+
+        public RepositoriosTests(Portal portal)
+        {
+            this.portal = portal;
+            Conexion.BaseAddress = portal.Servidor.BaseAddress;
+        }
+
+        [Fact]
+        public void EmployeeIsFoundByLoginName()
+        {
+            var repositorio = new EmpleadosRepository();
+
+            var empleado = repositorio.GetUsuario("JPerez");
+
+            Assert.Equal(1001m, empleado.Numero);
+            Assert.Equal("MTY", empleado.Planta);
+            Assert.Equal(EstatusPassword.Activo, empleado.EstatusPassword);
+            Assert.Equal("Bride2024!", Encrypt.Desencripta(empleado.Password));
+            Assert.Null(repositorio.GetUsuario("nadie"));
+        }
+
+        [Fact]
+        public void BlockingThenUnblockingChangesTheStoredStatusAndDate()
+        {
+            var repositorio = new EmpleadosRepository();
+            App.Now = new DateTime(2025, 6, 2, 8, 30, 0);
+
+            repositorio.BloquearEmpleado(2001);
+            var bloqueado = repositorio.GetEmpleado(2001);
+            repositorio.DesbloquearEmpleado(2001);
+
+            Assert.Equal(EstatusPassword.Bloqueado, bloqueado.EstatusPassword);
+            Assert.Equal(App.Now, bloqueado.UltimaActualizacionPwd);
+            Assert.Equal(EstatusPassword.Activo, repositorio.GetEmpleado(2001).EstatusPassword);
+            Assert.Equal(0, (int)portal.Fila("Empleados", e => (int)e["Numero"] == 2001)["EstatusPassword"]);
+            Assert.Equal("Empleado no registrado.", Assert.Throws<Exception>(() => repositorio.BloquearEmpleado(9)).Message);
+        }
+
+        [Fact]
+        public void PasswordBreakingAPlantRuleIsNotValid()
+        {
+            var repositorio = new SeguridadContrasenaRepository();
+
+            var corta = repositorio.ValidarContrasenaAgregarOModificar("MTY", "Ab1!");
+            var buena = repositorio.ValidarContrasenaAgregarOModificar("MTY", "Bride2024!");
+
+            Assert.Equal(new[] { "La contraseña debe tener al menos 8 caracteres." }, corta.Where(s => !s.EsValido).Select(s => s.Causa));
+            Assert.NotEmpty(buena);
+            Assert.All(buena, s => Assert.True(s.EsValido));
+        }
+
+        // The five counts MenuAnteriorVM.ActualizarMensajesSinLeer shows for employee 1001.
+        [Fact]
+        public void MenuBadgesCountWhatThePersonHasNotSeen()
+        {
+            var dia = new DateTime(2025, 6, 2, 8, 0, 0);
+            string[] persona = { "MTY", "SINDICALIZADO", "PRODUCCION", "ENSAMBLE", "TECNICO" };
+
+            var citas = new CitasRepository().CitasDelDia("MTY", "1001", dia);
+            var eventos = new EventosClickRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], "1001", dia);
+            var noticias = new NoticiasRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], "1001", dia);
+            var mensajes = new MensajesRepository().SinLeer("MTY", "1001");
+            var encuestas = new EncuestasRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], dia, 1001);
+
+            Assert.Equal(2, citas.Values.Sum());
+            Assert.Equal(1, eventos);
+            Assert.Equal(2, noticias);
+            Assert.Equal(2, mensajes["rh.mty"]);
+            Assert.Equal(1, encuestas);
+            Assert.Empty(new CitasRepository().CitasDelDia("MTY", "1001", dia.AddDays(1)));
+        }
+    }
+}
