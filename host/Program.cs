@@ -1,27 +1,12 @@
-// The start: does what the Android head's MainActivity does (platform, services, web service address), then
-// runs the app and prints each page it shows; FormsHost prints every alert.
+// The start: runs the app as the Android head does and prints each page it shows; FormsHost prints every alert.
 using System;
-using System.Linq;
-using BrideLio.Droid;
-using BrideLio.Portable;
+using BrideLio.Host;
 using Xamarin.Forms;
 
-FormsHost.Forms.Init();
-Xamarin.Essentials.Platform.Init(new Android.App.Activity(), null);
-
-DependencyService.Register<ICloseApplication, CloseApplication>();
-DependencyService.Register<IFileHelper, FileHelper>();
-DependencyService.Register<IPushCancel, PushCancelService>();
-DependencyService.Register<IRegister, RegisterService>();
-DependencyService.Register<IRotacion, RotacionService>();
-
-Conexion.BaseAddressOrg = Conexion.BaseAddress = Environment.GetEnvironmentVariable("BRIDELIO_SERVER") ?? "http://127.0.0.1:5080/";
-
-var app = new App();
+var app = Arranque.Iniciar();
 app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Show(app.MainPage); };
 app.ModalPushed += (s, e) => Show(e.Modal);
 Show(app.MainPage);
-app.SendStart();
 
 static void Show(Page page)
 {

@@ -74,7 +74,8 @@ namespace HrPortal
             {
                 try
                 {
-                    if (Almacen.Texto(cuerpo["empresa"]) != datos.Empresa)
+                    // The file service (Img/*) is asked by container and name alone.
+                    if (cuerpo.ContainsKey("empresa") && Almacen.Texto(cuerpo["empresa"]) != datos.Empresa)
                         throw new Rechazo("Empresa no registrada.");
                     return Results.Json(new JsonObject { ["Response"] = true, ["DataObj"] = atender(cuerpo), ["Error"] = null });
                 }

@@ -39,6 +39,7 @@ namespace HrPortal
             r["MenuConfig/Obtener"] = b => Lista(a.Filas("MenuConfig").Where(m => Igual(m["Planta"], b["planta"])));
             r["CumpleanosImg/ObtenerImagen"] = b => Cumpleanos(b["plantaClave"], null)?["Imagen"]?.DeepClone();
             r["CumpleanosImg/ObtenerImagenTipo"] = b => Cumpleanos(b["plantaClave"], Texto(b["tipo"]))?["Imagen"]?.DeepClone();
+            r["Img/ObtenerImagen"] = b => a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], b["contenedor"]) && Igual(i["Url"], b["url"]))?["Imagen"]?.DeepClone();
             r["CumpleanosImg/ObtenerUrl"] = b => Cumpleanos(b["plantaClave"], null)?["Url"]?.DeepClone();
 
             r["Empleado/ObtenerUsuarioEmpleado"] = b => Uno(a.Filas("Empleados").Where(e => Igual(e["Usuario"], b["clave"])));

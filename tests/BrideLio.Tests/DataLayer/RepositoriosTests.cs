@@ -35,14 +35,14 @@ namespace BrideLio.Tests.DataLayer
         public void BlockingThenUnblockingChangesTheStoredStatusAndDate()
         {
             var repositorio = new EmpleadosRepository();
-            App.Now = new DateTime(2025, 6, 2, 8, 30, 0);
+            var antes = App.Now.AddSeconds(-1);
 
             repositorio.BloquearEmpleado(2001);
             var bloqueado = repositorio.GetEmpleado(2001);
             repositorio.DesbloquearEmpleado(2001);
 
             Assert.Equal(EstatusPassword.Bloqueado, bloqueado.EstatusPassword);
-            Assert.Equal(App.Now, bloqueado.UltimaActualizacionPwd);
+            Assert.InRange(bloqueado.UltimaActualizacionPwd, antes, App.Now);
             Assert.Equal(EstatusPassword.Activo, repositorio.GetEmpleado(2001).EstatusPassword);
             Assert.Equal(0, (int)portal.Fila("Empleados", e => (int)e["Numero"] == 2001)["EstatusPassword"]);
             Assert.Equal("Empleado no registrado.", Assert.Throws<Exception>(() => repositorio.BloquearEmpleado(9)).Message);

@@ -7,6 +7,7 @@ using Xunit;
 namespace BrideLio.Tests.LansaNo
 {
     // The log rules LogPage rests on; each test writes into its own BRIDELIO_DATA folder.
+    [Collection(BrideLio.Tests.DataLayer.EstadoGlobal.Nombre)]
     public class AWLoggerTests : IDisposable
     {
         private readonly string data = Path.Combine(Path.GetTempPath(), "bridelio-log-" + Guid.NewGuid().ToString("N"));

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using BrideLio.Portable;
+using BrideLio.Tests.DataLayer;
+using Telerik.XamarinForms.Input;
+using WindowsAzure.Messaging;
+using Xamarin.Forms;
+using Xunit;
+using static BrideLio.Tests.Jobs.Pantalla;
+
+namespace BrideLio.Tests.Jobs
+{
+    // The login job from the start: the login page, then the menu, then back.
+    [Collection(EstadoGlobal.Nombre)]
+    public class LoginTests : IClassFixture<Portal>
+    {
+        private readonly Portal portal;
+
+        public LoginTests(Portal portal)
+        {
+            this.portal = portal;
+        }
+
+        private static void Entrar(Page login, string planta, string usuario, string password)
+        {
+            Picker plantas = Todos<Picker>(login).Single();
+            plantas.SelectedItem = plantas.ItemsSource.Cast<Planta>().Single(p => p.Nombre == planta);
+            RadEntry[] entradas = Todos<RadEntry>(login).ToArray();
+            entradas[0].Text = usuario;
+            entradas[1].Text = password;
+            Tocar(login, "Iniciar sesion");
+        }
+
+        [Fact]
+        public void RightPasswordOpensTheMenuWithTheCountsOfTheData()
+        {
+            portal.Servidor.Almacen.Tabla("Citas").Add(new JsonObject { ["Planta"] = "MTY", ["Usuario"] = "rh.mty", ["NumeroEmpleado"] = 1001, ["Inicio"] = DateTime.Now.Date.AddHours(9).ToString("s"), ["Estatus"] = 0 });
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Page login = app.MainPage;
+            Assert.Equal(new[] { "Monterrey", "San Luis Potosi" }, Todos<Picker>(login).Single().Items);
+
+            Entrar(login, "Monterrey", "jperez", "Bride2024!");
+
+            var menu = Assert.IsType<MenuAnterior>(app.MainPage);
+            var vm = (MenuAnteriorVM)menu.BindingContext;
+            Assert.Equal("Perez Lopez Juan", vm.Nombre);
+            Assert.Equal(new[] { 1, 1, 2, 2, 1 }, new[] { vm.ConfOpcion1, vm.ConfOpcion3, vm.ConfOpcion4, vm.ConfOpcion5, vm.ConfOpcion6 }.Select(o => o.Nuevas));
+            Assert.False(vm.ConfOpcion9.IsVisible);
+            Assert.Contains(NotificationHub.Registrations, r => r.Tags.Contains("num1001") && r.HubName == "bridelio");
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void WrongPasswordsUseUpTheAttemptsThenTheAccountIsBlocked()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Page login = app.MainPage;
+
+            Entrar(login, "San Luis Potosi", "", "");
+            for (int intento = 0; intento < 3; intento++)
+                Entrar(login, "San Luis Potosi", "mgarcia", "otra");
+
+            Assert.Same(login, app.MainPage);
+            Assert.Equal(new[] { "Datos incompletos.", "Usuario o Password incorrectos. 2 intentos restantes.", "Usuario o Password incorrectos. 1 intentos restantes.", "Se bloqueo usuario por numero de intentos." }, Alertas());
+            Assert.Equal(3, (int)portal.Fila("Empleados", e => (int)e["Numero"] == 2001)["EstatusPassword"]);
+        }
+
+        [Fact]
+        public void LogoutReturnsToTheLoginPageWithTheUserName()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "rh.mty", "Rh2024$");
+            var menu = Assert.IsType<MenuAnterior>(app.MainPage);
+
+            ((MenuAnteriorVM)menu.BindingContext).RegresarCommand.Execute(null);
+
+            Esperar(() => app.MainPage is Login);
+            Assert.Equal("rh.mty", Todos<RadEntry>(app.MainPage).First().Text);
+            Assert.Contains("¿Desea cerrar sesión?", Alertas());
+            Assert.DoesNotContain(NotificationHub.Registrations, r => r.Tags.Contains("usuariosmtyrhmty"));
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using BrideLio.Host;
+using BrideLio.Portable;
+using FormsHost;
+using Xamarin.Forms;
+
+namespace BrideLio.Tests.Jobs
+{
+    // The app as a user meets it: started as the program starts it, against HrPortal, in a data folder of
+    // its own; what a user types into the page and taps.
+    public static class Pantalla
+    {
+        public static App Arrancar(string servidor)
+        {
+            Environment.SetEnvironmentVariable("BRIDELIO_DATA", Path.Combine(Path.GetTempPath(), "bridelio-app-" + Guid.NewGuid().ToString("N")));
+            lock (Forms.Dialogs)
+                Forms.Dialogs.Clear();
+            return Arranque.Iniciar(servidor);
+        }
+
+        public static IEnumerable<T> Todos<T>(Element elemento)
+        {
+            foreach (Element hijo in ((IElementController)elemento).LogicalChildren)
+            {
+                if (hijo is T encontrado)
+                    yield return encontrado;
+                foreach (T nieto in Todos<T>(hijo))
+                    yield return nieto;
+            }
+        }
+
+        public static void Tocar(Page pagina, string texto)
+        {
+            Button boton = Todos<Button>(pagina).First(b => b.Text == texto);
+            boton.Command.Execute(boton.CommandParameter);
+        }
+
+        public static string[] Alertas()
+        {
+            lock (Forms.Dialogs)
+                return Forms.Dialogs.Select(d => d.Message).ToArray();
+        }
+
+        public static void Esperar(Func<bool> hecho)
+        {
+            var reloj = Stopwatch.StartNew();
+            while (!hecho())
+            {
+                if (reloj.Elapsed > TimeSpan.FromSeconds(20))
+                    throw new TimeoutException("The page did not get there.");
+                Thread.Sleep(20);
+            }
+        }
+    }
+}
