@@ -4,17 +4,18 @@ namespace BrideLio.Portable
 {
     public partial class Encuestas : ContentPage
     {
-        public Encuestas(int? tabI=null)
+        public Encuestas(string id)
         {
             InitializeComponent();
+            BindingContext = new EncuestasVM(this, id);
         }
 
         /// <summary>
         /// Each call of the template's factory builds a fresh grid, so headers share no controls.
         /// </summary>
-        private DataTemplate CreateHeaderTemplate()
+        private ControlTemplate CreateHeaderTemplate()
         {
-            return new DataTemplate(() =>
+            return new ControlTemplate(() =>
             {
                 Grid grid = new Grid
                 {

@@ -8,6 +8,8 @@ namespace BrideLio.Portable
     {
         private sealed partial class iq
         {
+            internal object[] parentValues;
+            internal Encuestas root;
             /// <summary>
             /// Builds the template's visual tree on each load: a grid whose second row holds the
             /// survey list, with the list's own item template nested one level down.

@@ -1,7 +1,9 @@
 using System.Reflection;
 using Plugin.Media;
+#if false // another program's constructor (LayoutRefreshView, RPUtilidadesUI, sideDrawer): only CreateMoreItemsTemplate is built
 using BrideLio.Portable.Class;
 using BrideLio.Portable.Telerik_Functions;
+#endif
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Essentials;
@@ -9,13 +11,16 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+#if false
 using static Xamarin.Essentials.Permissions;
+#endif
 
 namespace BrideLio.Portable
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Encuestas : ContentPage
     {
+#if false
         public Encuestas ()
 		{
 			try
@@ -40,6 +45,7 @@ namespace BrideLio.Portable
 				RPUtilidadesUI.FillErrorReport(this.GetType().Name, MethodInfo.GetCurrentMethod().Name, ex);
 			}
 		}
+#endif
 
 		private static DataTemplate CreateMoreItemsTemplate()
 		{

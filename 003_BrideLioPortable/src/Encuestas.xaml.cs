@@ -5,11 +5,13 @@ using System.Linq;
 using System.Diagnostics;
 
 /* NO MOVER O ELIMINAR ESTAS LIBRERIAS O ARCHIVOS */
+#if false // another program's survey page (BrideLioAzure, Tool, oPreguntasEncuestaBloque): only InitializeComponent is built
 using BrideLioAzure.Datos;
 using BrideLioAzure.Datos.Base;
 using BrideLioAzure.Datos.Implementaciones;
 using BrideLioAzure.Datos.Modelos;
 using AbrirUrl;
+#endif
 using Telerik.XamarinForms.Common;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -44,6 +46,7 @@ namespace BrideLio.Portable
     {
         #region  VARIABLES
         //Importante -variables
+#if false
         private Tool Herramienta = new Tool();
         private oUsuario Usuario = new oUsuario();
         public string Cliente = "";
@@ -52,8 +55,9 @@ namespace BrideLio.Portable
         private List<oPreguntasEncuestaBloque> BloqueElegido = new List<oPreguntasEncuestaBloque>();
 
         private ObservableCollection<oPreguntasEncuestaBloque> preguntasEncuesta = new ObservableCollection<oPreguntasEncuestaBloque>();
+#endif
 
-        private RadTabView tabView;
+        internal RadTabView tabView;
 
         bool flagSCT = false;
         bool flagTipo7 = false;
@@ -69,6 +73,7 @@ namespace BrideLio.Portable
         int FlagCheck = 0;
         List<string> checksElegidos = new List<string>();
         #endregion
+#if false
         public Encuestas()
         {
             InitializeComponent();
@@ -77,6 +82,7 @@ namespace BrideLio.Portable
             CargarTabs();
             Herramienta.VerificarToken();
         }
+#endif
 
         /// <summary>
         /// The page is built in code. The footer row height is bound to HFooter on the view model,
@@ -84,8 +90,11 @@ namespace BrideLio.Portable
         /// </summary>
         private void InitializeComponent()
         {
-            var navHeaderTemplate = new ControlTemplate();
-            var navContentTemplate = new ControlTemplate();
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            ((INameScope)nameScope).RegisterName("EncuestasPage", this);
+            var navHeaderTemplate = CreateHeaderTemplate();
+            var navContentTemplate = new ControlTemplate(new iq { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             Resources = new ResourceDictionary
             {
                 { "navHeaderTemplate", navHeaderTemplate },
@@ -205,7 +214,7 @@ namespace BrideLio.Portable
             var encabezadoTabs = new Telerik.XamarinForms.Primitives.TabViewHeader();
             encabezadoTabs.SetValue(RadToolbarBase<TabViewHeaderItem>.BackgroundColorProperty, Color.Transparent);
             encabezadoTabs.SetDynamicResource(RadToolbarBase<TabViewHeaderItem>.OverflowPopupBackgroundColorProperty, "ColorTema2");
-            encabezadoTabs.SetValue(RadToolbarBase<TabViewHeaderItem>.OverflowButtonTemplateProperty, new DataTemplate());
+            encabezadoTabs.SetValue(RadToolbarBase<TabViewHeaderItem>.OverflowButtonTemplateProperty, CreateMoreItemsTemplate());
             tabView.SetValue(RadTabView.HeaderProperty, encabezadoTabs);
             contenido.Children.Add(tabView);
 
@@ -216,6 +225,7 @@ namespace BrideLio.Portable
             Content = raiz;
         }
 
+#if false
         #region --CARGAR--
         private void CargarTabs()
         {
@@ -1163,5 +1173,6 @@ namespace BrideLio.Portable
             }
         }
         #endregion
+#endif
     }
 }

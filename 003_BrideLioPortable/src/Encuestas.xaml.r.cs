@@ -6,9 +6,9 @@ namespace BrideLio.Portable
 {
     public partial class Encuestas : ContentPage
     {
-        private sealed partial class EncuestasTemplates
+        private sealed partial class iq
         {
-            internal sealed partial class CeldaTemplate
+            internal sealed partial class ir
             {
                 /// <summary>
                 /// Builds one survey card per list item; item-level bindings (Titulo, BColor,

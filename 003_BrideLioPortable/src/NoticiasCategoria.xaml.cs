@@ -1,4 +1,3 @@
-using BrideLio.Portable.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

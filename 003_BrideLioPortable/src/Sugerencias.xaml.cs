@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+#if false // another program's copy of this page (SugerenciaDP, SugerenciasFacade, DoctorLogeado): only RecargarLayout is built
 using BrideLio.DataAccess.Facade;
 using BrideLio.DomainEntities;
+#endif
 using Telerik.XamarinForms.Primitives;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
@@ -10,9 +12,12 @@ using Xamarin.Forms.Xaml;
 
 namespace BrideLio.Portable
 {
+#if false
     [XamlFilePath("Views\\Sugerencias.xaml")]
+#endif
     public partial class Sugerencias : ContentPage
     {
+#if false
         public SugerenciaDP sug { get; set; }
         public List<SugerenciaDP> sugerencias { get; set; }
         public List<SugerenciaDP> SugerenciasFiltradas { get; set; }
@@ -40,6 +45,7 @@ namespace BrideLio.Portable
                 await DisplayAlert("Error", ex.Message, "ok");
             }
         }
+#endif
 
         /// <summary>
         /// Runs again on rotation or resize so the cards are rebuilt for the new size. listsug can
@@ -51,6 +57,7 @@ namespace BrideLio.Portable
             if (listsug!=null)
                 RecargarLayout();
         }
+#if false
         private async Task CargarRecomendaciones()
         {
             try
@@ -167,6 +174,7 @@ namespace BrideLio.Portable
                     break;
             }
         }
+#endif
 
         /// <summary>
         /// Builds a new brush on every call so each card frame gets its own binding context.
@@ -194,7 +202,9 @@ namespace BrideLio.Portable
         private void RecargarLayout()
         {
              
+#if false
             listsug.ItemsSource = SugerenciasFiltradas;
+#endif
             // The factory runs once per displayed item, so every view, gesture and brush below is
             // created fresh for each card.
             listsug.ItemTemplate = new DataTemplate(() =>

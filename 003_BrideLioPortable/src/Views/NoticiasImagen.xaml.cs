@@ -1,5 +1,3 @@
-using BrideLio.Portable.Helpers;
-using BrideLio.Portable.Models;
 using BrideLio.Portable.ViewModel;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
