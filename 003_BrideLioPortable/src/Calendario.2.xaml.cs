@@ -1,4 +1,3 @@
-using BrideLio.Portable.DataBasePoolContext.Models;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Essentials;
@@ -21,9 +20,9 @@ namespace BrideLio.Portable
                 {
                     VerticalOptions = LayoutOptions.Center
                 };
-                // Title goes first, so it sits above the note in the cell.
+                // Title goes first, so it sits above the detail in the cell.
                 content.Children.Add(CreateAppointmentLabel("Title"));
-                content.Children.Add(CreateAppointmentLabel("Note"));
+                content.Children.Add(CreateAppointmentLabel("Detail"));
 
                 return new RadBorder
                 {
@@ -49,6 +48,38 @@ namespace BrideLio.Portable
             // property leaves the label empty rather than throwing.
             label.SetBinding(Label.TextProperty, new Binding(path));
             return label;
+        }
+
+        /// <summary>
+        /// Loaders of the day views' templates: ih and ij build a special slot (BreakSlot), ii and ik an appointment.
+        /// </summary>
+        private class ih
+        {
+            internal Calendario root;
+            internal object[] parentValues;
+
+            internal virtual object LoadDataTemplate()
+            {
+                var label = CreateAppointmentLabel("Title");
+                label.SetBinding(VisualElement.BackgroundColorProperty, "Fondo");
+                return new RadBorder { Content = label };
+            }
+        }
+
+        private sealed class ij : ih
+        {
+        }
+
+        private class ii : ih
+        {
+            internal override object LoadDataTemplate()
+            {
+                return CreateAppointmentTemplate().CreateContent();
+            }
+        }
+
+        private sealed class ik : ii
+        {
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using System.Net.Http;
-using AWXamarinEssentials;
 using System.Net.Http.Headers;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.Calendar.Commands;
@@ -12,11 +11,12 @@ namespace BrideLio.Portable
     public partial class Calendario : ContentPage
     {
         private Calendario CalendarioPage;
-        private RadCalendar calendar;
+        internal RadCalendar calendar;
 
-        public Calendario()
+        public Calendario(ExtAuthor extAuthor)
         {
             InitializeComponent();
+            BindingContext = new CalendarioVM(this, extAuthor);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrideLio.Portable
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Chat : ContentPage
     {
         private sealed partial class MessageTemplate
@@ -192,6 +191,46 @@ namespace BrideLio.Portable
                 root.Children.Add(outgoingGrid);
 
                 celda.View = root;
+                return celda;
+            }
+        }
+
+        private sealed class UserItemTemplate
+        {
+            internal Chat root;
+
+            /// <summary>
+            /// Builds the row of one contact: photo, name and unread badge; a tap passes the cell to TapCommand.
+            /// </summary>
+            internal object LoadDataTemplate()
+            {
+                var celda = new ViewCell();
+                var fila = new Grid { Padding = new Thickness(5d) };
+                fila.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                fila.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                fila.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                var tap = new TapGestureRecognizer { CommandParameter = celda };
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.TapCommand", source: root));
+                fila.GestureRecognizers.Add(tap);
+
+                var foto = new Image { Aspect = Aspect.AspectFill, HeightRequest = 50d, WidthRequest = 50d };
+                foto.SetBinding(Image.SourceProperty, new Binding("ProfileImageSource"));
+                fila.Children.Add(foto);
+
+                var nombre = new Label { FontFamily = "Helvetica", VerticalTextAlignment = TextAlignment.Center };
+                Grid.SetColumn(nombre, 1);
+                nombre.SetBinding(Label.TextProperty, new Binding("Name"));
+                nombre.SetDynamicResource(Label.TextColorProperty, "ColorTema3");
+                fila.Children.Add(nombre);
+
+                var sinLeer = new Label { FontAttributes = FontAttributes.Bold, HorizontalTextAlignment = TextAlignment.Center, TextColor = Color.White, VerticalOptions = LayoutOptions.Center, WidthRequest = 30d };
+                Grid.SetColumn(sinLeer, 2);
+                sinLeer.SetBinding(Label.TextProperty, new Binding("MensajesSinLeer"));
+                sinLeer.SetBinding(VisualElement.BackgroundColorProperty, new Binding("ColorMensajesSinLeer"));
+                sinLeer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisibleMensajesSinLeer"));
+                fila.Children.Add(sinLeer);
+
+                celda.View = fila;
                 return celda;
             }
         }

@@ -1,10 +1,3 @@
-using BrideLio.Portable.Clases;
-using BrideLio.Portable.Clases.DataClass;
-using BrideLio.Portable.ClasesJSon;
-using BrideLio.Portable.Data;
-using BrideLio.Portable.Helpers;
-using BrideLio.Portable.Services.ServicesInterface;
-using BrideLio.Portable.Views.Extencions;
 using System.Collections.Generic;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Primitives;
@@ -19,8 +12,8 @@ namespace BrideLio.Portable
 	public partial class Chat : ContentPage
 	{
         private Chat ChatPage;
-        private ListView LChat;
-        private RadEntry Mensaje;
+        internal ListView LChat;
+        internal RadEntry Mensaje;
         /// <summary>
         /// Stays selection-free, so UsuariosSel is set only by the item template or view model.
         /// </summary>
@@ -30,9 +23,10 @@ namespace BrideLio.Portable
         /// The constructor repeats the safe-area and background setup done in InitializeComponent,
         /// but as a fixed value read once, while InitializeComponent tracks ColorTema2 dynamically.
         /// </summary>
-        public Chat()
+        public Chat(string id)
 		{
 			InitializeComponent ();
+            BindingContext = new ChatVM(this, id);
 
             Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(this.On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
             this.BackgroundColor = (Color)Application.Current.Resources["ColorTema2"];
@@ -168,7 +162,7 @@ namespace BrideLio.Portable
             };
             Grid.SetRow(LChat, 1);
             LChat.SetBinding(ListView.ItemsSourceProperty, "Items");
-            var messageTemplate = new MessageItemTemplate { root = this };
+            var messageTemplate = new MessageTemplate();
             LChat.ItemTemplate = new DataTemplate(messageTemplate.LoadDataTemplate);
             chatGrid.Children.Add(LChat);
 

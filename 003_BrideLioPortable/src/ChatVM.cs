@@ -142,8 +142,7 @@ namespace BrideLio.Portable
 
 		private void Focus()
 		{
-			var entry = chatV.FindByName<Telerik.XamarinForms.Input.RadEntry>("Mensaje");
-			entry?.Focus();
+			chatV.Mensaje?.Focus();
 		}
 
 		/// <summary>

@@ -1,39 +1,17 @@
-using BrideLio.Portable.Core.ViewModel;
 using Telerik.XamarinForms.ConversationalUI;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BrideLio.Portable.Helper.Language;
 
 namespace BrideLio.Portable
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Eventos : ContentPage
     {
-        public Eventos()
-        {
-            InitializeComponent();
-            Title = traduzir("EventosRealizados");         
-
-            // The stored "LikeEvento" value must exist and read as "True" or "False" in any
-            // casing, or the page fails to construct.
-            if (!bool.Parse(Application.Current.Properties["LikeEvento"].ToString()))
-            {
-                ImgLike.Source = "unliked";
-                Like.IsVisible = false;
-            }
-            else
-            {
-                ImgLike.Source = "liked";
-                Like.IsVisible = true;
-            }
-        }
-
-        private DataTemplate CreateTabHeaderTemplate()
+        private ControlTemplate CreateTabHeaderTemplate()
         {
             // The factory runs once per tab header, and each header gets its own grid and
             // bindings.
-            return new DataTemplate(() =>
+            return new ControlTemplate(() =>
             {
                 var grid = new Grid { Margin = new Thickness(0) };
                 Grid.SetColumn(grid, 0);

@@ -49,8 +49,8 @@ namespace BrideLio.Portable
                 Span = 2,
                 VerticalItemSpacing = 10
             };
-            // Each card is built by LoadEventoItemTemplate.
-            eventosList.ItemTemplate = new DataTemplate(LoadEventoItemTemplate);
+            // Each card is built by LoadDataTemplate.
+            eventosList.ItemTemplate = new DataTemplate(LoadDataTemplate);
 
             grid.Children.Add(eventosList);
             return grid;

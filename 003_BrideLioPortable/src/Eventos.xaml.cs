@@ -1,15 +1,10 @@
 using System;
-using BrideLio.Portable.Assets.ViewModels;
-using BrideLio.Portable.Assets.Code;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using BrideLio.Portable.Assets.Code.Https;
-using BrideLio.Portable.Assets.Code.Res;
 using Telerik.XamarinForms.ConversationalUI;
 using Telerik.XamarinForms.Primitives;
-using BrideLio.Portable.Assets.ViewModels.Items;
 using Newtonsoft.Json;
 
 namespace BrideLio.Portable
@@ -22,6 +17,8 @@ namespace BrideLio.Portable
         public Eventos(string id)
         {
             InitializeComponent();
+            tabView.ItemHeaderTemplate = CreateTabHeaderTemplate();
+            tabView.ItemContentTemplate = new ControlTemplate(LoadEventosTemplate);
             EventosVM vm = new EventosVM(this, id);
             // Keeps the view model's return action so the hardware back button can run it.
             CallBack = vm.Regresar;

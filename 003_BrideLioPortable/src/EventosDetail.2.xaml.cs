@@ -116,7 +116,7 @@ namespace BrideLio.Portable
                 HasUnevenRows = true,
                 IsVisible = true,
                 SelectionMode = ListViewSelectionMode.None,
-                ItemTemplate = new DataTemplate(new ListaItemTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(CreateImageCell)
             };
             if (Lista.StyleId == null)
                 Lista.StyleId = "Lista";

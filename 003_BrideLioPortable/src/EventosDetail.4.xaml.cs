@@ -2,53 +2,20 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
-using BrideLio.Services;
-using BrideLio.Assets.Helpers;
 using Plugin.Media.Abstractions;
 using Telerik.XamarinForms.Input;
 using Plugin.Permissions;
 using Xamarin.CommunityToolkit.Extensions;
 using Plugin.Media;
-using BrideLio.Assets.StylesExtensions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Essentials;
 using Telerik.XamarinForms.DataGrid;
 using Telerik.XamarinForms.Primitives;
-using BrideLio.Users;
-using BrideLio.Assets.Behaviors;
 
 namespace BrideLio.Portable
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EventosDetail : ContentPage
     {
-        public EventosDetail ()
-		{
-			InitializeComponent ();
-
-            // The page shows neither the navigation bar nor a back button.
-            NavigationPage.SetHasNavigationBar(this, false);
-            NavigationPage.SetHasBackButton(this, false);
-
-            // The view model goes on the named EventosDetailPage element because PageBinding uses
-            // that element as its source. Every "BindingContext.X" path in the cells depends on it
-            // being set here.
-            EventosDetailPage.BindingContext = new EventosDetailViewModel();
-        }
-
-		/// <summary>
-		/// Images taller than 400 switch to AspectFit and shorter ones to AspectFill. A height of
-		/// exactly 400 keeps whatever aspect the image already has, which starts as AspectFit.
-		/// </summary>
-		private void Image_SizeChanged(object sender, System.EventArgs e)
-		{
-            var img = (Image)sender;
-            if (img.Height > 400)
-                img.Aspect = Aspect.AspectFit;
-            else if (img.Height < 400)
-                img.Aspect = Aspect.AspectFill;
-		}
-
         // Card shown for each image of the event.
         private ViewCell CreateImageCell()
         {

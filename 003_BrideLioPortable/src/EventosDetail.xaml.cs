@@ -1,4 +1,3 @@
-using BrideLio.Portable.Services;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -8,6 +8,8 @@ namespace BrideLio.Portable {
         
         private sealed partial class CeldaTemplate {
             
+            internal EventosImagen root;
+            
             /// <summary>
             /// Builds the visual tree of one gallery cell in code and returns its root grid. Paths
             /// bound without a source resolve against the photo item. Paths starting with

@@ -2,18 +2,22 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace BrideLio.Portable
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventosImagen : ContentPage
     {
         /// <summary>
         /// Code-behind only builds the XAML; header, carousel and busy state come from bindings.
         /// </summary>
-        public EventosImagen()
+        public EventosImagen(int eventoId, int id, int totalFotos, string titulo, System.Action callBack)
         {
             // Must run first so named elements like walletCarousel exist.
             InitializeComponent();
+            walletCarousel.ItemTemplate = new DataTemplate(new CeldaTemplate { root = this }.LoadDataTemplate);
+            BindingContext = new EventosImagenVM(eventoId, id, totalFotos, titulo, callBack);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Telerik.XamarinForms.Common;
-using Telerik.XamarinForms.Primitives.MaskedInput;
 using System.Threading.Tasks;
 using System.IO;
 using Plugin.Permissions.Abstractions;

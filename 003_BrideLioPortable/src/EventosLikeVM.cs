@@ -1,4 +1,3 @@
-using BrideLio.Portable.SetupBasico;
 using System;
 using System.Collections.Generic;
 using Telerik.XamarinForms.Common;
