@@ -12,7 +12,7 @@ namespace BrideLio.Portable
 		{
 			var cardFrame = new Frame();
 			cardFrame.SetValue(View.MarginProperty, new Thickness(0));
-			cardFrame.SetValue(Layout.PaddingProperty, new Thickness(0));
+			cardFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
 			cardFrame.SetDynamicResource(VisualElement.BackgroundColorProperty, "ColorTema19");
 			cardFrame.SetValue(Frame.CornerRadiusProperty, 10f);
 			cardFrame.SetValue(Frame.HasShadowProperty, true);
@@ -46,7 +46,7 @@ namespace BrideLio.Portable
 			cardGrid.Children.Add(photoImage);
 
 			var captionFrame = new Frame();
-			captionFrame.SetValue(Layout.PaddingProperty, new Thickness(0));
+			captionFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
 			captionFrame.SetValue(VisualElement.OpacityProperty, 0.8);
 			captionFrame.SetValue(View.VerticalOptionsProperty, LayoutOptions.End);
 

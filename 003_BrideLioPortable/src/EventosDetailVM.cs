@@ -258,7 +258,7 @@ namespace BrideLio.Portable
                 TapCommand = new Command(Tap);
                 // This is integer division, so the result is truncated. A height of 1280 gives 35,
                 // and a height of 720 gives 25200 / 1280 = 19.
-                SizeLetra = (App.ScreenHeight * 35) / 1280;
+                SizeLetra = (int)(App.ScreenHeight * 35) / 1280;
                 // This width grows as the screen shrinks. A height of 1280 gives 0.1*, and a
                 // height of 640 gives 0.2*.
                 double size = (1280.0 / App.ScreenHeight) * 0.1;

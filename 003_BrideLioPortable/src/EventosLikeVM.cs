@@ -214,7 +214,7 @@ namespace BrideLio.Portable
                 // Integer arithmetic: multiplying before dividing keeps precision, so a 1920-high
                 // screen gives 1920*35/1280 = 52, while dividing first would truncate 35/1280 to
                 // 0.
-                SizeLetra = App.ScreenHeight * 35 / 1280;
+                SizeLetra = (int)(App.ScreenHeight * 35) / 1280;
                 // The star width shrinks as the screen grows: at 1280 it is 0.1, at 2560 it is
                 // 0.05, so the column takes relatively less room on taller screens.
                 double width = (1280d / App.ScreenHeight) * 0.1;
