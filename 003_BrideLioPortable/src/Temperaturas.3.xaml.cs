@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Telerik.XamarinForms.Primitives;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace BrideLio.Portable
 {
@@ -10,16 +9,20 @@ namespace BrideLio.Portable
     /// </summary>
     public partial class Temperaturas : ContentPage
 	{
-		/// <summary>
-		/// Constructor de la página.
-		/// </summary>
-		public Temperaturas ()
-		{
-			InitializeComponent ();
+        private Temperaturas TemperaturasPage;
+        private ListView Lista;
 
-            // On iOS the page is kept inside the safe area, so its content is not hidden under the
-            // notch or the status bar.
-            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
+        /// <summary>
+        /// Loader of the list's cell: the page's CrearCeldaTemperatura.
+        /// </summary>
+        private sealed class PlantillaCelda
+        {
+            internal Temperaturas root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CrearCeldaTemperatura();
+            }
         }
 
         /// <summary>

@@ -1,7 +1,3 @@
-using BrideLio.Portable.Models;
-using BrideLio.Portable.Services;
-using BrideLio.Portable.Util;
-using BrideLio.Portable.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

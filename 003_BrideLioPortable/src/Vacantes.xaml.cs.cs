@@ -1,32 +1,18 @@
-using PCLAppConnect.Actions;
-using PCLAppConnect.CommonHelpers;
-using PCLAppConnect.Models;
-using PCLAppConnect.NetworkConnection;
 using BrideLio.Portable.Views;
 using System.Collections.Generic;
 using System.Data;
 using Telerik.XamarinForms.DataGrid;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static PCLAppConnect.Actions.EnumList;
 
 
 namespace BrideLio.Portable
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Vacantes : ContentPage
 	{
         #region Declaration
-        ListPopup sucursales;
-        /// <summary>
-        /// Field initializers run before the constructor, so "UrlPublicReports" must already be in
-        /// Application.Current.Properties when this page is created; otherwise the indexer throws
-        /// and the page is never built.
-        /// </summary>
-        string urlReportes = Application.Current.Properties["UrlPublicReports"].ToString() + "ASP_IMG/LogoRHByJalnelixURE.jpg";
         string urlReportes2 = "https://www.portal-rh.example/assets/Logo.png";
         string txtBtnMas = "Mas...";
-        NetworkData networkData;
         DataTable dt;
 
 
@@ -49,13 +35,13 @@ namespace BrideLio.Portable
         int idOperador;
         int idEmpresa;
 
-        List<SolicitudVacante> listSucursales;
-        List<SolicitudVacante> listPuestos;
         #endregion
 
-        public Vacantes()
+        public Vacantes(string id)
 		{
 			InitializeComponent ();
+            BindingContext = new VacantesVM(this, id);
+            CallBack = (BindingContext as VacantesVM).Regresar;
         }
 
         /// <summary>

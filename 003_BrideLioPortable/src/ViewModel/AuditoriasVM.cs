@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.XamarinForms.Common.Model;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

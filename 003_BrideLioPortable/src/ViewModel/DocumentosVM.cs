@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.XamarinForms.Common.Model;
 using Xamarin.Forms;
 using System.IO;
 using System.Net.Http;

@@ -396,6 +396,9 @@ namespace BrideLio.Portable.ViewModel
         {
             try
             {
+                // The schedule check stops with the screen, so it cannot close another one later.
+                salir = true;
+                if (timer != null) timer.Enabled = false;
                 Application.Current.MainPage.Navigation.PopModalAsync();
                 // When opened through the restrictions screen, a second modal pop also closes that
                 // screen.

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Telerik.XamarinForms.DataGrid;
 using Telerik.XamarinForms.Common;
 using BrideLio.Portable.ViewModel;
-using static BrideLio.Portable.Views.Migracion_ED;
 
 namespace BrideLio.Portable.Views
 {

@@ -4,6 +4,11 @@ namespace BrideLio.Portable.Views
 {
     public partial class Gps : ContentPage
     {
+        private MapWithIconControl Mapa;
+        private WebView MapaWeb;
+        private Label LblCamionId;
+        private Label LblDistancia;
+
         /// <summary>
         /// Builds the page in code; bindings resolve against the page's BindingContext.
         /// </summary>
@@ -46,7 +51,8 @@ namespace BrideLio.Portable.Views
 
             MapaWeb = new WebView();
             MapaWeb.SetBinding(WebView.SourceProperty, "SourceLink");
-            MapaWeb.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleGoogleMaps");
+            // The route's tracking page shows when the native map does not.
+            MapaWeb.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleGoogleMaps", converter: new BooleanInverterConverter());
 
             var seguir = new RadioButton { Content = "Seguir" };
             seguir.SetBinding(RadioButton.IsCheckedProperty, "Seguir");
@@ -79,6 +85,7 @@ namespace BrideLio.Portable.Views
             pickerTurno.SetBinding(VisualElement.IsEnabledProperty, "IsEnableTurno");
             pickerTurno.SetBinding(Picker.ItemsSourceProperty, "Turnos");
             pickerTurno.SetBinding(Picker.SelectedItemProperty, "SelectedTurno");
+            pickerTurno.ItemDisplayBinding = new Binding("Tn_desc");
 
             var lblRuta = new Label { Text = "Ruta" };
             lblRuta.SetBinding(Label.FontSizeProperty, "Size19");
@@ -87,6 +94,7 @@ namespace BrideLio.Portable.Views
             pickerRuta.SetBinding(Picker.FontSizeProperty, "Size19");
             pickerRuta.SetBinding(Picker.ItemsSourceProperty, "Rutas");
             pickerRuta.SetBinding(Picker.SelectedItemProperty, "SelectedRuta");
+            pickerRuta.ItemDisplayBinding = new Binding("Rt_desc2");
 
             var cancelar = new Button { Text = "Cancelar" };
             cancelar.SetBinding(Button.CommandProperty, "CancelarModCommand");
