@@ -12,7 +12,7 @@ namespace HrPortal
     /// null (Parametro and Usuario: an empty object, whose Codigo/Clave the app checks); a change
     /// to a record that does not exist is refused.
     /// </summary>
-    public static class Rutas
+    public static partial class Rutas
     {
         const int Activo = 0, Bloqueado = 3, CitaCancelada = 2;
 

@@ -22,16 +22,6 @@ namespace BrideLio.Tests.Jobs
             this.portal = portal;
         }
 
-        private static void Entrar(Page login, string planta, string usuario, string password)
-        {
-            Picker plantas = Todos<Picker>(login).Single();
-            plantas.SelectedItem = plantas.ItemsSource.Cast<Planta>().Single(p => p.Nombre == planta);
-            RadEntry[] entradas = Todos<RadEntry>(login).ToArray();
-            entradas[0].Text = usuario;
-            entradas[1].Text = password;
-            Tocar(login, "Iniciar sesion");
-        }
-
         [Fact]
         public void RightPasswordOpensTheMenuWithTheCountsOfTheData()
         {

@@ -7,6 +7,7 @@ using System.Threading;
 using BrideLio.Host;
 using BrideLio.Portable;
 using FormsHost;
+using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 
 namespace BrideLio.Tests.Jobs
@@ -21,6 +22,16 @@ namespace BrideLio.Tests.Jobs
             lock (Forms.Dialogs)
                 Forms.Dialogs.Clear();
             return Arranque.Iniciar(servidor);
+        }
+
+        public static void Entrar(Page login, string planta, string usuario, string password)
+        {
+            Picker plantas = Todos<Picker>(login).Single();
+            plantas.SelectedItem = plantas.ItemsSource.Cast<Planta>().Single(p => p.Nombre == planta);
+            RadEntry[] entradas = Todos<RadEntry>(login).ToArray();
+            entradas[0].Text = usuario;
+            entradas[1].Text = password;
+            Tocar(login, "Iniciar sesion");
         }
 
         public static IEnumerable<T> Todos<T>(Element elemento)
