@@ -40,6 +40,7 @@ namespace BrideLio.Portable
         public ImageSource SourceRegresar => ImageSource.FromStream(() => new System.IO.MemoryStream(App.DPreferencias.Regresar));
 
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command CerrarCommand { get; set; }
         public Command TapCommand { get; set; }
         public Command ComprobanteCommand { get; set; }

@@ -27,6 +27,7 @@ namespace BrideLio.Portable
         #endregion
         #region Comandos
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command CerrarCommand { get; set; }
         public Command DescargarCommand { get; set; }
         public Command PopBuenoCommand { get; set; }

@@ -48,6 +48,7 @@ namespace BrideLio.Portable
 
         public Action CallBack { get; set; }
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command DescargarCommand { get; set; }
         public Command CommandLongPress { get; set; }
         public Command CommandSimplePress { get; set; }

@@ -55,6 +55,7 @@ namespace BrideLio.Portable
             }
         }
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Encuesta EncuestaSeleccionada { get; set; }
         private GridLength hFooter = new GridLength(0.47, GridUnitType.Star);
         public GridLength HFooter

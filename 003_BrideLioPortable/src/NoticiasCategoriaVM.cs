@@ -45,6 +45,7 @@ namespace BrideLio.Portable
             set { filtro = value; OnPropertyChanged("Filtro"); } 
         }
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command TapCommand { get; set; }
         public void Regresar()
         {

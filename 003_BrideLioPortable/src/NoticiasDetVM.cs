@@ -39,6 +39,7 @@ namespace BrideLio.Portable
 
         public Command AplicarCommand { get; set; }
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command CurrentItemChangedCommand { get; set; }
         public Command TapFotoCommand { get; set; }
 

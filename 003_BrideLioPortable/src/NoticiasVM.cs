@@ -108,6 +108,7 @@ namespace BrideLio.Portable
         }
 
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command TapCommand { get; set; }
         
 

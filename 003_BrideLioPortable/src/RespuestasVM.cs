@@ -20,6 +20,7 @@ namespace BrideLio.Portable
 
         public Action CallBack { get; set; }
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command EnviarCommand { get; set; }
 
         Encuesta encuestaSel;

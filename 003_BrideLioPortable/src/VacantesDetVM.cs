@@ -27,6 +27,7 @@ namespace BrideLio.Portable
         private string avatar = string.IsNullOrWhiteSpace(App.DPreferencias.NombreAvatar) ? "Avatar.png" : App.DPreferencias.NombreAvatar;
 
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command AplicarCommand { get; set; }
 
         /// <summary>

@@ -42,6 +42,7 @@ namespace BrideLio.Portable
         public ImageSource SourceRegresar => ImageSource.FromStream(() => new MemoryStream(App.DPreferencias.Regresar));
 
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command TapCommand { get; set; }
         public Command AplicarCommand { get; set; }
 

@@ -16,6 +16,7 @@ namespace BrideLio.Portable.ViewModel
         public ImageSource SourceLogo => ImageSource.FromStream(() => new System.IO.MemoryStream(App.DPreferencias.LogoBlanco));
         public ImageSource SourceRegresar => ImageSource.FromStream(() => new System.IO.MemoryStream(App.DPreferencias.Regresar));
         public Command RegresarCommand { get; set; }
+        public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command DescargarCommand { get; set; }
         public string Nombre { get; set; }
         public string URL { get; set; }
