@@ -144,9 +144,8 @@ namespace BrideLio.Portable
                 List<SeguridadContrasena> seguridadContrasenasInvalidas = seguridadContrasenas.Where(s => !s.EsValido).ToList();
                 if (seguridadContrasenasInvalidas.Count > 0)
                 {
-                    // Only the presence of an invalid rule is checked above; the alert text is
-                    // built here.
-                    string causas = string.Join(Environment.NewLine, seguridadContrasenas.Select(s => s.Causa));
+                    // The alert lists the causes of the rules that failed.
+                    string causas = string.Join(Environment.NewLine, seguridadContrasenasInvalidas.Select(s => s.Causa));
                     App.Current.MainPage.DisplayAlert("Alto", causas, "ok");
                     IsBusy = false;
                     return;

@@ -70,5 +70,42 @@ namespace BrideLio.Tests.Jobs
             Assert.Contains("¿Desea cerrar sesión?", Alertas());
             Assert.DoesNotContain(NotificationHub.Registrations, r => r.Tags.Contains("usuariosmtyrhmty"));
         }
+
+        [Fact]
+        public void ExpiredPasswordIsChangedUnderThePlantRulesBeforeTheMenu()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "San Luis Potosi", "mgarcia", "Slp2024#");
+            var cambio = Assert.IsType<ResetPassword>(app.MainPage);
+            Assert.Equal("Contraseña vencida", ((ResetPasswordVM)cambio.BindingContext).Titulo);
+            RadEntry[] entradas = Todos<RadEntry>(cambio).ToArray();
+
+            foreach (var (nueva, otra) in new[] { ("Nueva2025x", "Nueva2025y"), ("nueva2025x", "nueva2025x"), ("Nueva2025x", "Nueva2025x") })
+            {
+                entradas[0].Text = nueva;
+                entradas[1].Text = otra;
+                Tocar(cambio, "Cambiar contraseña");
+            }
+
+            Assert.Equal(new[] { "Contraseñas son diferentes.", "La contraseña debe tener al menos 1 mayuscula." }, Alertas());
+            Assert.IsType<MenuAnterior>(app.MainPage);
+            var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 2001);
+            Assert.Equal("Nueva2025x", Encrypt.Desencripta((string)empleado["Password"]));
+            Assert.Equal(0, (int)empleado["EstatusPassword"]);
+        }
+
+        [Fact]
+        public void ForgottenPasswordIsMailedToTheEmployee()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Todos<RadEntry>(app.MainPage).First().Text = "jperez";
+
+            Tocar(app.MainPage, "Olvide mi contraseña");
+
+            var correo = portal.Servidor.Almacen.Filas("Correos").Single();
+            Assert.Equal("jperez@garletra.example", (string)correo["Correo"]);
+            Assert.Equal("Su contraseña es: Bride2024!", (string)correo["Body"]);
+            Assert.Equal(new[] { "La contraseña fue enviada al correo registrado" }, Alertas());
+        }
     }
 }

@@ -45,10 +45,17 @@ namespace BrideLio.Tests.Jobs
             }
         }
 
+        // A button, or a label that has a tap gesture, by its text.
         public static void Tocar(Page pagina, string texto)
         {
-            Button boton = Todos<Button>(pagina).First(b => b.Text == texto);
-            boton.Command.Execute(boton.CommandParameter);
+            Button boton = Todos<Button>(pagina).FirstOrDefault(b => b.Text == texto);
+            if (boton != null)
+            {
+                boton.Command.Execute(boton.CommandParameter);
+                return;
+            }
+            TapGestureRecognizer toque = Todos<Label>(pagina).First(l => l.Text == texto).GestureRecognizers.OfType<TapGestureRecognizer>().First();
+            toque.Command.Execute(toque.CommandParameter);
         }
 
         public static string[] Alertas()
