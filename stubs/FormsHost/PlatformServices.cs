@@ -34,7 +34,14 @@ namespace FormsHost
 
         public Ticker CreateTicker() => new TimerTicker();
 
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        // As on a device, the libraries the app references count before their first use (XAML finds xmlns definitions in them).
+        public Assembly[] GetAssemblies()
+        {
+            foreach (var cargado in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (var nombre in cargado.GetReferencedAssemblies())
+                    try { Assembly.Load(nombre); } catch (Exception) { }
+            return AppDomain.CurrentDomain.GetAssemblies();
+        }
 
         public string GetHash(string input) => GetMD5Hash(input);
 

@@ -81,6 +81,7 @@ namespace HrPortal
                     porRemitente[g.Key] = g.Count();
                 return porRemitente;
             };
+            Noticias(r, a);
             return r;
         }
 
