@@ -38,7 +38,9 @@ namespace BrideLio.Tests.Jobs
             Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
             ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion6.Comando.Execute(null);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
-            return Assert.IsType<EncuestasVM>(Assert.IsType<Encuestas>(Modal(0)).BindingContext);
+            var vm = Assert.IsType<EncuestasVM>(Assert.IsType<Encuestas>(Modal(0)).BindingContext);
+            Esperar(() => vm.Tab != null);
+            return vm;
         }
 
         private static Encuesta Titulada(EncuestasVM vm, string titulo) => vm.Tabs[0].Datos.Cast<Encuesta>().Single(e => e.Titulo == titulo);

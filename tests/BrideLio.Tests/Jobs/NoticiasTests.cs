@@ -39,7 +39,9 @@ namespace BrideLio.Tests.Jobs
             Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
             ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion4.Comando.Execute(null);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
-            return Assert.IsType<NoticiasVM>(Assert.IsType<Noticias>(Modal(0)).BindingContext);
+            var vm = Assert.IsType<NoticiasVM>(Assert.IsType<Noticias>(Modal(0)).BindingContext);
+            Esperar(() => vm.Tab != null);
+            return vm;
         }
 
         private static Noticia Titulada(NoticiasVM vm, string titulo) => vm.Tabs[0].Datos.Cast<Noticia>().Single(n => n.Titulo == titulo);

@@ -182,6 +182,7 @@ namespace BrideLio.Tests.Jobs
             Editor.Text = "  ";
             Pulsar("Enviar");
 
+            Esperar(() => Alertas().Length > 0);
             Assert.Equal(new[] { "Favor de ingresar sugerencia." }, Alertas());
             Assert.Equal(3, Filas().Length);
             Assert.False(vm.IsVisibleLista);
