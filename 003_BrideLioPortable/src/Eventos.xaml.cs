@@ -30,7 +30,7 @@ namespace BrideLio.Portable
             // Runs the view model's return action before the base handler closes the page. If
             // CallBack is cleared or never set, the page still closes normally.
             CallBack?.Invoke();
-            return base.OnBackButtonPressed();
+            return CallBack != null || base.OnBackButtonPressed();
         }
     }
 }

@@ -40,6 +40,13 @@ namespace FormsHost
 
         internal static ConcurrentQueue<Action> Pending { get; } = new ConcurrentQueue<Action>();
 
+        /// <summary>The device's back button: the page on top handles it (a modal page closes itself), else the app quits.</summary>
+        public static void BackButton()
+        {
+            if (!Top(Application.Current).SendBackButtonPressed())
+                QuitRequested = true;
+        }
+
         public static void Init()
         {
             if (initialized)

@@ -81,6 +81,9 @@ namespace HrPortal
                     porRemitente[g.Key] = g.Count();
                 return porRemitente;
             };
+            Eventos(r, a);
+            Citas(r, a);
+            Chat(r, a);
             return r;
         }
 

@@ -1,0 +1,219 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using BrideLio.Portable;
+using BrideLio.Tests.DataLayer;
+using Xamarin.Forms;
+using Xunit;
+using static BrideLio.Tests.Jobs.Pantalla;
+
+namespace BrideLio.Tests.Jobs
+{
+    // The events jobs from the menu's Eventos tile, as jperez (employee 1001, MTY, area PRODUCCION); each test
+    // gets its own HrPortal, as the jobs change its data.
+    [Collection(EstadoGlobal.Nombre)]
+    public class EventosTests
+    {
+        const string Archivos = "https://bridelio-files.example/eventos/";
+
+        private static EventosVM AbrirEventos(Portal portal, out App app)
+        {
+            app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion3.Comando.Execute(null);
+            var navegacion = app.MainPage.Navigation;
+            Esperar(() => navegacion.ModalStack.Count == 1);
+            return (EventosVM)navegacion.ModalStack[0].BindingContext;
+        }
+
+        private static EventoClick TocarEvento(EventosVM vm, string titulo)
+        {
+            var evento = vm.Tabs[0].Datos.Cast<EventoClick>().Single(e => e.Titulo == titulo);
+            vm.TapCommand.Execute(evento);
+            Esperar(() => vm.IsVisibleDetalle);
+            return evento;
+        }
+
+        private static T Encima<T>(App app, int modales)
+        {
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == modales);
+            return (T)app.MainPage.Navigation.ModalStack.Last().BindingContext;
+        }
+
+        [Fact]
+        public void OpeningShowsThePersonsEventsInTabsWithTheUnseenCount()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out _);
+
+            Assert.Equal(new[] { "Todas", "Anteriores" }, vm.Tabs.Select(t => t.HeaderText));
+            Assert.Equal(new[] { "Posada de fin de año", "Torneo de futbol" }, vm.Tabs[0].Datos.Cast<EventoClick>().Select(e => e.Titulo));
+            Esperar(() => vm.SNuevas == "1 Nuevas");
+            Assert.Equal("Todas", ((ItemTab)vm.Tab.BindingContext).HeaderText);
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void TappingAnUnseenEventMarksItSeenAndBackClosesDetailThenPageWithTheBadgeRefreshed()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            var menu = (MenuAnteriorVM)app.MainPage.BindingContext;
+            Assert.Equal(1, menu.ConfOpcion3.Nuevas);
+
+            var torneo = TocarEvento(vm, "Torneo de futbol");
+
+            Assert.Same(torneo, vm.EventoSelected);
+            Assert.Equal(0, (int)portal.Fila("EventosView", v => (int)v["Id"] == 2 && (string)v["NumeroEmpleado"] == "1001")["View"]);
+            vm.RegresarCommand.Execute(null);
+            Assert.False(vm.IsVisibleDetalle);
+            Assert.Single(app.MainPage.Navigation.ModalStack);
+            vm.RegresarCommand.Execute(null);
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 0);
+            Assert.Equal(0, menu.ConfOpcion3.Nuevas);
+        }
+
+        [Fact]
+        public void AnEventShowsItsThumbnailsAndAThumbnailOpensThatPhotoThenFullSize()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+
+            TocarEvento(vm, "Posada de fin de año");
+            Assert.Equal(new[] { "posada-pinata.jpg", "posada-cena.jpg", "posada-rifa.jpg" }.Select(f => Archivos + f), vm.EventosImg.Select(i => i.URLBytee));
+            vm.TapFotoCommand.Execute(vm.EventosImg[1]);
+            var visor = Encima<EventosImagenVM>(app, 2);
+            Assert.Equal(103, visor.CurrentItem.Id);
+            Assert.Equal(Archivos + "posada-cena.jpg", visor.CurrentItem.URLBytee);
+            visor.TapFotoCommand.Execute(visor.CurrentItem);
+            var completa = Encima<EventosImagenFullVM>(app, 3);
+            Assert.Equal(Archivos + "posada-cena.jpg", completa.URL);
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void RatingAnEventStoresItAndShowsTheNewCounts()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out _);
+            TocarEvento(vm, "Posada de fin de año");
+
+            vm.PopBuenoCommand.Execute(null);
+
+            Assert.Equal(1, (int)portal.Fila("EventosView", v => (int)v["Id"] == 1 && (string)v["NumeroEmpleado"] == "1001")["View"]);
+            Assert.Equal(1, vm.EventoSelected.Bueno);
+            Assert.Equal("Bueno", vm.EventoSelected.TextoLike);
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void TheCountsOpenTheOpinionsOfTheEvent()
+        {
+            using var portal = new Portal();
+            portal.Servidor.Almacen.Tabla("EventosView").Add(new JsonObject { ["Id"] = 1, ["NumeroEmpleado"] = "rh.mty", ["Planta"] = "MTY", ["View"] = 3 });
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+
+            vm.TapLikesCommand.Execute(null);
+
+            var opiniones = Encima<EventosLikeVM>(app, 2);
+            Assert.Equal((0, 1, 2), (opiniones.EventosVista.Bueno, opiniones.EventosVista.Malo, opiniones.EventosVista.Total));
+            Assert.Equal(new[] { 0, 3 }, opiniones.EventosVistas.Select(v => v.Vista).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void AllPhotosOpenTheGalleryByPagesWithThePictures()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+
+            vm.TapFotoCommand.Execute(null);
+
+            var galeria = Encima<EventosDetailVM>(app, 2);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, galeria.EventosImg.Select(i => i.Row));
+            Assert.Equal(2, galeria.TotalPaginas);
+            Assert.Equal(4, portal.Servidor.Almacen.Filas("EventosImgView").Count(v => (string)v["NumEmpleado"] == "1001"));
+            var brindis = galeria.EventosImg[1];
+            Esperar(() => brindis.Source != null);
+            var leidos = new MemoryStream();
+            ((StreamImageSource)brindis.Source).Stream(CancellationToken.None).Result.CopyTo(leidos);
+            Assert.Equal(Convert.FromBase64String((string)portal.Fila("EventosImg", f => (int)f["Id"] == 101)["Imagen"]), leidos.ToArray());
+            galeria.SiguienteCommand.Execute(null);
+            Esperar(() => galeria.Pagina == 2);
+            Assert.Equal(new[] { 104 }, galeria.EventosImg.Select(i => i.Id));
+            Assert.False(galeria.IsVisibleFin);
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void RatingAPhotoInTheViewerStoresItAndBackRefreshesTheGallery()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+            vm.TapFotoCommand.Execute(null);
+            var galeria = Encima<EventosDetailVM>(app, 2);
+            var brindis = galeria.EventosImg.Single(i => i.Id == 101);
+            galeria.TapCommand.Execute(brindis);
+            var visor = Encima<EventosImagenVM>(app, 3);
+
+            visor.PopBuenoCommand.Execute(visor.CurrentItem);
+
+            Assert.Equal(1, (int)portal.Fila("EventosImgView", v => (int)v["EventoImgId"] == 101 && (string)v["NumEmpleado"] == "1001")["Vistas"]);
+            Assert.Equal(2, visor.CurrentItem.Bueno);
+            visor.RegresarCommand.Execute(null);
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 2);
+            Assert.Equal((2, 1), (brindis.Bueno, brindis.Seleccion));
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void TheBackButtonClosesTheDetailThenThePage()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+
+            FormsHost.Forms.BackButton();
+            Assert.False(vm.IsVisibleDetalle);
+            Assert.Single(app.MainPage.Navigation.ModalStack);
+            FormsHost.Forms.BackButton();
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 0);
+            Assert.Empty(Alertas());
+        }
+
+        // Rules and error paths the jobs rest on.
+
+        [Fact]
+        public void RatingAnEventThatWasTakenDownSaysSoAndClosesTheDetail()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out _);
+            TocarEvento(vm, "Posada de fin de año");
+            portal.Servidor.Almacen.Tabla("Eventos").Remove(portal.Fila("Eventos", e => (int)e["Id"] == 1));
+
+            vm.PopBuenoCommand.Execute(null);
+
+            Esperar(() => !vm.IsVisibleDetalle);
+            Assert.Equal(new[] { "El evento seleccionado ya no esta disponible" }, Alertas());
+        }
+
+        [Fact]
+        public void AnEventPublishedTodayHasTheTodayAndThisWeekTabs()
+        {
+            using var portal = new Portal();
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+            portal.Servidor.Almacen.Tabla("Eventos").Add(new JsonObject { ["Id"] = 5, ["Planta"] = "MTY", ["Titulo"] = "Comida de aniversario", ["FechaInicioPublicacion"] = App.Now.Date.ToString("s") });
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion3.Comando.Execute(null);
+            var vm = Encima<EventosVM>(app, 1);
+
+            Assert.Equal(new[] { "Todas", "Hoy", "Esta semana", "Anteriores" }, vm.Tabs.Select(t => t.HeaderText));
+            Assert.Equal(new[] { "Comida de aniversario" }, vm.Tabs[1].Datos.Cast<EventoClick>().Select(e => e.Titulo));
+            Assert.Equal(new[] { "Comida de aniversario" }, vm.Tabs[2].Datos.Cast<EventoClick>().Select(e => e.Titulo));
+        }
+    }
+}
