@@ -270,7 +270,7 @@ namespace BrideLio.Portable
                 // PaginaImagenes must already be set, because it is the divisor. With 25 images at
                 // 10 per page this gives 25 / 10 + 1 = 3. A page size of 0 throws here, so the
                 // catch skips the font sizes and footer below.
-                TotalPaginas = totalImagenes / PaginaImagenes + 1;
+                TotalPaginas = (totalImagenes - 1) / PaginaImagenes + 1;
                 Pagina = 1;
                 CargarPagina(eventoImgBins);
                 // The scale factor is screen area relative to 720 × 400, clamped to 0.75–1.60. A

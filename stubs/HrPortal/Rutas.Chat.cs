@@ -9,7 +9,8 @@ namespace HrPortal
 {
     /// <summary>
     /// A message (Mensajes: Id, Planta, From, To, Texto, Fecha, Estatus P pending or L read, Tipo,
-    /// Nombre) goes from one person to another, each an employee number or a staff user name.
+    /// Nombre) goes from one person to another, each an employee number or a staff user name; Tipo is the
+    /// receiver's (U or E), whom a notification tells.
     /// </summary>
     public static partial class Rutas
     {
@@ -33,6 +34,7 @@ namespace HrPortal
                 var nuevo = m.DeepClone().AsObject();
                 nuevo["Id"] = (int)a.Filas("Mensajes").Select(f => Numero(f["Id"])).DefaultIfEmpty(0).Max() + 1;
                 nuevo["Estatus"] = "P";
+                Avisar(a, Texto(m["Tipo"]), m["Planta"], m["To"], m["Nombre"], m["Texto"]);
                 a.Tabla("Mensajes").Add(nuevo);
                 return null;
             };

@@ -49,15 +49,22 @@ namespace HrPortal
             r["Citas/EnviarNotificacion"] = b =>
             {
                 var c = b["cita"];
-                string tag = Texto(c?["Tipo"]) == "U" ? $"usuarios{Texto(c["Planta"])}{Texto(c["Usuario"])}"
-                    : Texto(c?["Tipo"]) == "E" ? $"num{Numero(c["NumeroEmpleado"])}" : throw new Rechazo("Destinatario no valido.");
-                a.Tabla("Notificaciones").Add(new JsonObject
-                {
-                    ["Tag"] = new string(tag.ToLowerInvariant().Where(ch => "_@#.:- ".IndexOf(ch) < 0).ToArray()),
-                    ["Titulo"] = c["Titulo"]?.DeepClone(), ["Mensaje"] = c["SubTitulo"]?.DeepClone()
-                });
+                Avisar(a, Texto(c?["Tipo"]), c["Planta"], Texto(c["Tipo"]) == "U" ? c["Usuario"] : c["NumeroEmpleado"], c["Titulo"], c["SubTitulo"]);
                 return null;
             };
+        }
+
+        /// <summary>
+        /// A notification to a staff user (tipo U) or an employee (tipo E), by the tag the person's device registers.
+        /// </summary>
+        static void Avisar(Almacen a, string tipo, JsonNode planta, JsonNode clave, JsonNode titulo, JsonNode mensaje)
+        {
+            string tag = tipo == "U" ? $"usuarios{Texto(planta)}{Texto(clave)}" : tipo == "E" ? $"num{Numero(clave)}" : throw new Rechazo("Destinatario no valido.");
+            a.Tabla("Notificaciones").Add(new JsonObject
+            {
+                ["Tag"] = new string(tag.ToLowerInvariant().Where(ch => "_@#.:- ".IndexOf(ch) < 0).ToArray()),
+                ["Titulo"] = titulo?.DeepClone(), ["Mensaje"] = mensaje?.DeepClone()
+            });
         }
     }
 }

@@ -82,6 +82,8 @@ namespace BrideLio.Tests.Jobs
 
             var mensaje = portal.Fila("Mensajes", m => (int)m["Id"] == 4);
             Assert.Equal(("1001", "rh.mty", "Llevo la identificacion.", "P", "Perez Lopez Juan"), ((string)mensaje["From"], (string)mensaje["To"], (string)mensaje["Texto"], (string)mensaje["Estatus"], (string)mensaje["Nombre"]));
+            var aviso = portal.Fila("Notificaciones", n => true);
+            Assert.Equal(("usuariosmtyrhmty", "Perez Lopez Juan"), ((string)aviso["Tag"], (string)aviso["Titulo"]));
             Assert.Equal(("Llevo la identificacion.", true), (vm.Items.Last().Text, vm.Items.Last().IsOut));
             Assert.Equal("", vm.TMensaje);
             Assert.Empty(Alertas());

@@ -171,6 +171,38 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void RatingTheEventFromTheGalleryStoresItAsTheEventsRating()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+            vm.TapFotoCommand.Execute(null);
+            var galeria = Encima<EventosDetailVM>(app, 2);
+            var titulo = galeria.EventosImg[0];
+
+            galeria.PopMaloCommand.Execute(titulo);
+
+            Assert.Equal(3, (int)portal.Fila("EventosView", v => (int)v["Id"] == 1 && (string)v["NumeroEmpleado"] == "1001")["View"]);
+            Assert.Equal((1, 3, "PopMalo.png"), (titulo.Malo, titulo.Seleccion, titulo.ImgLike));
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void ThePhotoCountsOpenTheOpinionsOfThePhoto()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+            vm.TapFotoCommand.Execute(null);
+            var galeria = Encima<EventosDetailVM>(app, 2);
+
+            galeria.TapLikesCommand.Execute(galeria.EventosImg.Single(i => i.Id == 101));
+
+            var opiniones = Encima<EventosLikeVM>(app, 3);
+            Assert.Equal((1, 2), (opiniones.EventosVista.Bueno, opiniones.EventosVista.Total));
+        }
+
+        [Fact]
         public void TheBackButtonClosesTheDetailThenThePage()
         {
             using var portal = new Portal();
@@ -199,6 +231,20 @@ namespace BrideLio.Tests.Jobs
 
             Esperar(() => !vm.IsVisibleDetalle);
             Assert.Equal(new[] { "El evento seleccionado ya no esta disponible" }, Alertas());
+        }
+
+        [Fact]
+        public void AGalleryThatFillsItsPagesHasNoEmptyPageMore()
+        {
+            using var portal = new Portal();
+            portal.Servidor.Almacen.Tabla("EventosImg").Remove(portal.Fila("EventosImg", f => (int)f["Id"] == 104));
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+
+            vm.TapFotoCommand.Execute(null);
+
+            var galeria = Encima<EventosDetailVM>(app, 2);
+            Assert.Equal((1, false), (galeria.TotalPaginas, galeria.IsVisibleFin));
         }
 
         [Fact]
