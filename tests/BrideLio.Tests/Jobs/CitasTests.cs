@@ -23,19 +23,25 @@ namespace BrideLio.Tests.Jobs
             portal.Servidor.Almacen.Tabla("Citas").Add(new JsonObject { ["Planta"] = "MTY", ["Usuario"] = "rh.mty", ["NumeroEmpleado"] = empleado, ["Nombre"] = "Juan Perez Lopez", ["Inicio"] = inicio.ToString("s"), ["Duracion"] = 30, ["Nota"] = "Firma", ["Estatus"] = estatus });
         }
 
-        private static Page Abrir(App app, string usuario, string password)
+        // Logged in: App.Now is then the plant's clock, which the days of the appointments follow.
+        private static App Sesion(Portal portal, string usuario, string password)
         {
+            var app = Arrancar(portal.Servidor.BaseAddress);
             Entrar(app.MainPage, "Monterrey", usuario, password);
+            return app;
+        }
+
+        private static Page Abrir(App app)
+        {
             ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion1.Comando.Execute(null);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
             return app.MainPage.Navigation.ModalStack[0];
         }
 
         // jperez's way: the list of staff, then a tap on rh.mty's row.
-        private static Page Calendario(Portal portal, out App app)
+        private static Page Calendario(App app)
         {
-            app = Arrancar(portal.Servidor.BaseAddress);
-            TocarFila(Abrir(app, "jperez", "Bride2024!"), "Recursos Humanos Monterrey");
+            TocarFila(Abrir(app), "Recursos Humanos Monterrey");
             var navegacion = app.MainPage.Navigation;
             Esperar(() => navegacion.ModalStack.Count == 2);
             return navegacion.ModalStack[1];
@@ -56,7 +62,8 @@ namespace BrideLio.Tests.Jobs
         public void AnEmployeePicksAStaffMemberAndSeesTheirCalendar()
         {
             using var portal = new Portal();
-            var pagina = Calendario(portal, out _);
+            var app = Sesion(portal, "jperez", "Bride2024!");
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Assert.Equal("rh.mty", vm.UsuariosSel.Clave);
@@ -70,7 +77,8 @@ namespace BrideLio.Tests.Jobs
         public void AnEmployeeBooksAFreeSlotWithAComment()
         {
             using var portal = new Portal();
-            var pagina = Calendario(portal, out _);
+            var app = Sesion(portal, "jperez", "Bride2024!");
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
             var calendario = Todos<RadCalendar>(pagina).Single();
 
@@ -94,8 +102,9 @@ namespace BrideLio.Tests.Jobs
         public void AnEmployeeChangesTheCommentOfTheirAppointment()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, Martes.AddHours(11), 1);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Todos<RadCalendar>(pagina).Single().TapAppointment(vm.Appointments.Single(a => a.StartDate == Martes.AddHours(11)));
@@ -111,8 +120,9 @@ namespace BrideLio.Tests.Jobs
         public void AnEmployeeDeletesTheirAppointmentAndTheStaffMemberIsTold()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, Martes.AddHours(11), 1);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Todos<RadCalendar>(pagina).Single().TapAppointment(vm.Appointments.Single());
@@ -129,9 +139,9 @@ namespace BrideLio.Tests.Jobs
         public void TheStaffMemberConfirmsAnAppointmentAndTheEmployeeIsTold()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "rh.mty", "Rh2024$");
             Cita(portal, Martes.AddHours(11), 1);
-            var app = Arrancar(portal.Servidor.BaseAddress);
-            var pagina = Abrir(app, "rh.mty", "Rh2024$");
+            var pagina = Abrir(app);
             var vm = (CalendarioVM)pagina.BindingContext;
             var calendario = Todos<RadCalendar>(pagina).Single();
 
@@ -154,9 +164,9 @@ namespace BrideLio.Tests.Jobs
         public void TheStaffMemberCancelsAnAppointment()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "rh.mty", "Rh2024$");
             Cita(portal, Martes.AddHours(11), 0);
-            var app = Arrancar(portal.Servidor.BaseAddress);
-            var pagina = Abrir(app, "rh.mty", "Rh2024$");
+            var pagina = Abrir(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Todos<RadCalendar>(pagina).Single().TapAppointment(vm.Appointments.Single());
@@ -171,7 +181,8 @@ namespace BrideLio.Tests.Jobs
         public void BackGoesFromTheDayToTheMonthThenToTheListThenToTheMenu()
         {
             using var portal = new Portal();
-            var pagina = Calendario(portal, out var app);
+            var app = Sesion(portal, "jperez", "Bride2024!");
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
             Todos<RadCalendar>(pagina).Single().TapCell(Martes);
 
@@ -189,8 +200,9 @@ namespace BrideLio.Tests.Jobs
         public void AnEmployeeGetsOneAppointmentADay()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, Martes.AddHours(11), 1);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
 
             Todos<RadCalendar>(pagina).Single().TapTimeSlot(Martes.AddHours(10));
 
@@ -202,8 +214,9 @@ namespace BrideLio.Tests.Jobs
         public void AnotherEmployeesAppointmentIsAReservedSlotThatCannotBeTaken()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, Martes.AddHours(10), 1, 1002);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Assert.Empty(vm.Appointments);
@@ -216,8 +229,9 @@ namespace BrideLio.Tests.Jobs
         public void APastAppointmentCannotBeChanged()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, App.Now.Date, 1);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Todos<RadCalendar>(pagina).Single().TapAppointment(vm.Appointments.Single());
@@ -230,7 +244,8 @@ namespace BrideLio.Tests.Jobs
         public void ASlotTakenMeanwhileIsRefusedAndNotShown()
         {
             using var portal = new Portal();
-            var pagina = Calendario(portal, out _);
+            var app = Sesion(portal, "jperez", "Bride2024!");
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
             Todos<RadCalendar>(pagina).Single().TapTimeSlot(Martes.AddHours(10));
             Cita(portal, Martes.AddHours(10), 1, 1002);
@@ -247,8 +262,8 @@ namespace BrideLio.Tests.Jobs
         public void TheStaffMemberDoesNotBookSlots()
         {
             using var portal = new Portal();
-            var app = Arrancar(portal.Servidor.BaseAddress);
-            var pagina = Abrir(app, "rh.mty", "Rh2024$");
+            var app = Sesion(portal, "rh.mty", "Rh2024$");
+            var pagina = Abrir(app);
 
             Todos<RadCalendar>(pagina).Single().TapTimeSlot(Martes.AddHours(10));
 
@@ -259,8 +274,9 @@ namespace BrideLio.Tests.Jobs
         public void AConfirmedAppointmentOffersOnlyDeleting()
         {
             using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
             Cita(portal, Martes.AddHours(11), 0);
-            var pagina = Calendario(portal, out _);
+            var pagina = Calendario(app);
             var vm = (CalendarioVM)pagina.BindingContext;
 
             Todos<RadCalendar>(pagina).Single().TapAppointment(vm.Appointments.Single());
