@@ -9,16 +9,12 @@ namespace HrPortal
 {
     public static partial class Rutas
     {
-        /// <summary>
-        /// Where the file store's blobs are read from: the address Img/ObtenerUrl gives for a stored file.
-        /// </summary>
-        const string Archivos = "https://bridelio-files.example/";
-
         static void Noticias(Dictionary<string, Func<JsonObject, JsonNode>> r, Almacen a)
         {
-            // Files (table Imagenes): found by container and name.
-            JsonObject Archivo(JsonNode contenedor, JsonNode url) => a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], contenedor) && Igual(i["Url"], url));
-            r["Img/ObtenerUrl"] = b => Archivo(b["contenedor"], b["url"]) == null ? null : (JsonNode)$"{Archivos}{Texto(b["contenedor"])}/{Texto(b["url"]).Replace('\\', '/')}";
+            // Files (table Imagenes; the events' photos, table EventosImg, are the container "eventos"): found by container and name.
+            JsonObject Archivo(JsonNode contenedor, JsonNode url) => a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], contenedor) && Igual(i["Url"], url))
+                ?? (Texto(contenedor) == "eventos" ? a.Filas("EventosImg").FirstOrDefault(f => Igual(f["URLText"], url)) : null);
+            r["Img/ObtenerUrl"] = b => Archivo(b["contenedor"], b["url"]) == null ? null : (JsonNode)$"{Texto(a["Archivos"])}{Texto(b["contenedor"])}/{Texto(b["url"]).Replace('\\', '/')}";
             r["Img/ExisteArchivo"] = b => Archivo(b["contenedor"], b["url"]) != null;
             r["Img/EliminarArchivo"] = b => Archivo(b["contenedor"], b["url"]) is JsonObject f && a.Tabla("Imagenes").Remove(f);
             r["Noticia/ObtenerImagenesForSize"] = b => ImagenDe(Archivo("noticias", b["imagen"]?["URL"]), b["imagen"]);

@@ -82,6 +82,9 @@ namespace HrPortal
                 return porRemitente;
             };
             Noticias(r, a);
+            Eventos(r, a);
+            Citas(r, a);
+            Chat(r, a);
             return r;
         }
 
