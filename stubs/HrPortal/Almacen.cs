@@ -25,6 +25,11 @@ namespace HrPortal
 
         public string Empresa => Texto(datos["Empresa"]);
 
+        /// <summary>
+        /// The service's own address once it listens, ending in "/" (for links to its files).
+        /// </summary>
+        public string Direccion { get; set; }
+
         public JsonNode this[string nombre] => datos[nombre];
 
         public static Almacen Cargar(string ruta) => new Almacen(JsonNode.Parse(File.ReadAllText(ruta)).AsObject());

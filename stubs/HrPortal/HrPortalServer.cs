@@ -62,6 +62,12 @@ namespace HrPortal
                 var atender = ruta.Value;
                 app.MapPost("/" + ruta.Key, (JsonObject cuerpo) => Atender(datos, cuerpo, atender));
             }
+            foreach (var ruta in Rutas.Lecturas(datos))
+            {
+                var leer = ruta.Value;
+                app.MapGet("/" + ruta.Key, (HttpRequest q) => { lock (datos) return leer(q); });
+            }
+            app.Lifetime.ApplicationStarted.Register(() => datos.Direccion = app.Urls.First().TrimEnd('/') + "/");
             return app;
         }
 
@@ -75,7 +81,8 @@ namespace HrPortal
                 try
                 {
                     // The file service (Img/*) is asked by container and name alone.
-                    if (cuerpo.ContainsKey("empresa") && Almacen.Texto(cuerpo["empresa"]) != datos.Empresa)
+                    // The time clock (Reloj/*) is asked by its own company and clock (empresaReloj).
+                    if (cuerpo.ContainsKey("empresa") && !cuerpo.ContainsKey("empresaReloj") && Almacen.Texto(cuerpo["empresa"]) != datos.Empresa)
                         throw new Rechazo("Empresa no registrada.");
                     return Results.Json(new JsonObject { ["Response"] = true, ["DataObj"] = atender(cuerpo), ["Error"] = null });
                 }

@@ -81,6 +81,11 @@ namespace HrPortal
                     porRemitente[g.Key] = g.Count();
                 return porRemitente;
             };
+            Vacantes(r, a);
+            Temperaturas(r, a);
+            Documentos(r, a);
+            Gps(r, a);
+            Auditorias(r, a);
             return r;
         }
 
