@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using BrideLio.Portable;
 using BrideLio.Tests.DataLayer;
 using FormsHost;
+using HrPortal;
 using Xamarin.Forms;
 using Xunit;
 using static BrideLio.Tests.Jobs.Pantalla;
@@ -42,7 +43,7 @@ namespace BrideLio.Tests.Jobs
             boton.Command.Execute(boton.CommandParameter);
         }
 
-        private JsonObject Postulacion(int vacante) => portal.Fila("Postulantes", p => (double)p["VacanteId"] == vacante && (double)p["NumeroEmpleado"] == 1001);
+        private JsonObject Postulacion(int vacante) => portal.Fila("Postulantes", p => Almacen.Numero(p["VacanteId"]) == vacante && Almacen.Numero(p["NumeroEmpleado"]) == 1001);
 
         [Fact]
         public void ApplyingFromTheListAddsTheApplicationAndTheButtonOffersToCancelIt()
@@ -63,6 +64,85 @@ namespace BrideLio.Tests.Jobs
             Assert.Equal("A", (string)Postulacion(1)["Estatus"]);
             Assert.Equal("Me interesa el puesto", (string)Postulacion(1)["Comentario"]);
             Assert.Equal("¿Desea aplicar a esta vacante? Comentario:", Alertas().Last());
+        }
+
+        [Fact]
+        public void WithdrawingFromTheDetailCancelsTheApplicationAndTheListOffersToApplyAgain()
+        {
+            var pagina = Abrir("jperez", "Bride2024!");
+            var tap = (TapGestureRecognizer)Celda(pagina, 2).View.GestureRecognizers.Single();
+            tap.Command.Execute(tap.CommandParameter);
+            var modales = Application.Current.MainPage.Navigation.ModalStack;
+            Esperar(() => modales.Count == 2);
+            var detalle = Assert.IsType<VacantesDet>(modales[1]);
+            var vm = (VacantesDetVM)detalle.BindingContext;
+            Assert.Equal(2, vm.Items[vm.Index].Id);
+            Assert.Contains(Todos<Label>(detalle), l => l.Text == "En revision por RH" && l.IsVisible);
+
+            Forms.Answers.Enqueue("Ya no me interesa");
+            Tocar(detalle, "Cancelar");
+            Esperar(() => (string)Postulacion(2)["Estatus"] == "C");
+            vm.RegresarCommand.Execute(null);
+
+            Esperar(() => modales.Count == 1);
+            Assert.Equal("Ya no me interesa", (string)Postulacion(2)["Comentario"]);
+            Assert.Equal("Aplicar", ((Vacante)Celda(pagina, 2).BindingContext).Boton);
+        }
+
+        private void Vacante(int id, string estatus)
+        {
+            portal.Servidor.Almacen.Tabla("Vacantes").Add(new JsonObject { ["Id"] = id, ["Planta"] = "MTY", ["Puesto"] = "Puesto " + id, ["FechaInicioPublicacion"] = "2025-01-01T08:00:00", ["Estatus"] = 0 });
+            if (estatus != null)
+                portal.Servidor.Almacen.Tabla("Postulantes").Add(new JsonObject { ["Planta"] = "MTY", ["VacanteId"] = id, ["NumeroEmpleado"] = 1001, ["Estatus"] = estatus });
+        }
+
+        [Fact]
+        public void ApplyingAgainReactivatesTheWithdrawnApplication()
+        {
+            Vacante(20, "C");
+            var celda = Celda(Abrir("jperez", "Bride2024!"), 20);
+            Assert.Equal("Aplicar", ((Vacante)celda.BindingContext).Boton);
+
+            Aplicar(celda);
+
+            Esperar(() => (string)Postulacion(20)["Estatus"] == "A");
+            Assert.Single(portal.Servidor.Almacen.Filas("Postulantes"), p => Almacen.Numero(p["VacanteId"]) == 20);
+        }
+
+        [Fact]
+        public void AnApplicationTurnedDownIsOnlyToldAndNothingIsSent()
+        {
+            Vacante(21, "N");
+            var celda = Celda(Abrir("jperez", "Bride2024!"), 21);
+
+            Aplicar(celda);
+
+            Esperar(() => Alertas().Contains("Su postulación a esta vacante no fue aprobada."));
+            Assert.Equal("N", (string)Postulacion(21)["Estatus"]);
+            Assert.Equal("No Aprobado", ((Vacante)celda.BindingContext).Boton);
+        }
+
+        [Fact]
+        public void DismissingTheCommentSendsNoApplication()
+        {
+            Vacante(22, null);
+            var celda = Celda(Abrir("jperez", "Bride2024!"), 22);
+
+            Forms.Answers.Enqueue(null);
+            Aplicar(celda);
+
+            Esperar(() => Alertas().Contains("¿Desea aplicar a esta vacante? Comentario:"));
+            Assert.Null(Postulacion(22));
+            Assert.Equal("Aplicar", ((Vacante)celda.BindingContext).Boton);
+        }
+
+        [Fact]
+        public void AStaffUserSeesTheVacanciesWithoutTheApplyButton()
+        {
+            var pagina = Abrir("rh.mty", "Rh2024$");
+
+            var celda = Celda(pagina, 1);
+            Assert.False(Todos<Button>(celda.View).Single().IsVisible);
         }
     }
 }
