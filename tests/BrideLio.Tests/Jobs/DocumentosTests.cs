@@ -32,16 +32,27 @@ namespace BrideLio.Tests.Jobs
 
         private Documentos Abrir(string id = null, string extra = null)
         {
+            Entrar();
+            return Mostrar(id, extra);
+        }
+
+        private void Entrar()
+        {
             var app = Arrancar(portal.Servidor.BaseAddress);
-            Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+            Pantalla.Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+        }
+
+        private static Documentos Mostrar(string id = null, string extra = null)
+        {
+            var app = Application.Current;
             app.MainPage.Navigation.PushModalAsync(new Documentos(id, extra));
             return (Documentos)app.MainPage.Navigation.ModalStack.Single();
         }
 
-        // A document HR sent (with its file in the container "documentos", unless archivo is false).
+        // A document HR sent a minute ago (with its file in the container "documentos", unless archivo is false).
         private DateTime Enviado(string clave, int estatus, bool archivo = true)
         {
-            DateTime fecha = DateTime.UtcNow.AddMinutes(-360).AddMinutes(-1);
+            DateTime fecha = App.Now.AddMinutes(-1);
             fecha = fecha.AddTicks(-(fecha.Ticks % TimeSpan.TicksPerSecond));
             string url = $"{clave}-{fecha:HHmmss}.pdf";
             portal.Servidor.Almacen.Tabla("Documentos").Add(new JsonObject { ["Planta"] = "MTY", ["Numero"] = 1001, ["Clave"] = clave, ["Nombre"] = url, ["Estatus"] = estatus, ["Fecha"] = fecha.ToString("s"), ["Url"] = url });
@@ -85,8 +96,9 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void ViewingASentDocumentDownloadsItIntoTheViewerAndMarksItSeen()
         {
+            Entrar();
             DateTime fecha = Enviado("NOMINA", 1);
-            var pagina = Abrir();
+            var pagina = Mostrar();
             var vm = (DocumentosVM)pagina.BindingContext;
             var fila = vm.Datos.Single(d => d.Clave == "NOMINA");
             Assert.True(fila.IsVisibleVer);
@@ -105,8 +117,9 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void DownloadingASeenDocumentSavesItAndMarksItDownloaded()
         {
+            Entrar();
             DateTime fecha = Enviado("RECIBO", 3);
-            var pagina = Abrir();
+            var pagina = Mostrar();
             var fila = ((DocumentosVM)pagina.BindingContext).Datos.Single(d => d.Clave == "RECIBO" && d.Fecha == fecha);
 
             TocarFila(pagina, fila, v => v.DownloadCommand);
@@ -120,8 +133,9 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void DeletingADocumentRemovesItAndItsFile()
         {
+            Entrar();
             DateTime fecha = Enviado("CARTA", 4);
-            var pagina = Abrir();
+            var pagina = Mostrar();
             var vm = (DocumentosVM)pagina.BindingContext;
             var fila = vm.Datos.Single(d => d.Clave == "CARTA");
 
@@ -164,8 +178,9 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void ADocumentWhoseFileIsMissingIsReportedAndStaysSent()
         {
+            Entrar();
             DateTime fecha = Enviado("FALTA", 1, archivo: false);
-            var pagina = Abrir();
+            var pagina = Mostrar();
             var vm = (DocumentosVM)pagina.BindingContext;
 
             vm.OpenCommand.Execute(vm.Datos.Single(d => d.Clave == "FALTA"));
@@ -178,9 +193,10 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void OpenedWithADocumentsKeyThePageShowsThatDocument()
         {
+            Entrar();
             DateTime fecha = Enviado("AVISO", 1);
 
-            var vm = (DocumentosVM)Abrir("AVISO", fecha.ToString("ddMMyyHHmmss")).BindingContext;
+            var vm = (DocumentosVM)Mostrar("AVISO", fecha.ToString("ddMMyyHHmmss")).BindingContext;
 
             Assert.True(vm.IsVisiblePDF);
             Assert.Equal("AVISO", vm.SelectedDocumento.Clave);

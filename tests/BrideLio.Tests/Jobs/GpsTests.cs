@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using BrideLio.Portable;
+using BrideLio.Portable.ViewModel;
+using BrideLio.Portable.Views;
+using BrideLio.Tests.DataLayer;
+using Xamarin.Forms;
+using Xunit;
+using static BrideLio.Tests.Jobs.Pantalla;
+
+namespace BrideLio.Tests.Jobs
+{
+    // Transport: the recommendations screen, then the route's tracking page within the plant's GPS hours,
+    // choosing shift and route. No caller in the project opens ImagenAntesGPS or Gps (the menu that did is
+    // lost): the screen is built as its constructor is written and pushed over the menu after login.
+    [Collection(EstadoGlobal.Nombre)]
+    public class GpsTests : IClassFixture<Portal>
+    {
+        private readonly Portal portal;
+
+        public GpsTests(Portal portal)
+        {
+            this.portal = portal;
+            // The phone keeps the plant's time: the plant's offset is this machine's.
+            portal.Fila("Plantas", p => (string)p["Clave"] == "MTY")["OffSet"] = (DateTime.Now - DateTime.UtcNow).TotalMinutes;
+        }
+
+        // Opens the screen for jperez with that shift and route saved, with a GPS window of shift horario
+        // around the present time when given.
+        private Page Abrir(string turno, string ruta, string horario = null)
+        {
+            var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 1001);
+            empleado["Turno"] = turno;
+            empleado["Ruta"] = ruta;
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+            if (horario != null)
+                EnHorario(horario);
+            app.MainPage.Navigation.PushModalAsync(new ImagenAntesGPS());
+            var modales = app.MainPage.Navigation.ModalStack;
+            Tocar(modales[0], "Continuar");
+            Esperar(() => modales.Count == 2);
+            return Assert.IsType<Gps>(modales[1]);
+        }
+
+        private void EnHorario(string turno)
+        {
+            DateTime ahora = App.Now;
+            DateTime ini = ahora.AddHours(-1) < ahora.Date ? ahora.Date : ahora.AddHours(-1);
+            DateTime fin = ahora.AddHours(1) >= ahora.Date.AddDays(1) ? ahora.Date.AddMinutes(1439) : ahora.AddHours(1);
+            portal.Servidor.Almacen.Tabla("HorariosGPS").Add(new JsonObject { ["Planta"] = "MTY", ["Turno"] = turno, ["Hr_dia"] = (int)ahora.DayOfWeek, ["Hr_ini"] = ini.ToString("HH:mm"), ["Hr_fin"] = fin.ToString("HH:mm") });
+        }
+
+        [Fact]
+        public void WithinGpsHoursTheSavedRoutesTrackingPageShowsAndBackClosesBothScreens()
+        {
+            portal.Servidor.Almacen.Tabla("Parametros").Add(new JsonObject { ["Planta"] = "MTY", ["Tabla"] = "Config", ["Codigo"] = "Restricciones", ["Descripcion"] = "Use el cinturon de seguridad." });
+            var gps = Abrir("1", "3", "1");
+            Assert.Contains(Todos<Label>(Application.Current.MainPage.Navigation.ModalStack[0]), l => l.Text == "Use el cinturon de seguridad.");
+            var vm = (GpsVM)gps.BindingContext;
+
+            Esperar(() => vm.SourceLink == "https://rastreo.example/mty/ruta3");
+            Assert.True(Todos<WebView>(gps).Single().IsVisible);
+            Assert.False(vm.IsVisibleModificar);
+            Assert.StartsWith("Primer turno", vm.CamionID);
+            Assert.EndsWith("R3 - Centro ", vm.CamionID);
+            vm.RegresarCommand.Execute(null);
+
+            Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
+            Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void WithNoRouteSavedTheEmployeeChoosesShiftAndRouteAndTheyAreSaved()
+        {
+            var gps = Abrir(null, null, "1");
+            var vm = (GpsVM)gps.BindingContext;
+            Assert.True(vm.IsVisibleModificar);
+            Picker[] selectores = Todos<Picker>(gps).ToArray();
+            Assert.Equal(new[] { "Primer turno", "Segundo turno" }, selectores[0].Items);
+
+            selectores[0].SelectedIndex = 0;
+            Assert.Equal(new[] { "R3 - Centro", "R10 - Apodaca" }, selectores[1].Items);
+            Elegir(gps, 0, 1);
+
+            Esperar(() => vm.SourceLink == "https://rastreo.example/mty/ruta10");
+            var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 1001);
+            Assert.Equal(("1", "10"), ((string)empleado["Turno"], (string)empleado["Ruta"]));
+            Assert.Equal("10", App.DPreferencias.Ruta);
+            vm.RegresarCommand.Execute(null);
+        }
+
+        // The shift and route chosen, saved; then the hours are checked.
+        private void Elegir(Page gps, int turno, int ruta)
+        {
+            Picker[] selectores = Todos<Picker>(gps).ToArray();
+            selectores[0].SelectedIndex = turno;
+            selectores[1].SelectedIndex = ruta;
+            Tocar(gps, "Seleccionar");
+        }
+
+        [Fact]
+        public void OutsideGpsHoursTheScreenSaysSoAndCloses()
+        {
+            foreach (var horario in portal.Servidor.Almacen.Filas("HorariosGPS").Where(h => (string)h["Turno"] == "2").ToArray())
+                portal.Servidor.Almacen.Tabla("HorariosGPS").Remove(horario);
+            var gps = Abrir(null, null);
+
+            Elegir(gps, 1, 0);
+
+            Esperar(() => Application.Current.MainPage.Navigation.ModalStack.Count == 0);
+            Assert.Equal(new[] { "GPS fuera de horario." }, Alertas());
+            Assert.Equal("5", (string)portal.Fila("Empleados", e => (int)e["Numero"] == 1001)["Ruta"]);
+        }
+
+        [Fact]
+        public void WhenThePlantTurnsGpsOffTheScreenShowsItsMessageAndCloses()
+        {
+            var apagado = new JsonObject { ["Planta"] = "MTY", ["Tabla"] = "GPS", ["Codigo"] = "Enabled", ["Descripcion"] = "Transporte suspendido por mantenimiento.", ["Parametro1"] = "N" };
+            portal.Servidor.Almacen.Tabla("Parametros").Add(apagado);
+            try
+            {
+                var gps = Abrir(null, null, "1");
+
+                Elegir(gps, 0, 0);
+
+                Esperar(() => Application.Current.MainPage.Navigation.ModalStack.Count == 0);
+                Assert.Equal(new[] { "Transporte suspendido por mantenimiento." }, Alertas());
+            }
+            finally
+            {
+                portal.Servidor.Almacen.Tabla("Parametros").Remove(apagado);
+            }
+        }
+    }
+}
