@@ -94,7 +94,7 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
-        public void ViewingASentDocumentDownloadsItIntoTheViewerAndMarksItSeen()
+        public void ViewingASentDocumentShowsItAndMarksItSeenThenDownloadedFromTheViewer()
         {
             Entrar();
             DateTime fecha = Enviado("NOMINA", 1);
@@ -109,6 +109,8 @@ namespace BrideLio.Tests.Jobs
             Assert.True(vm.IsVisiblePDF);
             string ruta = WebUtility.UrlDecode(vm.Url.Substring(vm.Url.IndexOf("file=file:///") + "file=file:///".Length));
             Assert.Equal(Pdf, File.ReadAllBytes(ruta));
+            Todos<Button>(pagina).Single(b => b.Command == vm.DescargarOpenCommand).Command.Execute(null);
+            Esperar(() => Almacen.Numero(Fila("NOMINA", fecha)["Estatus"]) == 4);
             vm.RegresarCommand.Execute(null);
             Assert.False(vm.IsVisiblePDF);
             Assert.Single(Application.Current.MainPage.Navigation.ModalStack);

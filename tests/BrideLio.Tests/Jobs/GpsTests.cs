@@ -26,17 +26,16 @@ namespace BrideLio.Tests.Jobs
             portal.Fila("Plantas", p => (string)p["Clave"] == "MTY")["OffSet"] = (DateTime.Now - DateTime.UtcNow).TotalMinutes;
         }
 
-        // Opens the screen for jperez with that shift and route saved, with a GPS window of shift horario
-        // around the present time when given.
-        private Page Abrir(string turno, string ruta, string horario = null)
+        // Opens the screen for jperez with that shift and route saved; horario adds GPS windows once the app
+        // is in (at its present time).
+        private Page Abrir(string turno, string ruta, Action horario = null)
         {
             var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 1001);
             empleado["Turno"] = turno;
             empleado["Ruta"] = ruta;
             var app = Arrancar(portal.Servidor.BaseAddress);
             Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
-            if (horario != null)
-                EnHorario(horario);
+            horario?.Invoke();
             app.MainPage.Navigation.PushModalAsync(new ImagenAntesGPS());
             var modales = app.MainPage.Navigation.ModalStack;
             Tocar(modales[0], "Continuar");
@@ -44,6 +43,7 @@ namespace BrideLio.Tests.Jobs
             return Assert.IsType<Gps>(modales[1]);
         }
 
+        // A GPS window of the shift around the present time, today.
         private void EnHorario(string turno)
         {
             DateTime ahora = App.Now;
@@ -56,7 +56,7 @@ namespace BrideLio.Tests.Jobs
         public void WithinGpsHoursTheSavedRoutesTrackingPageShowsAndBackClosesBothScreens()
         {
             portal.Servidor.Almacen.Tabla("Parametros").Add(new JsonObject { ["Planta"] = "MTY", ["Tabla"] = "Config", ["Codigo"] = "Restricciones", ["Descripcion"] = "Use el cinturon de seguridad." });
-            var gps = Abrir("1", "3", "1");
+            var gps = Abrir("1", "3", () => EnHorario("1"));
             Assert.Contains(Todos<Label>(Application.Current.MainPage.Navigation.ModalStack[0]), l => l.Text == "Use el cinturon de seguridad.");
             var vm = (GpsVM)gps.BindingContext;
 
@@ -74,7 +74,7 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void WithNoRouteSavedTheEmployeeChoosesShiftAndRouteAndTheyAreSaved()
         {
-            var gps = Abrir(null, null, "1");
+            var gps = Abrir(null, null, () => EnHorario("1"));
             var vm = (GpsVM)gps.BindingContext;
             Assert.True(vm.IsVisibleModificar);
             Picker[] selectores = Todos<Picker>(gps).ToArray();
@@ -88,6 +88,20 @@ namespace BrideLio.Tests.Jobs
             var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 1001);
             Assert.Equal(("1", "10"), ((string)empleado["Turno"], (string)empleado["Ruta"]));
             Assert.Equal("10", App.DPreferencias.Ruta);
+            vm.RegresarCommand.Execute(null);
+        }
+
+        [Fact]
+        public void AnOvernightWindowStartedYesterdayStillCounts()
+        {
+            var vm = (GpsVM)Abrir("2", "5", () =>
+            {
+                DateTime ahora = App.Now, fin = ahora.AddHours(1).Date > ahora.Date ? ahora.Date.AddMinutes(1438) : ahora.AddHours(1);
+                portal.Servidor.Almacen.Tabla("HorariosGPS").Add(new JsonObject { ["Planta"] = "MTY", ["Turno"] = "2", ["Hr_dia"] = (int)ahora.AddDays(-1).DayOfWeek, ["Hr_ini"] = "23:59", ["Hr_fin"] = fin.ToString("HH:mm") });
+            }).BindingContext;
+
+            Esperar(() => vm.SourceLink == "https://rastreo.example/mty/ruta5");
+            Assert.Empty(Alertas());
             vm.RegresarCommand.Execute(null);
         }
 
@@ -121,7 +135,7 @@ namespace BrideLio.Tests.Jobs
             portal.Servidor.Almacen.Tabla("Parametros").Add(apagado);
             try
             {
-                var gps = Abrir(null, null, "1");
+                var gps = Abrir(null, null, () => EnHorario("1"));
 
                 Elegir(gps, 0, 0);
 
