@@ -62,6 +62,7 @@ namespace HrPortal
                 var atender = ruta.Value;
                 app.MapPost("/" + ruta.Key, (JsonObject cuerpo) => Atender(datos, cuerpo, atender));
             }
+            // GETs answered as they are (no envelope): Google's two map paths and the stored files.
             foreach (var ruta in Rutas.Lecturas(datos))
             {
                 var leer = ruta.Value;

@@ -30,10 +30,10 @@ namespace BrideLio.Tests.Jobs
             this.portal = portal;
         }
 
-        private Documentos Abrir(string id = null, string extra = null)
+        private Documentos Abrir()
         {
             Entrar();
-            return Mostrar(id, extra);
+            return Mostrar();
         }
 
         private void Entrar()
