@@ -13,8 +13,8 @@ namespace HrPortal
     /// EventoId, Nombre, URLText, Descripcion, Imagen in base64); a photo's Row is its place by Id
     /// within the event, from 1. One row per person (an employee number or a user name) keeps the
     /// person's view of an event (EventosView.View: 0 seen, 1 Bueno, 2 Regular, 3 Malo) and of a photo
-    /// (EventosImgView.Vistas, and Descarga once downloaded). Files are served from the address
-    /// "Archivos" plus the container and the file name.
+    /// (EventosImgView.Vistas, and Descarga once downloaded). The photos are files of the container
+    /// "eventos" of the file store (UrlArchivo).
     /// </summary>
     public static partial class Rutas
     {
@@ -25,7 +25,7 @@ namespace HrPortal
             JsonObject Evento(JsonNode planta, JsonNode id) => a.Filas("Eventos").FirstOrDefault(e => Igual(e["Planta"], planta) && Mismo(e["Id"], id)) ?? throw new Rechazo("Evento no registrado.");
             IEnumerable<JsonObject> Fotos(JsonNode evento) => a.Filas("EventosImg").Where(f => Mismo(f["EventoId"], evento)).OrderBy(f => Numero(f["Id"]));
             IEnumerable<JsonObject> VistasFoto(JsonNode foto) => a.Filas("EventosImgView").Where(v => Mismo(v["EventoImgId"], foto));
-            string Url(string contenedor, string archivo) => string.IsNullOrWhiteSpace(archivo) ? throw new Rechazo("Archivo no indicado.") : Texto(a["Archivos"]) + contenedor + "/" + Uri.EscapeDataString(archivo);
+            string Url(string contenedor, string archivo) => string.IsNullOrWhiteSpace(archivo) ? throw new Rechazo("Archivo no indicado.") : UrlArchivo(a, contenedor, archivo);
             JsonObject Registro(string tabla, Func<JsonObject, bool> cual, Func<JsonObject> nueva)
             {
                 var fila = a.Filas(tabla).FirstOrDefault(cual);

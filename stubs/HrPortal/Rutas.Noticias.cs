@@ -1,4 +1,4 @@
-// Stand-in for the HR web service's news, news views, file store (Img) and suggestion endpoints.
+// Stand-in for the HR web service's news, news views and suggestion endpoints.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,13 +11,7 @@ namespace HrPortal
     {
         static void Noticias(Dictionary<string, Func<JsonObject, JsonNode>> r, Almacen a)
         {
-            // Files (table Imagenes; the events' photos, table EventosImg, are the container "eventos"): found by container and name.
-            JsonObject Archivo(JsonNode contenedor, JsonNode url) => a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], contenedor) && Igual(i["Url"], url))
-                ?? (Texto(contenedor) == "eventos" ? a.Filas("EventosImg").FirstOrDefault(f => Igual(f["URLText"], url)) : null);
-            r["Img/ObtenerUrl"] = b => Archivo(b["contenedor"], b["url"]) == null ? null : (JsonNode)$"{Texto(a["Archivos"])}{Texto(b["contenedor"])}/{Texto(b["url"]).Replace('\\', '/')}";
-            r["Img/ExisteArchivo"] = b => Archivo(b["contenedor"], b["url"]) != null;
-            r["Img/EliminarArchivo"] = b => Archivo(b["contenedor"], b["url"]) is JsonObject f && a.Tabla("Imagenes").Remove(f);
-            r["Noticia/ObtenerImagenesForSize"] = b => ImagenDe(Archivo("noticias", b["imagen"]?["URL"]), b["imagen"]);
+            r["Noticia/ObtenerImagenesForSize"] = b => ImagenDe(Archivo(a, "noticias", b["imagen"]?["URL"]), b["imagen"]);
 
             // News: the plant's items published for the audience, newest first.
             bool Visto(JsonObject n, JsonNode quien) => a.Filas("NoticiasView").Any(v => Mismo(v["Id"], n["Id"]) && Mismo(v["NumeroEmpleado"], quien));

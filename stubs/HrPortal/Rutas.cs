@@ -39,7 +39,10 @@ namespace HrPortal
             r["MenuConfig/Obtener"] = b => Lista(a.Filas("MenuConfig").Where(m => Igual(m["Planta"], b["planta"])));
             r["CumpleanosImg/ObtenerImagen"] = b => Cumpleanos(b["plantaClave"], null)?["Imagen"]?.DeepClone();
             r["CumpleanosImg/ObtenerImagenTipo"] = b => Cumpleanos(b["plantaClave"], Texto(b["tipo"]))?["Imagen"]?.DeepClone();
-            r["Img/ObtenerImagen"] = b => a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], b["contenedor"]) && Igual(i["Url"], b["url"]))?["Imagen"]?.DeepClone();
+            r["Img/ObtenerImagen"] = b => Archivo(a, b["contenedor"], b["url"])?["Imagen"]?.DeepClone();
+            r["Img/ObtenerUrl"] = b => Archivo(a, b["contenedor"], b["url"]) == null ? null : (JsonNode)UrlArchivo(a, Texto(b["contenedor"]), Texto(b["url"]));
+            r["Img/ExisteArchivo"] = b => Archivo(a, b["contenedor"], b["url"]) != null;
+            r["Img/EliminarArchivo"] = b => Archivo(a, b["contenedor"], b["url"]) is JsonObject f && a.Tabla("Imagenes").Remove(f);
             r["CumpleanosImg/ObtenerUrl"] = b => Cumpleanos(b["plantaClave"], null)?["Url"]?.DeepClone();
 
             r["Empleado/ObtenerUsuarioEmpleado"] = b => Uno(a.Filas("Empleados").Where(e => Igual(e["Usuario"], b["clave"])));
@@ -85,8 +88,26 @@ namespace HrPortal
             Eventos(r, a);
             Citas(r, a);
             Chat(r, a);
+            Vacantes(r, a);
+            Temperaturas(r, a);
+            Documentos(r, a);
+            Gps(r, a);
+            Auditorias(r, a);
             return r;
         }
+
+        /// <summary>
+        /// The file store: the Imagenes rows (Contenedor, Url, Imagen in Base64), and the events'
+        /// photos (EventosImg) as the container "eventos".
+        /// </summary>
+        static JsonObject Archivo(Almacen a, JsonNode contenedor, JsonNode url) =>
+            a.Filas("Imagenes").FirstOrDefault(i => Igual(i["Contenedor"], contenedor) && Igual(i["Url"], url))
+            ?? (Texto(contenedor) == "eventos" ? a.Filas("EventosImg").FirstOrDefault(f => Igual(f["URLText"], url)) : null);
+
+        /// <summary>
+        /// Where this service gives a stored file out (the GET archivos/{contenedor}/{url}).
+        /// </summary>
+        static string UrlArchivo(Almacen a, string contenedor, string url) => $"{a.Direccion}archivos/{Uri.EscapeDataString(contenedor)}/{Uri.EscapeDataString(url)}";
 
         /// <summary>
         /// A number compared as a number ("1001" is 1001.0), anything else as text.

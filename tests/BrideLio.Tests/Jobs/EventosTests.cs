@@ -16,8 +16,6 @@ namespace BrideLio.Tests.Jobs
     [Collection(EstadoGlobal.Nombre)]
     public class EventosTests
     {
-        const string Archivos = "https://bridelio-files.example/eventos/";
-
         private static EventosVM AbrirEventos(Portal portal, out App app)
         {
             app = Arrancar(portal.Servidor.BaseAddress);
@@ -81,6 +79,7 @@ namespace BrideLio.Tests.Jobs
         {
             using var portal = new Portal();
             var vm = AbrirEventos(portal, out var app);
+            string Archivos = portal.Servidor.BaseAddress + "archivos/eventos/";
 
             TocarEvento(vm, "Posada de fin de año");
             Assert.Equal(new[] { "posada-pinata.jpg", "posada-cena.jpg", "posada-rifa.jpg" }.Select(f => Archivos + f), vm.EventosImg.Select(i => i.URLBytee));

@@ -130,7 +130,7 @@ namespace BrideLio.Tests.Jobs
             Tocar(foto);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 3);
             var imagen = Assert.IsType<NoticiasImagenVM>(Assert.IsType<NoticiasImagen>(Modal(2)).BindingContext);
-            Assert.Equal("https://bridelio-files.example/noticias/comedor.png", imagen.URL);
+            Assert.Equal(portal.Servidor.BaseAddress + "archivos/noticias/comedor.png", imagen.URL);
 
             imagen.RegresarCommand.Execute(null);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 2);
