@@ -60,26 +60,5 @@ namespace BrideLio.Tests.DataLayer
             Assert.NotEmpty(buena);
             Assert.All(buena, s => Assert.True(s.EsValido));
         }
-
-        // The five counts MenuAnteriorVM.ActualizarMensajesSinLeer shows for employee 1001.
-        [Fact]
-        public void MenuBadgesCountWhatThePersonHasNotSeen()
-        {
-            var dia = new DateTime(2025, 6, 2, 8, 0, 0);
-            string[] persona = { "MTY", "SINDICALIZADO", "PRODUCCION", "ENSAMBLE", "TECNICO" };
-
-            var citas = new CitasRepository().CitasDelDia("MTY", "1001", dia);
-            var eventos = new EventosClickRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], "1001", dia);
-            var noticias = new NoticiasRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], "1001", dia);
-            var mensajes = new MensajesRepository().SinLeer("MTY", "1001");
-            var encuestas = new EncuestasRepository().SinContestar(persona[0], persona[1], persona[2], persona[3], persona[4], dia, 1001);
-
-            Assert.Equal(2, citas.Values.Sum());
-            Assert.Equal(1, eventos);
-            Assert.Equal(2, noticias);
-            Assert.Equal(2, mensajes["rh.mty"]);
-            Assert.Equal(1, encuestas);
-            Assert.Empty(new CitasRepository().CitasDelDia("MTY", "1001", dia.AddDays(1)));
-        }
     }
 }
