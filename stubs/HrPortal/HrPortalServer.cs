@@ -46,7 +46,9 @@ namespace HrPortal
         {
             int i = Array.IndexOf(args, "--seed");
             string seed = i >= 0 && i + 1 < args.Length ? args[i + 1] : System.IO.Path.Combine(AppContext.BaseDirectory, "seed.json");
-            Crear(args.Where((a, n) => n != i && n != i + 1 || i < 0).ToArray(), seed, out _).Run();
+            var app = Crear(args.Where((a, n) => n != i && n != i + 1 || i < 0).ToArray(), seed, out _);
+            app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"HrPortal: {seed} at {string.Join(", ", app.Urls)}"));
+            app.Run();
         }
 
         static WebApplication Crear(string[] args, string seedPath, out Almacen almacen)
