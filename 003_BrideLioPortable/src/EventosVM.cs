@@ -376,28 +376,30 @@ namespace BrideLio.Portable
                             }
                             if (par.Parametro2 == "SEMANA")
                             {
-                                // Walks forward one day at a time from today until a day falls
-                                // outside the current week. FRef has already moved one more day by
-                                // the time the loop exits, so from a Wednesday the cutoff ends on
-                                // the Tuesday after next Monday, and the cutoff date itself is
-                                // excluded.
+                                // Walks back one day at a time from today until a day falls
+                                // outside the current week, then steps forward to the first day of
+                                // the current week: from a Wednesday the cutoff is that week's
+                                // Monday, and only events published before it qualify.
                                 int FWeek = Semana;
                                 while (FWeek == Semana)
                                 {
+                                    FRef = FRef.AddDays(-1);
                                     FWeek = CultureInfo.CurrentUICulture.Calendar.GetWeekOfYear(FRef, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-                                    FRef = FRef.AddDays(1);
                                 }
+                                FRef = FRef.AddDays(1);
                             }
-                            // Same forward walk as SEMANA, except that it keeps going while the
-                            // week number equals either the current week or SemanaAnterior.
+                            // Same backward walk as SEMANA, except that it keeps going while the
+                            // week number equals either the current week or SemanaAnterior, so
+                            // the cutoff is the first day of the previous week.
                             if (par.Parametro2 == "SEMANAPAS")
                             {
                                 int FWeek = Semana;
                                 while (FWeek == Semana || FWeek == SemanaAnterior)
                                 {
+                                    FRef = FRef.AddDays(-1);
                                     FWeek = CultureInfo.CurrentUICulture.Calendar.GetWeekOfYear(FRef, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-                                    FRef = FRef.AddDays(1);
                                 }
+                                FRef = FRef.AddDays(1);
                             }
                             if (par.Parametro2 == "MESPAS")
                             {
@@ -634,6 +636,9 @@ namespace BrideLio.Portable
                 EventosImgBinRepository binRepository = new EventosImgBinRepository();
                 List<EventoImgBin> EventosImg = binRepository.GetEventosImgBinRango(evento.Planta, evento.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, 1, paginaImagenes);
                 int totalImagenes = binRepository.GetEventosImgBinNumero(evento.Planta, evento.Id);
+                // The gallery's rating popup shows Regular and Malo by the plant's CONFIG, as read above.
+                evento.NoVisRegular = NoVisRegular;
+                evento.NoVisMalo = NoVisMalo;
                 // Only Android gets the paged gallery. Other platforms open the first image
                 // directly.
                 if (Device.RuntimePlatform == "Android")

@@ -109,6 +109,22 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void TheGallerysRatingPopupOffersRegularAndMaloAsThePlantsConfigAllows()
+        {
+            using var portal = new Portal();
+            portal.Fila("Parametros", p => (string)p["Planta"] == "MTY" && (string)p["Codigo"] == "NoVisMalo")["Parametro1"] = "S";
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+            vm.TapFotoCommand.Execute(null);
+            Encima<EventosDetailVM>(app, 2);
+
+            var celda = (ViewCell)Todos<ListView>(app.MainPage.Navigation.ModalStack[1]).Single().TemplatedItems[0];
+            var popup = Todos<View>(celda.View).Select(Telerik.XamarinForms.Primitives.RadPopup.GetPopup).Single(p => p != null);
+            bool Ofrece(string opcion) => ((View)Todos<Label>(popup.Content).Single(l => l.Text == opcion).Parent).IsVisible;
+            Assert.Equal((true, true, false), (Ofrece("Bueno"), Ofrece("Regular"), Ofrece("Malo")));
+        }
+
+        [Fact]
         public void TheCountsOpenTheOpinionsOfTheEvent()
         {
             using var portal = new Portal();
@@ -248,18 +264,22 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
-        public void AnEventPublishedTodayHasTheTodayAndThisWeekTabs()
+        public void AnEventPublishedTodayHasTheTodayAndThisWeekTabsAndOnlyEarlierWeeksArePrevious()
         {
             using var portal = new Portal();
             var app = Arrancar(portal.Servidor.BaseAddress);
             Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
             portal.Servidor.Almacen.Tabla("Eventos").Add(new JsonObject { ["Id"] = 5, ["Planta"] = "MTY", ["Titulo"] = "Comida de aniversario", ["FechaInicioPublicacion"] = App.Now.Date.ToString("s") });
+            portal.Servidor.Almacen.Tabla("Eventos").Add(new JsonObject { ["Id"] = 6, ["Planta"] = "MTY", ["Titulo"] = "Junta semanal", ["FechaInicioPublicacion"] = App.Now.Date.AddDays(-7).ToString("s") });
             ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion3.Comando.Execute(null);
             var vm = Encima<EventosVM>(app, 1);
 
             Assert.Equal(new[] { "Todas", "Hoy", "Esta semana", "Anteriores" }, vm.Tabs.Select(t => t.HeaderText));
             Assert.Equal(new[] { "Comida de aniversario" }, vm.Tabs[1].Datos.Cast<EventoClick>().Select(e => e.Titulo));
             Assert.Contains(vm.Tabs[2].Datos.Cast<EventoClick>(), e => e.Titulo == "Comida de aniversario");
+            Assert.Equal(vm.Tabs[0].Datos.Cast<EventoClick>().Select(e => e.Titulo).Where(t => t != "Comida de aniversario").OrderBy(t => t),
+                vm.Tabs[3].Datos.Cast<EventoClick>().Select(e => e.Titulo).OrderBy(t => t));
+            Assert.Contains(vm.Tabs[3].Datos.Cast<EventoClick>(), e => e.Titulo == "Junta semanal");
         }
     }
 }
