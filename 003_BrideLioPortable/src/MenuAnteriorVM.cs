@@ -209,9 +209,12 @@ namespace BrideLio.Portable
                 ConfOpcion6.Comando = new Command(AbrirOpcion6);
                 ConfOpcion7.Comando = new Command(AbrirOpcion7);
                 ConfOpcion8.Comando = new Command(AbrirOpcion8);
-                // Options 9 and 10 only show the under-construction alert.
-                ConfOpcion9.Comando = new Command(Enconstruccion);
-                ConfOpcion10.Comando = new Command(Enconstruccion);
+                // Options 9 and 10 open the news of the category that their menu parameter names.
+                ConfOpcion9.Comando = new Command(() => OpenOpcion(() => new NoticiasCategoria(null, "Opcion1")));
+                ConfOpcion10.Comando = new Command(() => OpenOpcion(() => new NoticiasCategoria(null, "Opcion2")));
+                ConfOpcion11.Comando = new Command(() => OpenOpcion(() => new Views.Documentos(null, null), true));
+                ConfOpcion12.Comando = new Command(() => OpenOpcion(() => new ImagenAntesGPS(), true));
+                ConfOpcion13.Comando = new Command(() => OpenOpcion(() => new Views.Auditorias(null, null)));
                 EnconstruccionCommand = new Command(Enconstruccion);
 
                 // A hidden option pulls only the next option up by 5. Option 1 being hidden moves
@@ -224,8 +227,11 @@ namespace BrideLio.Portable
                 if (!ConfOpcion7.IsVisible) ConfOpcion8.Margin = new Thickness(0, -5, 0, 0);
                 if (!ConfOpcion8.IsVisible) ConfOpcion9.Margin = new Thickness(0, -5, 0, 0);
                 if (!ConfOpcion9.IsVisible) ConfOpcion10.Margin = new Thickness(0, -5, 0, 0);
-                // Option 10 gets a star row only when it is visible.
-                if (ConfOpcion10.IsVisible) ConfOpcion10.Length = new GridLength(1, GridUnitType.Star);
+                if (!ConfOpcion10.IsVisible) ConfOpcion11.Margin = new Thickness(0, -5, 0, 0);
+                if (!ConfOpcion11.IsVisible) ConfOpcion12.Margin = new Thickness(0, -5, 0, 0);
+                if (!ConfOpcion12.IsVisible) ConfOpcion13.Margin = new Thickness(0, -5, 0, 0);
+                // The last option, 13, gets a star row only when it is visible.
+                if (ConfOpcion13.IsVisible) ConfOpcion13.Length = new GridLength(1, GridUnitType.Star);
 
                 // This must run after Categoria, Area, Depto and Puesto are set above, because the
                 // event, news and survey counts filter on them. An employee-less session counts
@@ -662,6 +668,40 @@ namespace BrideLio.Portable
                 Constants.GetError(error);
             }
         }
+        /// <summary>
+        /// Options 9 to 13 open their page as OpenOpcion4 and OpenOpcion8 do; an option for
+        /// employees only answers a plain user as OpenOpcion7 does.
+        /// </summary>
+        private async void OpenOpcion(Func<Page> pagina, bool soloEmpleados = false)
+        {
+            try
+            {
+                if (soloEmpleados && App.DPreferencias.NumeroEmpleado == 0)
+                {
+                    await Application.Current.MainPage.DisplayAlert("Mensaje", "Opción solo disponible para empleados.", "ok");
+                    return;
+                }
+                Conexion.RevisarConexion();
+                GC.Collect();
+                if (Application.Current.MainPage.Navigation.ModalStack.Count == 0)
+                {
+                    EnablesBoton = false;
+                    IsBusy = true;
+                    await Task.Delay(500);
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await Application.Current.MainPage.Navigation.PushModalAsync(pagina());
+                        EnablesBoton = true;
+                        IsBusy = false;
+                    });
+                }
+            }
+            catch (Exception error)
+            {
+                IsBusy = false;
+                Constants.GetError(error);
+            }
+        }
         private async void Enconstruccion()
         {
             try
@@ -856,6 +896,9 @@ namespace BrideLio.Portable
         public OpcionConfig ConfOpcion8 { get; set; } = new OpcionConfig("Temperatura", "P");
         public OpcionConfig ConfOpcion9 { get; set; } = new OpcionConfig("Opcion1", "P");
         public OpcionConfig ConfOpcion10 { get; set; } = new OpcionConfig("Opcion2", "P");
+        public OpcionConfig ConfOpcion11 { get; set; } = new OpcionConfig("Documentos", "P");
+        public OpcionConfig ConfOpcion12 { get; set; } = new OpcionConfig("Transporte", "P");
+        public OpcionConfig ConfOpcion13 { get; set; } = new OpcionConfig("Auditorias", "P");
         #endregion
     }
 }

@@ -10,8 +10,7 @@ using static BrideLio.Tests.Jobs.Pantalla;
 
 namespace BrideLio.Tests.Jobs
 {
-    // The plant's audits, one score page at a time. No caller in the project opens the page (the menu that
-    // did is lost): it is built as its constructor is written and pushed over the menu after login.
+    // The plant's audits, one score page at a time, from the menu's Auditorias tile.
     [Collection(EstadoGlobal.Nombre)]
     public class AuditoriasTests : IClassFixture<Portal>
     {
@@ -26,7 +25,8 @@ namespace BrideLio.Tests.Jobs
         {
             var app = Arrancar(portal.Servidor.BaseAddress);
             Entrar(app.MainPage, planta, usuario, password);
-            app.MainPage.Navigation.PushModalAsync(new Auditorias(null, null));
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion13.Comando.Execute(null);
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
             return (Auditorias)app.MainPage.Navigation.ModalStack.Single();
         }
 

@@ -16,9 +16,8 @@ using static BrideLio.Tests.Jobs.Pantalla;
 
 namespace BrideLio.Tests.Jobs
 {
-    // The employee's documents: requesting one, viewing, downloading and deleting what HR sent. No caller in
-    // the project opens the page (the menu that did is lost): it is built as its constructor is written and
-    // pushed over the menu after login.
+    // The employee's documents, from the menu's Documentos tile: requesting one, viewing, downloading and
+    // deleting what HR sent.
     [Collection(EstadoGlobal.Nombre)]
     public class DocumentosTests : IClassFixture<Portal>
     {
@@ -42,10 +41,11 @@ namespace BrideLio.Tests.Jobs
             Pantalla.Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
         }
 
-        private static Documentos Mostrar(string id = null, string extra = null)
+        private static Documentos Mostrar()
         {
             var app = Application.Current;
-            app.MainPage.Navigation.PushModalAsync(new Documentos(id, extra));
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion11.Comando.Execute(null);
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
             return (Documentos)app.MainPage.Navigation.ModalStack.Single();
         }
 
@@ -96,21 +96,19 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void ViewingASentDocumentShowsItAndMarksItSeenThenDownloadedFromTheViewer()
         {
-            Entrar();
-            DateTime fecha = Enviado("NOMINA", 1);
-            var pagina = Mostrar();
+            var pagina = Abrir();
             var vm = (DocumentosVM)pagina.BindingContext;
-            var fila = vm.Datos.Single(d => d.Clave == "NOMINA");
+            var fila = vm.Datos.Single(d => d.Url == "recibo-abril-2025.pdf");
             Assert.True(fila.IsVisibleVer);
 
             TocarFila(pagina, fila, v => v.OpenCommand);
 
-            Esperar(() => Almacen.Numero(Fila("NOMINA", fecha)["Estatus"]) == 3);
+            Esperar(() => Almacen.Numero(Fila("RECIBO", fila.Fecha)["Estatus"]) == 3);
             Assert.True(vm.IsVisiblePDF);
             string ruta = WebUtility.UrlDecode(vm.Url.Substring(vm.Url.IndexOf("file=file:///") + "file=file:///".Length));
             Assert.Equal(Pdf, File.ReadAllBytes(ruta));
             Todos<Button>(pagina).Single(b => b.Command == vm.DescargarOpenCommand).Command.Execute(null);
-            Esperar(() => Almacen.Numero(Fila("NOMINA", fecha)["Estatus"]) == 4);
+            Esperar(() => Almacen.Numero(Fila("RECIBO", fila.Fecha)["Estatus"]) == 4);
             vm.RegresarCommand.Execute(null);
             Assert.False(vm.IsVisiblePDF);
             Assert.Single(Application.Current.MainPage.Navigation.ModalStack);
@@ -198,7 +196,9 @@ namespace BrideLio.Tests.Jobs
             Entrar();
             DateTime fecha = Enviado("AVISO", 1);
 
-            var vm = (DocumentosVM)Mostrar("AVISO", fecha.ToString("ddMMyyHHmmss")).BindingContext;
+            // Opened with a key, as nothing in the project opens it (a notification would).
+            Application.Current.MainPage.Navigation.PushModalAsync(new Documentos("AVISO", fecha.ToString("ddMMyyHHmmss")));
+            var vm = (DocumentosVM)Application.Current.MainPage.Navigation.ModalStack.Single().BindingContext;
 
             Assert.True(vm.IsVisiblePDF);
             Assert.Equal("AVISO", vm.SelectedDocumento.Clave);

@@ -11,9 +11,8 @@ using static BrideLio.Tests.Jobs.Pantalla;
 
 namespace BrideLio.Tests.Jobs
 {
-    // Transport: the recommendations screen, then the route's tracking page within the plant's GPS hours,
-    // choosing shift and route. No caller in the project opens ImagenAntesGPS or Gps (the menu that did is
-    // lost): the screen is built as its constructor is written and pushed over the menu after login.
+    // Transport, from the menu's Transporte tile: the recommendations screen, then the route's tracking page
+    // within the plant's GPS hours, choosing shift and route.
     [Collection(EstadoGlobal.Nombre)]
     public class GpsTests : IClassFixture<Portal>
     {
@@ -36,8 +35,9 @@ namespace BrideLio.Tests.Jobs
             var app = Arrancar(portal.Servidor.BaseAddress);
             Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
             horario?.Invoke();
-            app.MainPage.Navigation.PushModalAsync(new ImagenAntesGPS());
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion12.Comando.Execute(null);
             var modales = app.MainPage.Navigation.ModalStack;
+            Esperar(() => modales.Count == 1);
             Tocar(modales[0], "Continuar");
             Esperar(() => modales.Count == 2);
             return Assert.IsType<Gps>(modales[1]);
@@ -55,9 +55,8 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void WithinGpsHoursTheSavedRoutesTrackingPageShowsAndBackClosesBothScreens()
         {
-            portal.Servidor.Almacen.Tabla("Parametros").Add(new JsonObject { ["Planta"] = "MTY", ["Tabla"] = "Config", ["Codigo"] = "Restricciones", ["Descripcion"] = "Use el cinturon de seguridad." });
             var gps = Abrir("1", "3", () => EnHorario("1"));
-            Assert.Contains(Todos<Label>(Application.Current.MainPage.Navigation.ModalStack[0]), l => l.Text == "Use el cinturon de seguridad.");
+            Assert.Contains(Todos<Label>(Application.Current.MainPage.Navigation.ModalStack[0]), l => l.Text == "Use el cinturon de seguridad durante el trayecto.");
             var vm = (GpsVM)gps.BindingContext;
 
             Esperar(() => vm.SourceLink == "https://rastreo.example/mty/ruta3");
@@ -69,6 +68,20 @@ namespace BrideLio.Tests.Jobs
 
             Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
             Assert.Empty(Alertas());
+        }
+
+        [Fact]
+        public void APlainUserIsToldTransportIsForEmployeesAndStaysOnTheMenu()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "rh.mty", "Rh2024$");
+
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion12.Comando.Execute(null);
+
+            Esperar(() => Alertas().Length == 1);
+            Assert.Equal("Opción solo disponible para empleados.", Alertas()[0]);
+            Assert.IsType<MenuAnterior>(app.MainPage);
+            Assert.Empty(app.MainPage.Navigation.ModalStack);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace BrideLio.Tests.Jobs
             var vm = (MenuAnteriorVM)menu.BindingContext;
             Assert.Equal("Perez Lopez Juan", vm.Nombre);
             Assert.Equal(new[] { 1, 1, 2, 2, 1 }, new[] { vm.ConfOpcion1, vm.ConfOpcion3, vm.ConfOpcion4, vm.ConfOpcion5, vm.ConfOpcion6 }.Select(o => o.Nuevas));
-            Assert.False(vm.ConfOpcion9.IsVisible);
+            Assert.Equal(new[] { "Noticias generales", "Salud", "Documentos", "Transporte", "Auditorias" }, new[] { vm.ConfOpcion9, vm.ConfOpcion10, vm.ConfOpcion11, vm.ConfOpcion12, vm.ConfOpcion13 }.Select(o => o.Nombre));
             Assert.Contains(NotificationHub.Registrations, r => r.Tags.Contains("num1001") && r.HubName == "bridelio");
             Assert.Empty(Alertas());
         }
@@ -69,6 +69,21 @@ namespace BrideLio.Tests.Jobs
             Assert.Equal("rh.mty", Todos<RadEntry>(app.MainPage).First().Text);
             Assert.Contains("¿Desea cerrar sesión?", Alertas());
             Assert.DoesNotContain(NotificationHub.Registrations, r => r.Tags.Contains("usuariosmtyrhmty"));
+        }
+
+        [Fact]
+        public void TheRegistrationLinkOpensTheRegistrationPageAndBackCloses()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+
+            Tocar(app.MainPage, "Registrarse");
+
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
+            var vm = Assert.IsType<RegistroVM>(Assert.IsType<Registro>(app.MainPage.Navigation.ModalStack[0]).BindingContext);
+            Assert.Equal("Registro de usuarios", vm.Titulo);
+            vm.RegresarCommand.Execute(null);
+            Assert.Empty(app.MainPage.Navigation.ModalStack);
+            Assert.Empty(Alertas());
         }
 
         [Fact]

@@ -175,6 +175,22 @@ namespace BrideLio.Tests.Jobs
             Assert.IsType<Noticias>(Modal(0));
         }
 
+        [Fact]
+        public void TileNineListsOnlyTheNewsOfItsCategory()
+        {
+            app = Arrancar(portal.Servidor.BaseAddress);
+            Entrar(app.MainPage, "Monterrey", "jperez", "Bride2024!");
+
+            ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion9.Comando.Execute(null);
+
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
+            var vm = Assert.IsType<NoticiasCategoriaVM>(Assert.IsType<NoticiasCategoria>(Modal(0)).BindingContext);
+            Assert.Equal(("Noticias generales", "GEN"), (vm.Titulo, vm.Filtro));
+            Assert.Equal(new[] { "Nuevo comedor" }, vm.Datos.Select(n => n.Titulo));
+            Assert.Same(vm.Datos, Todos<ListView>(Modal(0)).Single().ItemsSource);
+            Assert.Empty(Alertas());
+        }
+
         // Rules the news jobs rest on.
 
         [Fact]

@@ -120,7 +120,9 @@ namespace BrideLio.Tests.Jobs
             Pulsar("Modificar");
             Assert.False(Editor.IsReadOnly);
             Editor.Text = "El comedor cierra muy temprano.";
-            Todos<RadioButton>(pagina).Single(r => "Queja".Equals(r.Content)).IsChecked = true;
+            var queja = Todos<RadioButton>(pagina).Single(r => "Queja".Equals(r.Content));
+            Assert.True(((View)queja.Parent).IsVisible);
+            queja.IsChecked = true;
             Pulsar("Enviar");
 
             Esperar(() => vm.IsVisibleLista);
