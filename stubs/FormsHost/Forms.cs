@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -52,6 +53,9 @@ namespace FormsHost
             if (initialized)
                 return;
             initialized = true;
+            // As on Android's UI thread: Xamarin.Forms' modal back handling schedules on the current context.
+            if (SynchronizationContext.Current == null)
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             Device.PlatformServices = new PlatformServices();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
