@@ -29,7 +29,10 @@ namespace BrideLio.Tests.Jobs
             Entrar(app.MainPage, "Monterrey", usuario, password);
             ((MenuAnteriorVM)app.MainPage.BindingContext).ConfOpcion2.Comando.Execute(null);
             Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
-            return Assert.IsType<Vacantes>(app.MainPage.Navigation.ModalStack[0]);
+            var pagina = Assert.IsType<Vacantes>(app.MainPage.Navigation.ModalStack[0]);
+            // The first tab, and with it the list, is shown when the page appears.
+            Esperar(() => Todos<ListView>(pagina).Any());
+            return pagina;
         }
 
         private static ViewCell Celda(Page pagina, int id)
