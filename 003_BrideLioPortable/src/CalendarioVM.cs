@@ -205,10 +205,10 @@ namespace BrideLio.Portable
                     // act on existing ones.
                     if (App.DPreferencias.NumeroEmpleado == 0)
                         return;
-                    // Slots are matched by exact start time, which only works because every
-                    // BreakSlot was cut to the same 30-minute grid as the timeline. Tapping a
-                    // closed or reserved slot does nothing.
-                    BreakSlot restHour = RestHours.FirstOrDefault(i => i.StartDate == timeSlot.StartTime);
+                    // A closed slot repeats every week, so it is matched by weekday and time of
+                    // day; a reserved one by its exact start. Both work because every BreakSlot was
+                    // cut to the same 30-minute grid as the timeline. Tapping either does nothing.
+                    BreakSlot restHour = RestHours.FirstOrDefault(i => i.RecurrencePattern == null ? i.StartDate == timeSlot.StartTime : i.StartDate.DayOfWeek == timeSlot.StartTime.DayOfWeek && i.StartDate.TimeOfDay == timeSlot.StartTime.TimeOfDay);
                     if (restHour != null)
                         return;
                     // Slots that have already started are ignored.
@@ -544,8 +544,8 @@ namespace BrideLio.Portable
                         }
 
                         // Each break, keyed by start with the end as value, is split into
-                        // interval-sized slots. OnTimeSlotTap matches a tapped slot by exact
-                        // StartDate, so these slots must line up with the 30-minute grid.
+                        // interval-sized slots. OnTimeSlotTap matches a tapped slot by weekday
+                        // and time of day, so these slots must line up with the 30-minute grid.
                         foreach(var horas in dia.Descansos)
                         {
                             DateTime start = sel.AddMinutes(horas.Key.TotalMinutes);

@@ -258,6 +258,22 @@ namespace BrideLio.Tests.Jobs
             Assert.Single(portal.Servidor.Almacen.Filas("Citas"), c => (string)c["Inicio"] == Martes.AddHours(10).ToString("s"));
         }
 
+        // Closed slots repeat every week: next week's break and its Saturday (closed) are grey too.
+        [Fact]
+        public void ABreakOrAClosedDayOfAnotherWeekCannotBeBooked()
+        {
+            using var portal = new Portal();
+            var app = Sesion(portal, "jperez", "Bride2024!");
+            var pagina = Calendario(app);
+            var vm = (CalendarioVM)pagina.BindingContext;
+            var calendario = Todos<RadCalendar>(pagina).Single();
+
+            calendario.TapTimeSlot(Martes.AddHours(14));
+            Assert.False(vm.IsOpen);
+            calendario.TapTimeSlot(Martes.AddDays(4).AddHours(10));
+            Assert.False(vm.IsOpen);
+        }
+
         [Fact]
         public void TheStaffMemberDoesNotBookSlots()
         {
