@@ -41,6 +41,35 @@ namespace FormsHost
 
         internal static ConcurrentQueue<Action> Pending { get; } = new ConcurrentQueue<Action>();
 
+        // The main-thread actions running on this thread, and the answers to the dialogs they raised.
+        [ThreadStatic] static int actions;
+        [ThreadStatic] static Queue<Action> answers;
+
+        // Runs an action given to Device.BeginInvokeOnMainThread. As on a device, where the user taps after the
+        // screen that the action shows, a dialog it raises is answered only once the action has returned.
+        internal static void RunOnMainThread(Action action)
+        {
+            actions++;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                if (--actions == 0)
+                    while (answers?.Count > 0)
+                        answers.Dequeue()();
+            }
+        }
+
+        static void Reply(Action answer)
+        {
+            if (actions == 0)
+                answer();
+            else
+                (answers ??= new Queue<Action>()).Enqueue(answer);
+        }
+
         /// <summary>The device's back button: the page on top handles it (a modal page closes itself), else the app quits.</summary>
         public static void BackButton()
         {
@@ -64,17 +93,19 @@ namespace FormsHost
             {
                 var buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToArray();
                 var answer = Answer("Alert", a.Title, a.Message, buttons, buttons.FirstOrDefault());
-                a.SetResult(a.Accept != null && answer == a.Accept);
+                Reply(() => a.SetResult(a.Accept != null && answer == a.Accept));
             });
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, a) =>
             {
                 var buttons = (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel }).Where(b => b != null).ToArray();
-                a.SetResult(Answer("ActionSheet", a.Title, null, buttons, buttons.FirstOrDefault()));
+                var answer = Answer("ActionSheet", a.Title, null, buttons, buttons.FirstOrDefault());
+                Reply(() => a.SetResult(answer));
             });
             MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (page, a) =>
             {
                 var buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToArray();
-                a.SetResult(Answer("Prompt", a.Title, a.Message, buttons, a.InitialValue ?? ""));
+                var answer = Answer("Prompt", a.Title, a.Message, buttons, a.InitialValue ?? "");
+                Reply(() => a.SetResult(answer));
             });
         }
 
@@ -110,7 +141,7 @@ namespace FormsHost
                 {
                     Show(app.MainPage);
                     while (Pending.TryDequeue(out var action))
-                        action();
+                        RunOnMainThread(action);
                 }
             };
             app.ModalPushing += (s, e) => Top(app)?.SendDisappearing();

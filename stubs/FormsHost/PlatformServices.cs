@@ -29,7 +29,7 @@ namespace FormsHost
             if (Application.Current != null && Application.Current.MainPage == null)
                 Forms.Pending.Enqueue(action);
             else
-                action();
+                Forms.RunOnMainThread(action);
         }
 
         public Ticker CreateTicker() => new TimerTicker();

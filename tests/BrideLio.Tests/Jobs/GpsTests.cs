@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using BrideLio.Portable;
@@ -29,6 +30,14 @@ namespace BrideLio.Tests.Jobs
         // is in (at its present time).
         private Page Abrir(string turno, string ruta, Action horario = null)
         {
+            var modales = Continuar(turno, ruta, horario);
+            Esperar(() => modales.Count == 2);
+            return Assert.IsType<Gps>(modales[1]);
+        }
+
+        // The Transporte tile, then Continuar on the recommendations screen: the modal pages open.
+        private IReadOnlyList<Page> Continuar(string turno, string ruta, Action horario)
+        {
             var empleado = portal.Fila("Empleados", e => (int)e["Numero"] == 1001);
             empleado["Turno"] = turno;
             empleado["Ruta"] = ruta;
@@ -39,8 +48,13 @@ namespace BrideLio.Tests.Jobs
             var modales = app.MainPage.Navigation.ModalStack;
             Esperar(() => modales.Count == 1);
             Tocar(modales[0], "Continuar");
-            Esperar(() => modales.Count == 2);
-            return Assert.IsType<Gps>(modales[1]);
+            return modales;
+        }
+
+        private void SinHorario(string turno)
+        {
+            foreach (var horario in portal.Servidor.Almacen.Filas("HorariosGPS").Where(h => (string)h["Turno"] == turno).ToArray())
+                portal.Servidor.Almacen.Tabla("HorariosGPS").Remove(horario);
         }
 
         // A GPS window of the shift around the present time, today.
@@ -130,8 +144,7 @@ namespace BrideLio.Tests.Jobs
         [Fact]
         public void OutsideGpsHoursTheScreenSaysSoAndCloses()
         {
-            foreach (var horario in portal.Servidor.Almacen.Filas("HorariosGPS").Where(h => (string)h["Turno"] == "2").ToArray())
-                portal.Servidor.Almacen.Tabla("HorariosGPS").Remove(horario);
+            SinHorario("2");
             var gps = Abrir(null, null);
 
             Elegir(gps, 1, 0);
@@ -139,6 +152,22 @@ namespace BrideLio.Tests.Jobs
             Esperar(() => Application.Current.MainPage.Navigation.ModalStack.Count == 0);
             Assert.Equal(new[] { "GPS fuera de horario." }, Alertas());
             Assert.Equal("5", (string)portal.Fila("Empleados", e => (int)e["Numero"] == 1001)["Ruta"]);
+        }
+
+        // On a device the alert is answered after the GPS page shows, so its closing takes both screens.
+        [Fact]
+        public void WithASavedRouteOutsideGpsHoursTheAlertClosesBothScreens()
+        {
+            SinHorario("2");
+
+            var modales = Continuar("2", "5", null);
+            var cerradas = new List<Page>();
+            Application.Current.ModalPopped += (s, e) => cerradas.Add(e.Modal);
+
+            Esperar(() => cerradas.Count == 2);
+            Assert.Equal(new[] { "GPS fuera de horario." }, Alertas());
+            Assert.IsType<Gps>(cerradas[0]);
+            Assert.Empty(modales);
         }
 
         [Fact]
