@@ -78,7 +78,7 @@ namespace BrideLio.Droid
                     if (e.Error != null)
                     {
                         OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false));
-                        throw e.Error;
+                        return;
                     }
                     OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true));
                     ScheduleNotification("Archivo descargado", fileName, pathToNewFile, tipo);
