@@ -340,7 +340,7 @@ namespace BrideLio.Portable
 			_ = Task.Run(async () =>
 			{
 				await Task.Delay(100);
-				ListaChat.ScrollTo(Items.LastOrDefault(), ScrollToPosition.Start, true);
+				Device.BeginInvokeOnMainThread(() => ListaChat.ScrollTo(Items.LastOrDefault(), ScrollToPosition.Start, true));
 			});
 		}
 
@@ -351,6 +351,8 @@ namespace BrideLio.Portable
 		/// </summary>
 		private async void TomarFoto()
 		{
+			try
+			{
 			await CrossMedia.Current.Initialize();
 
 			if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
@@ -394,6 +396,11 @@ namespace BrideLio.Portable
 						return astream;
 					});
 				}
+			}
+			}
+			catch (Exception error)
+			{
+				Constants.GetError(error);
 			}
 		}
 
@@ -469,8 +476,11 @@ namespace BrideLio.Portable
 			}
 			catch (Exception error)
 			{
-				Application.Current.MainPage.DisplayAlert("Error", error.Message, "ok").Wait();
-				DependencyService.Get<ICloseApplication>().CloseApplication();
+				Device.BeginInvokeOnMainThread(async () =>
+				{
+					await Application.Current.MainPage.DisplayAlert("Error", error.Message, "ok");
+					DependencyService.Get<ICloseApplication>().CloseApplication();
+				});
 			}
 		}
 
