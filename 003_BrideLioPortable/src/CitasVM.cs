@@ -155,17 +155,17 @@ namespace BrideLio.Portable
 		/// Refreshes the menu's unread counts before closing this modal, so the menu shows current
 		/// values.
 		/// </summary>
-		private void Regresar()
+		private async void Regresar()
 		{
 			try
 			{
 				if (Application.Current.MainPage.BindingContext is MenuAnteriorVM menu)
 					menu?.ActualizarMensajesSinLeer();
-				Application.Current.MainPage.Navigation.PopModalAsync();
+				await Application.Current.MainPage.Navigation.PopModalAsync();
 			}
 			catch (Exception error)
 			{
-				Application.Current.MainPage.DisplayAlert("Error", error.Message, "ok").Wait();
+				await Application.Current.MainPage.DisplayAlert("Error", error.Message, "ok");
 				DependencyService.Get<ICloseApplication>().CloseApplication();
 			}
 		}
