@@ -293,16 +293,16 @@ namespace BrideLio.Portable
 
         }
 
-        void Regresar()
+        async void Regresar()
         {
             try
             {
-                Application.Current.MainPage.Navigation.PopModalAsync();
+                await Application.Current.MainPage.Navigation.PopModalAsync();
             }
             catch (Exception e)
             {
-                // Blocking on the alert with Wait() runs on the UI thread.
-                Application.Current.MainPage.DisplayAlert("Error", e.Message, "ok").Wait();
+                // The alert is awaited on the UI thread before the app closes.
+                await Application.Current.MainPage.DisplayAlert("Error", e.Message, "ok");
                 DependencyService.Get<ICloseApplication>().CloseApplication();
             }
         }
