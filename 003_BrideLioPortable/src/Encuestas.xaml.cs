@@ -506,11 +506,11 @@ namespace BrideLio.Portable
                                         LoadRedirection(item1.Tipo.ToString(), item1.Opciones[0].mostrarPopUpClonacion.ToString(), item1.Titulo, ref viewGroup);
                                     }
 
-                                    // For "residencial", container visibility follows
+                                    // For "residencial", question visibility follows
                                     // viewBloque.Visible. Every other client keeps it visible.
-                                    viewGroup.IsVisible = (this.Cliente.ToLower().Equals("residencial") ? viewBloque.Visible : true);
+                                    view.IsVisible = (this.Cliente.ToLower().Equals("residencial") ? viewBloque.Visible : true);
 
-                                    (viewGroup as Grid).Children.Add(viewGroup);
+                                    (viewGroup as Grid).Children.Add(view);
 
                                     // Swaps the first row height for each question. Required
                                     // questions get 150 on iOS and 220 on Android; optional ones
