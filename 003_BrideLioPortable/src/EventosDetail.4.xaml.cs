@@ -290,7 +290,7 @@ namespace BrideLio.Portable
             {
                 Margin = new Thickness(0),
                 BackgroundColor = Color.Transparent,
-                HorizontalOptions = LayoutOptions.End,
+                HorizontalOptions = LayoutOptions.Fill,
                 IsVisible = true,
                 VerticalOptions = LayoutOptions.Fill
             };
