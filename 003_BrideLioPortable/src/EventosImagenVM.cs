@@ -261,9 +261,9 @@ namespace BrideLio.Portable
                 ParametrosRepository repoParam1 = new ParametrosRepository();
                 var  noview = repoParam1.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisRegular");
                 // Each flag is true unless its parameter's Parametro1 is exactly "S".
-                NoVisRegular = noview.Parametro1 != "S";
+                NoVisRegular = noview?.Parametro1 != "S";
                 noview = repoParam1.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisMalo");
-                NoVisMalo = noview.Parametro1 != "S";
+                NoVisMalo = noview?.Parametro1 != "S";
             }
             catch (Exception e)
             {
@@ -312,7 +312,7 @@ namespace BrideLio.Portable
                     botones.Add("Malo");
                     // "Me gusta" occupies the destructive slot and toggles the rating through
                     // SimplePress. "Cancelar" matches no branch.
-                    string codigo = await Application.Current.MainPage.DisplayActionSheet(eventoImg.Titulo, "Me gusta", "Cancelar", botones.ToArray());
+                    string codigo = await Application.Current.MainPage.DisplayActionSheet(eventoImg.Titulo, "Cancelar", "Me gusta", botones.ToArray());
                     if (codigo == "Me gusta") SimplePress(eventoImg);
                     if (codigo == "Bueno") PopBueno(eventoImg);
                     if (codigo == "Regular") PopRegular(eventoImg);
