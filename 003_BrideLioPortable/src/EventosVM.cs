@@ -233,11 +233,11 @@ namespace BrideLio.Portable
                 Parametro par = repositoryVis.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisRegular");
                 // A parameter value of "S" hides the Regular choice in LongPress. Any other value
                 // shows it.
-                NoVisRegular = par.Parametro1 != "S";
+                NoVisRegular = par?.Parametro1 != "S";
                 par = repositoryVis.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisMalo");
                 // A parameter value of "S" hides the Malo choice in LongPress. Any other value
                 // shows it.
-                NoVisMalo = par.Parametro1 != "S";
+                NoVisMalo = par?.Parametro1 != "S";
             }
             catch (Exception ex)
             {
@@ -767,7 +767,7 @@ namespace BrideLio.Portable
                         lista.Add("Regular");
                     if (NoVisMalo)
                         lista.Add("Malo");
-                    string codigo = await Application.Current.MainPage.DisplayActionSheet(EventoSelected.Titulo, "Me gusta", "Cancelar", lista.ToArray());
+                    string codigo = await Application.Current.MainPage.DisplayActionSheet(EventoSelected.Titulo, "Cancelar", "Me gusta", lista.ToArray());
                     // "Me gusta" is the destruction button of the sheet, and choosing it clears
                     // the rating back to seen-only.
                     if (codigo == "Me gusta")
