@@ -12,8 +12,8 @@ namespace BrideLio.Portable
         public static BindableProperty IconProperty = BindableProperty.Create(nameof(Icon), typeof(String), typeof(MapWithIconControl), String.Empty, BindingMode.TwoWay);
         public string Icon
         {
-            // ToString on the stored value throws if Icon was set to null.
-            get { return GetValue(IconProperty).ToString(); }
+            // Returns the stored value, which may be null if Icon was set to null.
+            get { return (string)GetValue(IconProperty); }
             set { SetValue(IconProperty, value); }
         }
 
