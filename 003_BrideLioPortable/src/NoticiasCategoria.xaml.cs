@@ -25,10 +25,9 @@ namespace BrideLio.Portable
 
 		protected override bool OnBackButtonPressed()
 		{
-			// Null-conditional: if CallBack is cleared, back navigation still proceeds through the
-			// base handler.
+			// The callback closes the page itself, so the base handler runs only when it is unset.
 			CallBack?.Invoke();
-			return base.OnBackButtonPressed();
+			return CallBack != null || base.OnBackButtonPressed();
 		}
 	}
 }
