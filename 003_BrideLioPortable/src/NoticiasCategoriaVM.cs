@@ -47,7 +47,7 @@ namespace BrideLio.Portable
         public Command RegresarCommand { get; set; }
         public Command InformacionCommand { get; } = new Command(Informacion.Abrir);
         public Command TapCommand { get; set; }
-        public void Regresar()
+        public async void Regresar()
         {
             try
             {
@@ -58,7 +58,7 @@ namespace BrideLio.Portable
 
             catch (Exception ex)
             {
-                Application.Current.MainPage.DisplayAlert("Error", ex.Message, "ok").Wait();
+                await Application.Current.MainPage.DisplayAlert("Error", ex.Message, "ok");
                 DependencyService.Get<ICloseApplication>().CloseApplication();
             }
         }
@@ -141,8 +141,8 @@ namespace BrideLio.Portable
         {
             if (!string.IsNullOrEmpty(Id))
             {
-                // Datos stays null if loading the news failed, and this lookup would then throw.
-                Noticia item = Datos.FirstOrDefault(i => i.Id.ToString() == Id);
+                // Datos stays null if loading the news failed, and then no item is opened.
+                Noticia item = Datos?.FirstOrDefault(i => i.Id.ToString() == Id);
                 if (item != null)
                     OpenId(item);
                 Id = "";
