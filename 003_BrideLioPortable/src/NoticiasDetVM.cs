@@ -159,6 +159,8 @@ namespace BrideLio.Portable
 
         private async void OpenImage()
         {
+            try
+            {
             string urlImagen = CargarImagen();
             // A URL containing ".pdf" is downloaded and opened in an external app. Any other URL
             // is shown in the in-app image page.
@@ -177,6 +179,11 @@ namespace BrideLio.Portable
             {
                 NoticiasImagen notiImagen = new NoticiasImagen(urlImagen, "NOTICIAS");
                 await Application.Current.MainPage.Navigation.PushModalAsync(notiImagen);
+            }
+            }
+            catch (Exception error)
+            {
+                Constants.GetError(error);
             }
         }
 

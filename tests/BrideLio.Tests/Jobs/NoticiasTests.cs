@@ -209,6 +209,18 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void ATappedPdfMissingFromTheFileStoreIsReported()
+        {
+            portal.Servidor.Almacen.Tabla("Noticias").Add(new JsonObject { ["Id"] = 4, ["Planta"] = "MTY", ["Titulo"] = "Reglamento", ["Etiqueta"] = "GEN", ["Imagen"] = "reglamento.pdf", ["FechaInicioPublicacion"] = DateTime.Now.AddDays(-1).ToString("s") });
+            AbrirDetalle(AbrirNoticias(), "Reglamento");
+
+            Tocar(Todos<Image>(Todos<RadSlideView>(Modal(1)).Single()).Single(i => i.GestureRecognizers.Count > 0));
+
+            Esperar(() => Alertas().Length == 1);
+            Assert.IsType<NoticiasDet>(Modal(1));
+        }
+
+        [Fact]
         public void APictureMissingFromTheFileStoreIsReported()
         {
             portal.Servidor.Almacen.Tabla("Noticias").Add(new JsonObject { ["Id"] = 4, ["Planta"] = "MTY", ["Titulo"] = "Torneo", ["Etiqueta"] = "GEN", ["Imagen"] = "torneo.png", ["FechaInicioPublicacion"] = DateTime.Now.AddDays(-1).ToString("s") });
