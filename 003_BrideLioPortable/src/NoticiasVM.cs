@@ -430,7 +430,7 @@ namespace BrideLio.Portable
             var nViews = new NoticiasViewRepository();
             var viewsN = nViews.GetNoticiasView(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto);
             var NoticiasView = new ObservableCollection<NoticiaView>(viewsN);
-            foreach (var IP in tabs)
+            foreach (var IP in tabs ?? new ObservableCollection<ItemTab>())
                 IP.Datos.ToList().ForEach(i => ((Noticia)i).Vistas = NoticiasView.Count(iv => iv.Id == ((Noticia)i).Id));
             var repository=new NoticiasRepository();
             // The employee key is the user name when NumeroEmpleado is 0, and the employee number
@@ -606,7 +606,7 @@ namespace BrideLio.Portable
         /// Refreshes the menu's unread count before closing this modal page. If this fails, the app
         /// shows the error and closes.
         /// </summary>
-        public void Regresar()
+        public async void Regresar()
         {
             try
             {
@@ -616,7 +616,7 @@ namespace BrideLio.Portable
             }
             catch (Exception error)
             {
-                App.Current.MainPage.DisplayAlert("Error", error.Message, "ok").Wait();
+                await App.Current.MainPage.DisplayAlert("Error", error.Message, "ok");
                 DependencyService.Get<ICloseApplication>().CloseApplication();
             }
         }
