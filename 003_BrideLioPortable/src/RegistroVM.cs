@@ -105,10 +105,10 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// If closing the page fails, the app shows the error, blocks until the alert is dismissed,
+        /// If closing the page fails, the app shows the error, waits until the alert is dismissed,
         /// and then closes the app.
         /// </summary>
-        private void Regresar()
+        private async void Regresar()
         {
             try
             {
@@ -116,7 +116,7 @@ namespace BrideLio.Portable
             }
             catch (Exception error)
             {
-                App.Current.MainPage.DisplayAlert("Error", error.Message, "ok").Wait();
+                await App.Current.MainPage.DisplayAlert("Error", error.Message, "ok");
                 DependencyService.Get<ICloseApplication>().CloseApplication();
             }
         }
