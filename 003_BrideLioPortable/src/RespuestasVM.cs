@@ -265,6 +265,7 @@ namespace BrideLio.Portable
 
         async void Enviar()
         {
+            if (Preguntas == null) return;
             // A question counts as unanswered when it is open and its text is blank, or
             // multiple-choice with none of the four options checked. A question can be both kinds,
             // and either condition alone blocks sending.
@@ -304,8 +305,16 @@ namespace BrideLio.Portable
                         };
                         respuestas.Add(respuesta);
                     }
-                    RespuestaRepository repository = new RespuestaRepository();
-                    repository.Agregar(respuestas);
+                    try
+                    {
+                        RespuestaRepository repository = new RespuestaRepository();
+                        repository.Agregar(respuestas);
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.GetError();
+                        return;
+                    }
 
                     // Surveys that need approval skip this alert because the receipt page is shown
                     // instead.

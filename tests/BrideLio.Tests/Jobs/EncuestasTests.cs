@@ -148,6 +148,29 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void AnswersTheServiceRefusesAreToldAndTheSurveyStaysOpen()
+        {
+            var respuestas = AbrirClima(AbrirEncuestas());
+            var retirada = portal.Fila("Preguntas", p => (int)p["IDEncuesta"] == 1 && (int)p["ID"] == 2);
+            portal.Servidor.Almacen.Tabla("Preguntas").Remove(retirada);
+            try
+            {
+                respuestas.Preguntas[0].RespuestaAbierta = "Bueno";
+                respuestas.Preguntas[1].RespuestaMultiple1 = true;
+                respuestas.EnviarCommand.Execute(null);
+
+                Esperar(() => Alertas().Length == 2);
+                Assert.Equal(new[] { "¿Desea enviar respuestas?", "Pregunta no registrada." }, Alertas());
+                Assert.Empty(Respuestas(1));
+                Assert.IsType<Respuestas>(Modal(1));
+            }
+            finally
+            {
+                portal.Servidor.Almacen.Tabla("Preguntas").Add(retirada);
+            }
+        }
+
+        [Fact]
         public void AnAnsweredSurveyDoesNotOpenAgain()
         {
             var vm = AbrirEncuestas();
