@@ -239,6 +239,8 @@ namespace BrideLio.Portable.ServiciosGoogle
             if (distanciavalor == -1 && poner)
             {
                 GoogleMatrix distancia = await Calculardistanciatiempo(porigen, pdestino);
+                if (distancia == null)
+                    return parametrosmatrix;
                 distanciavalor = distancia.Rows[0].Elements[0].Distance.Value;
                 CallBack2?.Invoke($"Siguiendo {idCamion}");
                 CallBack?.Invoke($"a {distancia.Rows[0].Elements[0].Duration.Text} a {distancia.Rows[0].Elements[0].Distance.Text} de distancia");
@@ -314,9 +316,11 @@ namespace BrideLio.Portable.ServiciosGoogle
                 else
                     pinLabel = pinSelected.Label.Substring(0, pinSelected.Label.IndexOf(" "));
                 // Map pins and elements must be changed on the UI thread; exceptions inside this
-                // lambda are not caught by the surrounding try.
+                // lambda are handled by its own try.
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     IsSeguirRuta = true;
                     CoordenadasRepository coordenadasRepository = new CoordenadasRepository();
                     List<Coordenadas> listDeCoordenadas = coordenadasRepository.Obtener(App.DPreferencias.Planta);
@@ -327,6 +331,11 @@ namespace BrideLio.Portable.ServiciosGoogle
                     Coordenadas camionCoor = listDeCoordenadas.FirstOrDefault(i => i.IdCamion == camion);
                     if (camionCoor != null)
                         await CargaRutasDisponibles($"Camion-{camion}", $"{camionCoor?.LatitudOrigen}, {camionCoor?.LongitudOrigen}", PdestinoGlobal, "Siguiendo", string.Empty, MapaGlobal, false, -1, true);
+                    }
+                    catch (Exception exInterna)
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Advertencia", exInterna.ToString(), "Cancelar");
+                    }
                 });
             }
             catch (Exception ex)
