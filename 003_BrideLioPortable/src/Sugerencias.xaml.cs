@@ -128,15 +128,26 @@ namespace BrideLio.Portable
         /// </summary>
         private void sugerenciasSearchBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if(sugerenciasSearchBox.Text !=null)
-            SugerenciasFiltradas = sugerencias.FindAll(s => s.Paciente.NombreCompletoAlReves.ToLower().Contains(sugerenciasSearchBox.Text.ToLower()));
+            if(sugerenciasSearchBox.Text !=null && sugerencias != null)
+            {
+                SugerenciasFiltradas = sugerencias.FindAll(s => s.Paciente.NombreCompletoAlReves.ToLower().Contains(sugerenciasSearchBox.Text.ToLower()));
+                listsug.ItemsSource = SugerenciasFiltradas;
+            }
         }
 
-        private void pickerTipoFiltro_SelectedIndexChanged(object sender, EventArgs e)
+        private async void pickerTipoFiltro_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Index 0 keeps the list exactly as loaded; the other indices narrow the full
             // sugerencias list, not the current filtered one.
-            CargarRecomendaciones();
+            try
+            {
+                await CargarRecomendaciones();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "ok");
+                return;
+            }
             switch (pickerTipoFiltro.SelectedIndex)
             {
                 case 0:
