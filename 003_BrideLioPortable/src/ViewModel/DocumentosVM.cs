@@ -569,7 +569,7 @@ namespace BrideLio.Portable.ViewModel
 
                 ImgRepository imgRepository = new ImgRepository();
                 string nombre = SelectedDocumento.Nombre;
-                Url = imgRepository.GetUrl("documentos", SelectedDocumento.Url);
+                string urlDescarga = imgRepository.GetUrl("documentos", SelectedDocumento.Url);
 
                 bool rslt = await Application.Current.MainPage.DisplayAlert("Confirmación", "¿Desea descargar el documento?", "Si", "No");
                 if (rslt)
@@ -577,7 +577,7 @@ namespace BrideLio.Portable.ViewModel
                     if (await CheckMyPermissionAsync())
                     {
                         IFileHelper _settmp = DependencyService.Get<IFileHelper>();
-                        _settmp.DownloadFile(Url, "Jaldavan", nombre, "application/pdf");
+                        _settmp.DownloadFile(urlDescarga, "Jaldavan", nombre, "application/pdf");
 
                         if (SelectedDocumento.Estatus == EstatusDocumento.Visto)
                         {
