@@ -284,6 +284,7 @@ namespace BrideLio.Portable.ViewModel
         void IniciaIPS()
         {
             // Re-checks the schedule every second so the screen closes as soon as the window ends.
+            timer?.Dispose();
             timer = new Timer(1000) { Enabled = true };
             timer.Elapsed += Timer_Elapsed;
         }
@@ -399,6 +400,8 @@ namespace BrideLio.Portable.ViewModel
                 // The schedule check stops with the screen, so it cannot close another one later.
                 salir = true;
                 if (timer != null) timer.Enabled = false;
+                timer?.Dispose();
+                timer = null;
                 Application.Current.MainPage.Navigation.PopModalAsync();
                 // When opened through the restrictions screen, a second modal pop also closes that
                 // screen.
