@@ -101,13 +101,13 @@ namespace BrideLio.Portable.Views {
             List<Documento> registro_datos = App.Dbpeoplenet.EjecutarConsultaSQL(RegistrosAppMovil.DataBase.SELECT_DOCUMENTOS_ID.Replace("@id", EscaparSql(nombreKey)), typeof(Documento)) as List<Documento>;
             Documento datos_documentos = registro_datos?.FirstOrDefault();
 
-            // When no local record exists for this id the document goes through Sav. Otherwise a
-            // record is inserted and the file is opened from its link.
+            // When no local record exists for this id the document goes through Sav. Otherwise the
+            // record is updated and the file is opened from its link.
             if (datos_documentos == null || string.IsNullOrEmpty(datos_documentos.IdDocumento)) {
                 new Sav(null).Comprimir(sDocs, extencion, null);
             }
             else {
-                App.Dbpeoplenet.EjecutarConsultaSQL(RegistrosAppMovil.DataBase.INSERT_DOCUMENTO.Replace("@0", EscaparSql(sDocs) + ' ').Replace("@1", "" + EscaparSql(extencion) + ' ').Replace("@2", EscaparSql(nombreDoc) + ' ').Replace("@3", "" + EscaparSql(nombreKey) + ' '), typeof(Documentos));
+                App.Dbpeoplenet.EjecutarConsultaSQL(RegistrosAppMovil.DataBase.UPDATE_DOCUMENTO.Replace("@0", EscaparSql(sDocs) + ' ').Replace("@1", "" + EscaparSql(extencion) + ' ').Replace("@2", EscaparSql(nombreDoc) + ' ').Replace("@3", "" + EscaparSql(nombreDoc) + ' '), typeof(Documentos));
                 openFile(sDocs, nombreDoc + '.' + extencion);
             }
             Navigation.PopModalAsync(true);
@@ -121,6 +121,7 @@ namespace BrideLio.Portable.Views {
             bool existeDoc = false;
             await RestEmployees.ExisteArchivo(idusuario, auth, idDocumento, isAdmin, tokenWS, IdEmpresaUsuarioSeleccionado, IdEmpresaUsuarioLogeo).ContinueWith(delegate (Task<ObtenerDocumentoResponse> task) {
                 var result = task.Result;
+                existeDoc = result != null && result.ErrorDescription == null;
             });
 
             if (existeDoc) {
@@ -343,8 +344,8 @@ namespace BrideLio.Portable.Views {
                 else if (extDoc.Equals("pdf") || extDoc.Equals("pptx")) {
                     string URI_DOCUMENTO_SEEK = (string)App.Current.Properties["URI_DOCUMENTO_SEEK"];
                     string linkDoc = imageButton.BindingContext.GetType().GetProperty("Link").GetValue(imageButton.BindingContext, null) as string;
-                    // Name, link and ids are concatenated into the query string without encoding.
-                    Uri uri = new Uri(URI_DOCUMENTO_SEEK + "?auth=" + idusuario + "&IdUsuario=" + idusuario + "&Nombre=" + nombreDoc + "." + extDoc + "&ruta=" + linkDoc + "&id=" + idempleado + "&extencion=" + extDoc);
+                    // Name and link are encoded before being concatenated into the query string.
+                    Uri uri = new Uri(URI_DOCUMENTO_SEEK + "?auth=" + idusuario + "&IdUsuario=" + idusuario + "&Nombre=" + Uri.EscapeDataString(nombreDoc + "." + extDoc) + "&ruta=" + Uri.EscapeDataString(linkDoc ?? string.Empty) + "&id=" + idempleado + "&extencion=" + extDoc);
                     Device.OpenUri(uri);
                 }
             }
