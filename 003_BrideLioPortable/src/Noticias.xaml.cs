@@ -17,10 +17,10 @@ namespace BrideLio.Portable
 
         protected override bool OnBackButtonPressed()
         {
-            // Runs the same back action as the header button, then still lets the default back
-            // handling run.
+            // Runs the same back action as the header button, which closes the page itself; the
+            // default back handling runs only when it is unset.
             CallBack?.Invoke();
-            return base.OnBackButtonPressed();
+            return CallBack != null || base.OnBackButtonPressed();
         }
     }
 }

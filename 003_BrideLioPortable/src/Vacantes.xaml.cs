@@ -155,9 +155,10 @@ namespace BrideLio.Portable
 
         protected override bool OnBackButtonPressed()
         {
-            // Same back action as the header button, then the default back handling.
+            // Same back action as the header button, which closes the page; the default back
+            // handling only when it is unset.
             CallBack?.Invoke();
-            return base.OnBackButtonPressed();
+            return CallBack != null || base.OnBackButtonPressed();
         }
 
         /// <summary>

@@ -191,6 +191,22 @@ namespace BrideLio.Tests.Jobs
             Assert.Empty(Alertas());
         }
 
+        [Fact]
+        public void TheBackButtonReturnsFromTheNewsPagesToTheMenu()
+        {
+            AbrirNoticias();
+            var menu = (MenuAnteriorVM)app.MainPage.BindingContext;
+
+            Assert.True(Modal(0).SendBackButtonPressed());
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 0);
+            menu.ConfOpcion9.Comando.Execute(null);
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 1);
+            Assert.True(Modal(0).SendBackButtonPressed());
+
+            Esperar(() => app.MainPage.Navigation.ModalStack.Count == 0);
+            Assert.Empty(Alertas());
+        }
+
         // Rules the news jobs rest on.
 
         [Fact]

@@ -140,6 +140,17 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void TheBackButtonReturnsToTheMenu()
+        {
+            var pagina = Abrir("jperez", "Bride2024!");
+
+            Assert.True(pagina.SendBackButtonPressed());
+
+            Esperar(() => Application.Current.MainPage.Navigation.ModalStack.Count == 0);
+            Assert.IsType<MenuAnterior>(Application.Current.MainPage);
+        }
+
+        [Fact]
         public void AStaffUserSeesTheVacanciesWithoutTheApplyButton()
         {
             var pagina = Abrir("rh.mty", "Rh2024$");
