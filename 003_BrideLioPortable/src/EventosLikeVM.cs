@@ -250,15 +250,14 @@ namespace BrideLio.Portable
 
                 ParametrosRepository pRepo2 = new ParametrosRepository();
                 Parametro pNoVisRegular = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisRegular");
-                // Any value other than "S", including null, sets the flag to true. If the
-                // parameter row itself is missing, the dereference throws and the catch below
-                // skips every later step.
-                NoVisRegular = pNoVisRegular.Parametro1 != "S" ? true : false;
+                // Any value other than "S", including null or a missing parameter row, sets the
+                // flag to true.
+                NoVisRegular = pNoVisRegular?.Parametro1 != "S" ? true : false;
 
                 // The variable is reused for the second lookup, so NoVisMalo follows the same rule
                 // as NoVisRegular.
                 pNoVisRegular = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisMalo");
-                NoVisMalo = pNoVisRegular.Parametro1 != "S" ? true : false;
+                NoVisMalo = pNoVisRegular?.Parametro1 != "S" ? true : false;
 
             }
             catch (Exception ex)
