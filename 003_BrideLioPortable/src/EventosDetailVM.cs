@@ -691,7 +691,7 @@ namespace BrideLio.Portable
                     lista.Add("Malo");
                     // "Me gusta" is passed as the destruction button and toggles the rating
                     // through SimplePress. "Cancelar" matches no branch and changes nothing.
-                    string codigo = await Application.Current.MainPage.DisplayActionSheet(eventoImg.Titulo, "Me gusta", "Cancelar", lista.ToArray());
+                    string codigo = await Application.Current.MainPage.DisplayActionSheet(eventoImg.Titulo, "Cancelar", "Me gusta", lista.ToArray());
                     if (codigo == "Me gusta")
                         SimplePress(eventoImg);
                     if (codigo == "Bueno")
