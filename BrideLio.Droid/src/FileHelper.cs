@@ -43,13 +43,13 @@ namespace BrideLio.Droid
             byte[] image = null;
             // The resource name is built from this type's namespace, so the image must be embedded
             // under Resources/drawable. A missing resource gives null.
-            using (var pdfStream = assembly.GetManifestResourceStream($"{typeInfo.Namespace}.Resources.drawable.{fileName}"))
+            using (var imageStream = assembly.GetManifestResourceStream($"{typeInfo.Namespace}.Resources.drawable.{fileName}"))
             {
-                if (pdfStream != null)
+                if (imageStream != null)
                 {
-                    long length = pdfStream.Length;
+                    long length = imageStream.Length;
                     image = new byte[length];
-                    pdfStream.Read(image, 0, (int)length);
+                    imageStream.Read(image, 0, (int)length);
                 }
             }
 
@@ -64,7 +64,7 @@ namespace BrideLio.Droid
         public event EventHandler<DownloadEventArgs> OnFileDownloaded;
         public void DownloadFile(string url, string folder, string fileName, string tipo)
         {
-            var pathToNewFolder = ((Context)Android.App.Application.Context).GetExternalFilesDir(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            var pathToNewFolder = Android.App.Application.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
             try
             {
@@ -107,12 +107,12 @@ namespace BrideLio.Droid
             var file = new Java.IO.File(filepath);
             // The authority must match the FileProvider declared for the app. Without it
             // GetUriForFile throws, and the viewer could not read the file.
-            Android.Net.Uri pdfuri = FileProvider.GetUriForFile(context, App.Pakcage + ".fileprovider", file);
+            Android.Net.Uri fileUri = FileProvider.GetUriForFile(context, App.Pakcage + ".fileprovider", file);
 
-            intent.SetDataAndType(pdfuri, tipo);
+            intent.SetDataAndType(fileUri, tipo);
             // The random value becomes the notification id, so each download gets its own
             // notification instead of replacing the last one. It is also returned to the caller.
-            var requestCode = new Random(System.Environment.TickCount).Next(int.MaxValue);
+            var notificationId = new Random(System.Environment.TickCount).Next(int.MaxValue);
             PendingIntent pendingIntent;
             // From Android 12 (S), a PendingIntent must declare its mutability, so Immutable is
             // added there only.
@@ -144,8 +144,8 @@ namespace BrideLio.Droid
             // Get the notification manager and publish the notification.
             var manager = context.GetSystemService(Context.NotificationService) as NotificationManager;
 
-            manager.Notify(requestCode, notification);
-            return requestCode;
+            manager.Notify(notificationId, notification);
+            return notificationId;
 
         }
 

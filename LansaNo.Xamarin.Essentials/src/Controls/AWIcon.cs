@@ -30,11 +30,4 @@ namespace LansaNo.Xamarin.Essentials.Controls
             return (string)typeof(IconFont).GetField(kind.ToString(), BindingFlags.Public | BindingFlags.Instance)?.GetValue(Catalogue);
         }
     }
-
-    /// <summary>
-    /// The name AboutPage.xaml uses for AWIcon.
-    /// </summary>
-    public class MiroTro : AWIcon
-    {
-    }
 }

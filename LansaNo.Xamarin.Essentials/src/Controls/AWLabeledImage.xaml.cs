@@ -33,8 +33,8 @@ namespace LansaNo.Xamarin.Essentials.Controls
         private static void TextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var cntrl = (AWLabeledImage)bindable;
-            var src = (string)newValue;
-            cntrl.ImageLabel.Text = src;
+            var text = (string)newValue;
+            cntrl.ImageLabel.Text = text;
         }
         
         public string Text
@@ -49,10 +49,10 @@ namespace LansaNo.Xamarin.Essentials.Controls
         private static void CommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var cntrl = (AWLabeledImage)bindable;
-            var src = (Command)newValue;
+            var command = (Command)newValue;
             // The button has no grid row, so it sits in row 0 and catches taps on the picture
             // only, not the caption.
-            cntrl.btnCommand.Command = src;
+            cntrl.btnCommand.Command = command;
         }
         
         

@@ -2355,8 +2355,8 @@ namespace LansaNo.Xamarin.Essentials.Controls
         public string Telegram = "\uF2C6";
         public string Thermometer = "\uF2C7";
         /// <summary>
-        /// Thermometer3 (U+F2C8) comes before Thermometer2 (U+F2C9), and Thermometer1 is not
-        /// defined. A missing suffix in a series does not point to a field elsewhere.
+        /// Thermometer3 (U+F2C8) comes before Thermometer2 (U+F2C9). Thermometer1 is an unrelated
+        /// field far earlier, at U+E98B, so the suffix digits do not form one series.
         /// </summary>
         public string Thermometer3 = "\uF2C8";
         public string Thermometer2 = "\uF2C9";

@@ -496,7 +496,7 @@ namespace LansaNo.Xamarin.Essentials.Controls
         CancelAltFilled,
         CancelCircledOutline,
         /// <summary>
-        /// CancelCircled2_1 and CancelCircled2 (value 58) are different members. The underscore
+        /// CancelCircled2_1 and CancelCircled2 (value 42) are different members. The underscore
         /// keeps the name distinct, and the two do not share a number.
         /// </summary>
         CancelCircled2_1,

@@ -74,10 +74,10 @@ namespace LansaNo.Xamarin.Essentials.Pages
         public static readonly BindableProperty BackButtonCommandProperty =
            BindableProperty.Create("BackButtonCommand", typeof(Command), typeof(LogPage), null, BindingMode.OneWay, null, (x, oldValue, newValue) =>
            {
-               LogPage LogPage = x as LogPage;
+               LogPage page = x as LogPage;
 
-               Command me = (Command)newValue;
-               LogPage.AWTitleVIew.BackButtonCommand = me;
+               Command command = (Command)newValue;
+               page.AWTitleVIew.BackButtonCommand = command;
            });
 
         public Command BackButtonCommand
