@@ -16,8 +16,8 @@ namespace BrideLio.Portable
 
         /// <summary>
         /// Returns the menu settings for one planta. A 2xx body is unpacked by
-        /// Conexion.GetDatosZona, and any other status throws with response.ToString() as the
-        /// message.
+        /// Conexion.GetDatosZona, and any other status throws with "Error de conexión: " followed
+        /// by response.ToString() as the message.
         /// </summary>
         public List<MenuConfig> Obtener(string planta)
         {

@@ -94,11 +94,11 @@ namespace BrideLio.Portable
                 ParametrosRepository repository = new ParametrosRepository();
                 // Title and filter are taken from the category's menu parameter. Filtro must be
                 // set before ActualizarNoticias runs, because the query reads it.
-                Parametro parametro2 = repository.GetParametro(App.DPreferencias.Planta, "Menu", categoria);
-                if (parametro2 != null && parametro2.Codigo != null)
+                Parametro pMenu = repository.GetParametro(App.DPreferencias.Planta, "Menu", categoria);
+                if (pMenu != null && pMenu.Codigo != null)
                 {
-                    Titulo = parametro2.Descripcion;
-                    Filtro = parametro2.Parametro1;
+                    Titulo = pMenu.Descripcion;
+                    Filtro = pMenu.Parametro1;
                 }
 
                 RegresarCommand = new Command(Regresar);

@@ -222,8 +222,7 @@ namespace BrideLio.Portable
         private string CargarImagen()
         {
                 ImgRepository repository = new ImgRepository();
-                string msj = repository.GetUrl("noticias", CurrentItem.Imagen);
-                return msj;
+                return repository.GetUrl("noticias", CurrentItem.Imagen);
         }
 
         /// <summary>

@@ -255,7 +255,7 @@ namespace BrideLio.Portable
                 Id = id;
                 IrMenu = irMenu;
                 Tabview = noticias.tabView;
-                noticias.Appearing += Vacantes_Appearing;
+                noticias.Appearing += Noticias_Appearing;
                 var parametros = new ParametrosRepository();
                 var pMenu = parametros.GetParametro(App.DPreferencias.Planta, "Menu", "Noticias");
                 if (pMenu != null && pMenu.Codigo != null)
@@ -321,7 +321,7 @@ namespace BrideLio.Portable
         /// Handler runs on every appearance. It selects the first tab only the first time, and
         /// after that refreshes the view counts.
         /// </summary>
-        private void Vacantes_Appearing(object sender, EventArgs e)
+        private void Noticias_Appearing(object sender, EventArgs e)
         {
             if (Tab == null)
                 Tab = Tabview.Items.FirstOrDefault();
@@ -352,8 +352,8 @@ namespace BrideLio.Portable
                 var parametros = new ParametrosRepository();
                 ColorN = parametros.GetParametro(App.DPreferencias.Planta, "ColorN");
                 ColorN = ColorN.Where(i => int.TryParse(i.Codigo, out var j)).ToList();
-                var vacantes = new NoticiasRepository();
-                var noticias = vacantes.GetNoticias(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto);
+                var noticiasRepository = new NoticiasRepository();
+                var noticias = noticiasRepository.GetNoticias(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto);
                 int no = 1;
                 int cont = 0;
                 foreach (var item in noticias)
@@ -430,8 +430,8 @@ namespace BrideLio.Portable
             var nViews = new NoticiasViewRepository();
             var viewsN = nViews.GetNoticiasView(App.DPreferencias.Planta, App.DPreferencias.Categoria, App.DPreferencias.Area, App.DPreferencias.Depto, App.DPreferencias.Puesto);
             var NoticiasView = new ObservableCollection<NoticiaView>(viewsN);
-            foreach (var IP in tabs ?? new ObservableCollection<ItemTab>())
-                IP.Datos.ToList().ForEach(i => ((Noticia)i).Vistas = NoticiasView.Count(iv => iv.Id == ((Noticia)i).Id));
+            foreach (var itemTab in tabs ?? new ObservableCollection<ItemTab>())
+                itemTab.Datos.ToList().ForEach(i => ((Noticia)i).Vistas = NoticiasView.Count(iv => iv.Id == ((Noticia)i).Id));
             var repository=new NoticiasRepository();
             // The employee key is the user name when NumeroEmpleado is 0, and the employee number
             // as text otherwise. The same rule is used when a view is recorded in OpenId.
@@ -511,12 +511,12 @@ namespace BrideLio.Portable
                             }
                             else
                                 item.TextoFoto = "";
-                            var a = GC.GetTotalMemory(true);
-                            var ma = a.ToString("#,#");
+                            long mem = GC.GetTotalMemory(true);
+                            string txt = mem.ToString("#,#");
                             // i counts tabs, not pictures, so this flush runs for every item of
-                            // tabs 5, 10 and so on (and of the first tab, where j is 0 but i is
-                            // already 1). Tasks left pending outside those tabs are never waited
-                            // for here.
+                            // tabs 5, 10 and so on (i is already 1 during the first tab, so the
+                            // first tab never flushes). Tasks left pending outside those tabs are
+                            // never waited for here.
                             if (i % 5 == 0)
                             {
                                 GC.Collect();

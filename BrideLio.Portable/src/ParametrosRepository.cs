@@ -99,10 +99,9 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// Returns a single setting. usuarioClave is sent under the JSON key parametroClave, not
-        /// under its own name.
+        /// Returns a single setting: the row of tabla whose code is parametroClave.
         /// </summary>
-        public Parametro GetParametro(string plantaClave, string tabla, string usuarioClave)
+        public Parametro GetParametro(string plantaClave, string tabla, string parametroClave)
         {
             Uri uri = new Uri(Conexion.ObtenerParametro);
 
@@ -111,7 +110,7 @@ namespace BrideLio.Portable
                 { "empresa", App.Empresa },
                 { "plantaClave", plantaClave },
                 { "tabla", tabla },
-                { "parametroClave", usuarioClave }
+                { "parametroClave", parametroClave }
                 
 
             };

@@ -37,7 +37,8 @@ namespace BrideLio.Portable
             StringContent content = new StringContent(parametrosJson, System.Text.Encoding.UTF8, "application/json");
             var response = client.PostAsync(uri, content).Result;
 
-            // A non-2xx status throws with the response text. A success goes through
+            // A non-2xx status throws with the response's status and headers
+            // (HttpResponseMessage.ToString()), not its body. A success goes through
             // Conexion.GetDatosZona.
             if (response.IsSuccessStatusCode)
             {

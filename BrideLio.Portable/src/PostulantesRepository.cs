@@ -37,7 +37,7 @@ namespace BrideLio.Portable
                 { "ep_num", postulante.NumeroEmpleado },
                 { "fecha_apl", postulante.FechaAplicacion },
                 { "comentario", postulante.Comentario },
-                { "estatus", postulante.Estatus == 0 ? "A":"C" }
+                { "estatus", postulante.Estatus == EstatusPostulante.Activo ? "A":"C" }
             };
 
             var parametrosJson = JsonConvert.SerializeObject(parametros);
@@ -78,7 +78,7 @@ namespace BrideLio.Portable
                 { "pta", postulante.Planta },
                 { "vac_id", postulante.VacanteId },
                 { "ep_num", postulante.NumeroEmpleado },
-                { "estatus", postulante.Estatus == 0 ? "A":"C" },
+                { "estatus", postulante.Estatus == EstatusPostulante.Activo ? "A":"C" },
                 { "comentario", postulante.Comentario },
             };
 

@@ -102,7 +102,7 @@ namespace BrideLio.Portable
                 // Control sizes scale with screen area relative to 288000, clamped to 0.75–1.6. A
                 // 480x600 screen gives 1.0, so buttons are 18 and text 20. A 1080x1920 screen
                 // gives 7.2, clamped to 1.6, so buttons are 28.8 and text 32.
-                double rel = (double)App.ScreenHeight * (double)App.ScreenWidth / 288000;
+                double rel = App.ScreenHeight * App.ScreenWidth / 288000;
                 if (rel < 0.75) rel = 0.75;
                 if (rel > 1.6) rel = 1.6;
                 SButon = 18 * rel;

@@ -126,17 +126,17 @@ namespace BrideLio.Portable
             }
         }
 
-        double fSize38;
-        public double FSize38
+        double fSize19;
+        public double FSize19
         {
             get
             {
-                return fSize38;
+                return fSize19;
             }
             set
             {
-                fSize38 = value;
-                OnPropertyChanged("FSize38");
+                fSize19 = value;
+                OnPropertyChanged("FSize19");
             }
         }
 
@@ -186,7 +186,7 @@ namespace BrideLio.Portable
                 SizeSubtitle = sizes * 15;
 
                 Size13 = sizes * 13;
-                FSize38 = sizes * 19;
+                FSize19 = sizes * 19;
 
                 ParametrosRepository repository = new ParametrosRepository();
                 var parametro = repository.GetParametro(App.DPreferencias.Planta, "CONFIG", "FHeight");
@@ -219,7 +219,7 @@ namespace BrideLio.Portable
                 var respuestas = respuestaRepository.GetRespuestas(EncuestaSel.Planta, EncuestaSel.ID, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), App.Now);
                 Preguntas = new ObservableCollection<Pregunta>(respositorioPreguntas.GetPreguntas(EncuestaSel.Planta, EncuestaSel.ID));
                 int count = 1;
-                int iII = 0;
+                int indiceColor = 0;
                 foreach (var item in Preguntas)
                 {
                     item.No = count++;
@@ -228,12 +228,12 @@ namespace BrideLio.Portable
                         // Colors are assigned round-robin from ColorN. If ColorN is empty the
                         // indexer throws, the empty catch swallows it, and the question keeps its
                         // default colors.
-                        var color = ColorN[iII++];
+                        var color = ColorN[indiceColor++];
                         item.TColor = color.Parametro1.ToColor();
                         item.TColor2 = color.Parametro2.ToColor();
                         // Wrap the index after use so the next question starts again at the first
                         // color once the list is exhausted.
-                        if (iII >= ColorN.Count) iII = 0;
+                        if (indiceColor >= ColorN.Count) indiceColor = 0;
                     }
                     catch { }
                     // Alternating row backgrounds: even-numbered questions use ColorTema19, odd
@@ -272,8 +272,7 @@ namespace BrideLio.Portable
             var PreguntasSinContestar = Preguntas.Where(i => (i.EsRespuestaAbierta && string.IsNullOrWhiteSpace(i.RespuestaAbierta)) || (i.EsRespuestaMultiple && !i.RespuestaMultiple1 && !i.RespuestaMultiple2 && !i.RespuestaMultiple3 && !i.RespuestaMultiple4));
             if (PreguntasSinContestar.Count() > 0)
             {
-                string msg = $"Favor de contestar todas las preguntas.";
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alto", msg, "ok");
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alto", "Favor de contestar todas las preguntas.", "ok");
             }
             else
             {
