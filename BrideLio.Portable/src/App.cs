@@ -40,11 +40,11 @@ namespace BrideLio.Portable
         public static ResourceDictionary Diccionario { get; set; }
 
         /// <summary>
-        /// Screen size in device-independent units; ScreenWidth2 is the width in pixels.
+        /// Screen size in device-independent units; ScreenWidthPixels is the width in pixels.
         /// </summary>
         public static double ScreenHeight { get; set; }
         public static double ScreenWidth { get; set; }
-        public static int ScreenWidth2 { get; set; }
+        public static int ScreenWidthPixels { get; set; }
 
         public App()
         {
@@ -62,7 +62,7 @@ namespace BrideLio.Portable
             var pantalla = DeviceDisplay.MainDisplayInfo;
             ScreenHeight = pantalla.Height / pantalla.Density;
             ScreenWidth = pantalla.Width / pantalla.Density;
-            ScreenWidth2 = (int)pantalla.Width;
+            ScreenWidthPixels = (int)pantalla.Width;
 
             try
             {

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace BrideLio.Portable
 {
     /// <summary>
-    /// Календарь событий.
+    /// The appointments (Citas) calendar page.
     /// </summary>
     public partial class Calendario : ContentPage
     {
@@ -51,9 +51,10 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// Loaders of the day views' templates: ih and ij build a special slot (BreakSlot), ii and ik an appointment.
+        /// Loaders of the day views' templates: SpecialSlotLoader and DaySpecialSlotLoader build a special slot
+        /// (BreakSlot), AppointmentLoader and DayAppointmentLoader an appointment.
         /// </summary>
-        private class ih
+        private class SpecialSlotLoader
         {
             internal Calendario root;
             internal object[] parentValues;
@@ -66,11 +67,11 @@ namespace BrideLio.Portable
             }
         }
 
-        private sealed class ij : ih
+        private sealed class DaySpecialSlotLoader : SpecialSlotLoader
         {
         }
 
-        private class ii : ih
+        private class AppointmentLoader : SpecialSlotLoader
         {
             internal override object LoadDataTemplate()
             {
@@ -78,7 +79,7 @@ namespace BrideLio.Portable
             }
         }
 
-        private sealed class ik : ii
+        private sealed class DayAppointmentLoader : AppointmentLoader
         {
         }
     }

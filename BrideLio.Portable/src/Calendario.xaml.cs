@@ -223,12 +223,12 @@ namespace BrideLio.Portable
             multiDayViewSettings.SetBinding(DayViewSettings.TimelineIntervalProperty, "TimelineInterval");
             multiDayViewSettings.SetBinding(MultiDayViewSettings.VisibleDaysProperty, "VisibleDays");
 
-            var multiDaySpecialSlotLoader = new ih { root = this };
+            var multiDaySpecialSlotLoader = new SpecialSlotLoader { root = this };
             var multiDaySpecialSlotTemplate = new DataTemplate(multiDaySpecialSlotLoader.LoadDataTemplate);
             multiDaySpecialSlotLoader.parentValues = new object[] { multiDaySpecialSlotTemplate, multiDayViewSettings, calendar, calendarGrid, contentGrid, mainGrid, overlayGrid, rootGrid, this };
             multiDayViewSettings.SetValue(DayViewSettings.SpecialSlotContentTemplateProperty, multiDaySpecialSlotTemplate);
 
-            var multiDayAppointmentLoader = new ii { root = this };
+            var multiDayAppointmentLoader = new AppointmentLoader { root = this };
             var multiDayAppointmentTemplate = new DataTemplate(multiDayAppointmentLoader.LoadDataTemplate);
             multiDayAppointmentLoader.parentValues = new object[] { multiDayAppointmentTemplate, multiDayViewSettings, calendar, calendarGrid, contentGrid, mainGrid, overlayGrid, rootGrid, this };
             multiDayViewSettings.SetValue(DayViewSettings.AppointmentContentTemplateProperty, multiDayAppointmentTemplate);
@@ -250,12 +250,12 @@ namespace BrideLio.Portable
             dayViewSettings.SetBinding(DayViewSettings.SpecialSlotsSourceProperty, "RestHours", BindingMode.TwoWay);
             dayViewSettings.SetBinding(DayViewSettings.TimelineIntervalProperty, "TimelineInterval");
 
-            var daySpecialSlotLoader = new ij { root = this };
+            var daySpecialSlotLoader = new DaySpecialSlotLoader { root = this };
             var daySpecialSlotTemplate = new DataTemplate(daySpecialSlotLoader.LoadDataTemplate);
             daySpecialSlotLoader.parentValues = new object[] { daySpecialSlotTemplate, dayViewSettings, calendar, calendarGrid, contentGrid, mainGrid, overlayGrid, rootGrid, this };
             dayViewSettings.SetValue(DayViewSettings.SpecialSlotContentTemplateProperty, daySpecialSlotTemplate);
 
-            var dayAppointmentLoader = new ik { root = this };
+            var dayAppointmentLoader = new DayAppointmentLoader { root = this };
             var dayAppointmentTemplate = new DataTemplate(dayAppointmentLoader.LoadDataTemplate);
             dayAppointmentLoader.parentValues = new object[] { dayAppointmentTemplate, dayViewSettings, calendar, calendarGrid, contentGrid, mainGrid, overlayGrid, rootGrid, this };
             dayViewSettings.SetValue(DayViewSettings.AppointmentContentTemplateProperty, dayAppointmentTemplate);

@@ -579,8 +579,8 @@ namespace BrideLio.Portable
                 // then on is loaded. The time of day is kept.
                 DateTime inicio = new DateTimeOffset(App.Now).DateTime;
                 inicio = inicio.AddDays((inicio.Day - 1) * -1);
-                var cita = citas.Obtener(App.DPreferencias.Planta, aSecionada.Clave, inicio);
-                foreach(var app in cita)
+                var citasUsuario = citas.Obtener(App.DPreferencias.Planta, aSecionada.Clave, inicio);
+                foreach(var cita in citasUsuario)
                 {
                     // NumeroEmpleado 0 marks a staff member, who sees every appointment with its
                     // name. An employee sees only their own appointments; other people's bookings
@@ -589,28 +589,28 @@ namespace BrideLio.Portable
                     {
                         appointments.Add(new AppointmentExt()
                         {
-                            Title = app.Nombre,
-                            Detail =app.Nota,
-                            StartDate = app.Inicio,
-                            EndDate = app.Inicio.AddMinutes(app.Duracion),
-                            Color = app.Estatus == EstatusCita.Activo ? Color.Green : app.Estatus == EstatusCita.Espera ? Color.DarkGoldenrod : Color.Red,
-                            Estatus =app.Estatus,
-                            NumeroEmpleado = app.NumeroEmpleado
+                            Title = cita.Nombre,
+                            Detail =cita.Nota,
+                            StartDate = cita.Inicio,
+                            EndDate = cita.Inicio.AddMinutes(cita.Duracion),
+                            Color = cita.Estatus == EstatusCita.Activo ? Color.Green : cita.Estatus == EstatusCita.Espera ? Color.DarkGoldenrod : Color.Red,
+                            Estatus =cita.Estatus,
+                            NumeroEmpleado = cita.NumeroEmpleado
                         });
                     }
                     else
                     {
-                        if (app.NumeroEmpleado == App.DPreferencias.NumeroEmpleado)
+                        if (cita.NumeroEmpleado == App.DPreferencias.NumeroEmpleado)
                         {
                             appointments.Add(new AppointmentExt()
                             {
                                 Title = "Cita",
-                                Detail = app.Nota,
-                                StartDate = app.Inicio,
-                                EndDate = app.Inicio.AddMinutes(app.Duracion),
-                                Color = app.Estatus == EstatusCita.Activo ? Color.Green : app.Estatus == EstatusCita.Espera ? Color.DarkGoldenrod : Color.Red,
-                                Estatus = app.Estatus,
-                                NumeroEmpleado = app.NumeroEmpleado
+                                Detail = cita.Nota,
+                                StartDate = cita.Inicio,
+                                EndDate = cita.Inicio.AddMinutes(cita.Duracion),
+                                Color = cita.Estatus == EstatusCita.Activo ? Color.Green : cita.Estatus == EstatusCita.Espera ? Color.DarkGoldenrod : Color.Red,
+                                Estatus = cita.Estatus,
+                                NumeroEmpleado = cita.NumeroEmpleado
                             });
                         }
                         else
@@ -619,8 +619,8 @@ namespace BrideLio.Portable
                                 new BreakSlot()
                                 {
                                     IsReadOnly = true,
-                                    StartDate = app.Inicio,
-                                    EndDate = app.Inicio.AddMinutes(app.Duracion),
+                                    StartDate = cita.Inicio,
+                                    EndDate = cita.Inicio.AddMinutes(cita.Duracion),
                                     Title = "Reservado",
                                     Fondo = Color.OrangeRed
                                 });

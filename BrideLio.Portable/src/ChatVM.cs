@@ -104,24 +104,24 @@ namespace BrideLio.Portable
 
 				// Margins scale linearly with screen height against a 1280 reference. At a height
 				// of 640 the menu offset is -125.
-				MarginMenu = new Thickness(0, (double)((App.ScreenHeight * -250) / 1280), 0, 0);
-				MarginLogo = new Thickness(0, (double)((App.ScreenHeight * 20) / 1280), 0, (double)((App.ScreenHeight * 40) / 1280));
-				MarginSombra = new Thickness((double)((App.ScreenHeight * 20) / 1280), (double)((App.ScreenHeight * 35) / 1280), 0, (double)((App.ScreenHeight * 50) / 1280));
+				MarginMenu = new Thickness(0, (App.ScreenHeight * -250) / 1280, 0, 0);
+				MarginLogo = new Thickness(0, (App.ScreenHeight * 20) / 1280, 0, (App.ScreenHeight * 40) / 1280);
+				MarginSombra = new Thickness((App.ScreenHeight * 20) / 1280, (App.ScreenHeight * 35) / 1280, 0, (App.ScreenHeight * 50) / 1280);
 
 				// The font scale is screen area over 288000, clamped to 0.75..1.60. For example,
 				// 720x400 gives 1.0 and a body size of 16. 1280x720 gives 3.2, which clamps to 1.6
 				// and a body size of 25.6.
-				var a = App.ScreenHeight * App.ScreenWidth / 288000.0;
+				var factor = App.ScreenHeight * App.ScreenWidth / 288000.0;
 
-				if (a < .75)
-					a = .75;
-				if (a > 1.60)
-					a = 1.60;
+				if (factor < .75)
+					factor = .75;
+				if (factor > 1.60)
+					factor = 1.60;
 
-				SizeBody = a * 16;
-				SizeSmall = a * 11.5;
-				SizeTitle = a * 24;
-				SizeSubtitle = a * 15;
+				SizeBody = factor * 16;
+				SizeSmall = factor * 11.5;
+				SizeTitle = factor * 24;
+				SizeSubtitle = factor * 15;
 
 				// This runs last because OpenChat needs Usuarios, ListaChat and the commands to be
 				// set already.
@@ -236,10 +236,10 @@ namespace BrideLio.Portable
 		{
 			try
 			{
-				var eArgs = celda as ViewCell;
-				ExtAuthor item = (ExtAuthor)eArgs.View.BindingContext;
+				var viewCell = celda as ViewCell;
+				ExtAuthor item = (ExtAuthor)viewCell.View.BindingContext;
 				OpenChat(item);
-				eArgs.ForceUpdateSize();
+				viewCell.ForceUpdateSize();
 			}
 			catch (Exception error)
 			{
@@ -392,8 +392,7 @@ namespace BrideLio.Portable
 					// saved bytes.
 					Me.ProfileImageSource = ImageSource.FromStream(() => 
 					{
-						Stream astream = new MemoryStream(App.DPreferencias.Avatar);
-						return astream;
+						return new MemoryStream(App.DPreferencias.Avatar);
 					});
 				}
 			}

@@ -64,20 +64,20 @@ namespace BrideLio.Portable
 				CerrarCommand = new Command(Cerrar);
 				TapCommand = new Command(Tap);
 
-				MarginMenu = new Thickness(0, (double)((App.ScreenHeight * -250) / 1280), 0, 0);
-				MarginLogo = new Thickness(0, (double)((App.ScreenHeight * 20) / 1280), 0, (double)((App.ScreenHeight * 40) / 1280));
-				MarginSombra = new Thickness((double)((App.ScreenHeight * 20) / 1280), (double)((App.ScreenHeight * 35) / 1280), 0, (double)((App.ScreenHeight * 50) / 1280));
-				var a = App.ScreenHeight * App.ScreenWidth / 288000.0;
+				MarginMenu = new Thickness(0, (App.ScreenHeight * -250) / 1280, 0, 0);
+				MarginLogo = new Thickness(0, (App.ScreenHeight * 20) / 1280, 0, (App.ScreenHeight * 40) / 1280);
+				MarginSombra = new Thickness((App.ScreenHeight * 20) / 1280, (App.ScreenHeight * 35) / 1280, 0, (App.ScreenHeight * 50) / 1280);
+				var factor = App.ScreenHeight * App.ScreenWidth / 288000.0;
 
-				if (a < .75)
-					a = .75;
-				if (a > 1.60)
-					a = 1.60;
+				if (factor < .75)
+					factor = .75;
+				if (factor > 1.60)
+					factor = 1.60;
 
-				SizeBody = a * 16;
-				SizeSmall = a * 11.5;
-				SizeTitle = a * 24;
-				SizeSubtitle = a * 15;
+				SizeBody = factor * 16;
+				SizeSmall = factor * 11.5;
+				SizeTitle = factor * 24;
+				SizeSubtitle = factor * 15;
 			}
             catch (Exception error)
             {
@@ -116,10 +116,10 @@ namespace BrideLio.Portable
 		{
 			try
 			{
-				var eArgs = celda as ViewCell;
-				ExtAuthor item = (ExtAuthor)eArgs.View.BindingContext;
+				var viewCell = celda as ViewCell;
+				ExtAuthor item = (ExtAuthor)viewCell.View.BindingContext;
 				OpenCalendario(item);
-				eArgs.ForceUpdateSize();
+				viewCell.ForceUpdateSize();
 			}
 			catch (Exception error)
 			{

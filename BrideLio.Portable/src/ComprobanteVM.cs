@@ -270,16 +270,16 @@ namespace BrideLio.Portable
 
                 // Same clamped area scale as the survey list: the result is kept between 0.75 and
                 // 1.6 before the sizes are multiplied.
-                double height = (App.ScreenHeight * App.ScreenWidth) / 288000d;
-                if (height < 0.75) height = 0.75;
-                if (height > 1.6) height = 1.6;
-                SizeBody = height * 16;
-                SizeSmall = height * 11.5;
-                SizeTitle = height * 28;
-                SizeSubtitle = height * 15;
-                Size19 = height * 17;
-                Size39 = height * 37;
-                Size24 = height * 21;
+                double factor = (App.ScreenHeight * App.ScreenWidth) / 288000d;
+                if (factor < 0.75) factor = 0.75;
+                if (factor > 1.6) factor = 1.6;
+                SizeBody = factor * 16;
+                SizeSmall = factor * 11.5;
+                SizeTitle = factor * 28;
+                SizeSubtitle = factor * 15;
+                Size19 = factor * 17;
+                Size39 = factor * 37;
+                Size24 = factor * 21;
                 // The QR payload is four space-separated fields: company, plant, survey ID and
                 // user identifier. A value containing a space makes the fields ambiguous.
                 QR = App.Empresa + " " + App.DPreferencias.Planta + " " + encuesta.ID.ToString() + " " + Numero;

@@ -8,7 +8,7 @@ using Xamarin.Essentials;
 namespace BrideLio.Portable
 {
     /// <summary>
-    /// Staff document calls. Each posts App.Empresa plus its arguments and blocks until the server
+    /// Employee document calls. Each posts App.Empresa plus its arguments and blocks until the server
     /// answers.
     /// </summary>
     public class DocumentosRepository

@@ -34,18 +34,18 @@ namespace BrideLio.Portable
                 };
                 Grid.SetColumn(grid, 0);
 
-                Label encIcon = new Label
+                Label nuevasLabel = new Label
                 {
                     Margin = new Thickness(5, 0, 0, 0),
                     VerticalTextAlignment = TextAlignment.Center,
                     IsVisible = false,
                 };
-                Grid.SetColumn(encIcon, 0);
+                Grid.SetColumn(nuevasLabel, 0);
 
                 // Binds to the page's own BindingContext, not the tab item's, so every header
                 // reads the same new-survey count whatever tab it belongs to.
-                encIcon.SetBinding(Label.TextProperty, new Binding("BindingContext.SNuevas", source: this));
-                encIcon.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
+                nuevasLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.SNuevas", source: this));
+                nuevasLabel.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
                 Setter visibleSetter = new Setter { Property = VisualElement.IsVisibleProperty, Value = true, };
                 // The trigger compares HeaderText with the literal "Todas", so renaming that tab's
                 // title silently stops the count from showing.
@@ -55,35 +55,35 @@ namespace BrideLio.Portable
                     Value = "Todas"
                 };
                 dataTrigger1.Setters.Add(visibleSetter);
-                encIcon.Triggers.Add(dataTrigger1);
+                nuevasLabel.Triggers.Add(dataTrigger1);
 
 
-                grid.Children.Add(encIcon);
+                grid.Children.Add(nuevasLabel);
 
-                Label label22 = new Label
+                Label tituloLabel = new Label
                 {
                     HorizontalOptions = LayoutOptions.Center,
                 };
-                Grid.SetColumn(label22, 1);
-                label22.SetBinding(Label.TextProperty, new Binding("HeaderText"));
-                label22.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
-                label22.TextTransform = TextTransform.Uppercase;
-                label22.VerticalOptions = LayoutOptions.Center;
-                grid.Children.Add(label22);
+                Grid.SetColumn(tituloLabel, 1);
+                tituloLabel.SetBinding(Label.TextProperty, new Binding("HeaderText"));
+                tituloLabel.SetDynamicResource(Label.TextColorProperty, "ColorTema17");
+                tituloLabel.TextTransform = TextTransform.Uppercase;
+                tituloLabel.VerticalOptions = LayoutOptions.Center;
+                grid.Children.Add(tituloLabel);
 
-                Telerik.XamarinForms.Primitives.RadBorder rBorder1 = new Telerik.XamarinForms.Primitives.RadBorder
+                Telerik.XamarinForms.Primitives.RadBorder subrayado = new Telerik.XamarinForms.Primitives.RadBorder
                 {
                     BorderThickness = new Thickness(2),
                 };
                 // Sits in the Auto-height second row under the title column only, so the underline
                 // spans the title and not the count.
-                Grid.SetRow(rBorder1, 1);
-                Grid.SetColumn(rBorder1, 1);
-                rBorder1.SetDynamicResource(Telerik.XamarinForms.Primitives.RadBorder.BorderColorProperty, "ColorTema17");
+                Grid.SetRow(subrayado, 1);
+                Grid.SetColumn(subrayado, 1);
+                subrayado.SetDynamicResource(Telerik.XamarinForms.Primitives.RadBorder.BorderColorProperty, "ColorTema17");
                 // TemplateBinding reads IsSelected from the templated tab header, so the underline
                 // follows selection without any handler code.
-                rBorder1.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("IsSelected"));
-                grid.Children.Add(rBorder1);
+                subrayado.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("IsSelected"));
+                grid.Children.Add(subrayado);
 
                 return grid;
             });

@@ -6,7 +6,7 @@ namespace BrideLio.Portable
 {
     public partial class Encuestas : Xamarin.Forms.ContentPage
     {
-        private sealed partial class iq
+        private sealed partial class TabContentTemplate
         {
             internal object[] parentValues;
             internal Encuestas root;
@@ -53,7 +53,7 @@ namespace BrideLio.Portable
                 list.SetBinding(ListView.SelectedItemProperty, "Seleccion", BindingMode.TwoWay);
 
                 var itemTemplate = new DataTemplate();
-                var cellTemplate = new ir();
+                var cellTemplate = new SurveyCellTemplate();
                 // The nested template's parentValues hold this level's item template, list and
                 // grid in slots 0 to 2, followed by every value inherited from the enclosing
                 // levels.
@@ -74,7 +74,7 @@ namespace BrideLio.Portable
                 return grid;
             }
 
-            internal sealed partial class ir
+            internal sealed partial class SurveyCellTemplate
             {
                 internal object[] parentValues;
                 internal Encuestas root;

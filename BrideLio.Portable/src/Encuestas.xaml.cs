@@ -5,7 +5,7 @@ using System.Linq;
 using System.Diagnostics;
 
 /* NO MOVER O ELIMINAR ESTAS LIBRERIAS O ARCHIVOS */
-#if false // another program's survey page (BrideLioAzure, Tool, oPreguntasEncuestaBloque): only InitializeComponent is built
+#if false // another program's survey page (BrideLioAzure, Tool, oPreguntasEncuestaBloque): only InitializeComponent and the fields that fit are built
 using BrideLioAzure.Datos;
 using BrideLioAzure.Datos.Base;
 using BrideLioAzure.Datos.Implementaciones;
@@ -94,7 +94,7 @@ namespace BrideLio.Portable
             NameScope.SetNameScope(this, nameScope);
             ((INameScope)nameScope).RegisterName("EncuestasPage", this);
             var navHeaderTemplate = CreateHeaderTemplate();
-            var navContentTemplate = new ControlTemplate(new iq { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var navContentTemplate = new ControlTemplate(new TabContentTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             Resources = new ResourceDictionary
             {
                 { "navHeaderTemplate", navHeaderTemplate },
@@ -1087,7 +1087,7 @@ namespace BrideLio.Portable
             }
         }
         #endregion
-        private bool flagcheckSelected = false; // bugs PI48527 y PI48676
+        private bool flagcheckSelected = false;
         #region -- METODOS --
 
 

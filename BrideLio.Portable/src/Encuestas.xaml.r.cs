@@ -6,9 +6,9 @@ namespace BrideLio.Portable
 {
     public partial class Encuestas : ContentPage
     {
-        private sealed partial class iq
+        private sealed partial class TabContentTemplate
         {
-            internal sealed partial class ir
+            internal sealed partial class SurveyCellTemplate
             {
                 /// <summary>
                 /// Builds one survey card per list item; item-level bindings (Titulo, BColor,

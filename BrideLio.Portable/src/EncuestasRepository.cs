@@ -56,14 +56,7 @@ namespace BrideLio.Portable
 
                     // The receipt is shown only when both flags are "S". For example, Categoria
                     // "S" with Aprobacion "N" hides it, and so does any unanswered survey.
-                    if (i.Aprobacion == "S" && i.EsContestada)
-                    {
-                        i.IsVisibleComprobante = true;
-                    }
-                    else
-                    {
-                        i.IsVisibleComprobante = false;
-                    }
+                    i.IsVisibleComprobante = i.Aprobacion == "S" && i.EsContestada;
                 });
 
                 return datos;

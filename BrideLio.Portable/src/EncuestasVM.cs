@@ -301,9 +301,9 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// The preference save, the title and note lookups, and the data load all happen before the
-        /// commands are assigned. If anything throws first, the catch leaves RegresarCommand,
-        /// TapCommand and ComprobanteCommand null.
+        /// The preference save and the title and note lookups happen before the commands are
+        /// assigned; if one of them throws, the catch leaves RegresarCommand, TapCommand and
+        /// ComprobanteCommand null. Actualizar reports its own errors, so a failed data load does not.
         /// </summary>
         public EncuestasVM(Encuestas encuestas, string id)
         {
@@ -318,9 +318,9 @@ namespace BrideLio.Portable
                 if (p != null && p.Codigo != null)
                     Titulo = p.Descripcion;
 
-                Parametro h = parametrosRepository.GetParametro(App.DPreferencias.Planta, "Encuestas", "Nota");
-                if (h != null && h.Codigo != null)
-                    Nota = h.Descripcion;
+                Parametro pNota = parametrosRepository.GetParametro(App.DPreferencias.Planta, "Encuestas", "Nota");
+                if (pNota != null && pNota.Codigo != null)
+                    Nota = pNota.Descripcion;
 
                 // Subscribing to Appearing makes the unanswered count refresh every time the page
                 // comes back into view, for example after a modal survey closes.
@@ -334,22 +334,22 @@ namespace BrideLio.Portable
                 // Scale factor based on screen area relative to 288000 (for example 360x800),
                 // clamped to 0.75..1.6. A 720x1600 screen gives 4.0, which is clamped to 1.6, so
                 // SizeBody becomes 25.6.
-                double height = (App.ScreenHeight * App.ScreenWidth) / 288000d;
-                // Button height scales with screen height only, relative to 800 and clamped the
+                double factor = (App.ScreenHeight * App.ScreenWidth) / 288000d;
+                // Button factor scales with screen factor only, relative to 800 and clamped the
                 // same way. A screen 1000 high gives 1.25, so HButon becomes 21.25.
-                double height2 = App.ScreenHeight / 800;
-                if (height < 0.75) height = 0.75;
-                if (height > 1.6) height = 1.6;
-                if (height2 < 0.75) height2 = 0.75;
-                if (height2 > 1.6) height2 = 1.6;
-                SizeBody = height * 16;
-                SizeSmall = height * 11.5;
-                SizeTitle = height * 20;
-                SizeSubtitle = height * 12;
-                Size13 = height * 10.5;
-                Size12 = height * 13;
-                FSize30 = height * 30;
-                HButon = height2 * 17;
+                double factorAltura = App.ScreenHeight / 800;
+                if (factor < 0.75) factor = 0.75;
+                if (factor > 1.6) factor = 1.6;
+                if (factorAltura < 0.75) factorAltura = 0.75;
+                if (factorAltura > 1.6) factorAltura = 1.6;
+                SizeBody = factor * 16;
+                SizeSmall = factor * 11.5;
+                SizeTitle = factor * 20;
+                SizeSubtitle = factor * 12;
+                Size13 = factor * 10.5;
+                Size12 = factor * 13;
+                FSize30 = factor * 30;
+                HButon = factorAltura * 17;
 
                 List<Parametro> pars = parametrosRepository.GetParametro(App.DPreferencias.Planta, "CONFIG");
                 Parametro p1 = pars.FirstOrDefault(i => i.Codigo?.ToUpper() == "FHeight".ToUpper());
@@ -491,9 +491,9 @@ namespace BrideLio.Portable
 
                 foreach (var item in encuestas)
                 {
-                    foreach (var items in Tabs)
+                    foreach (var itemTab in Tabs)
                     {
-                        Encuesta e = (Encuesta)items.Datos.FirstOrDefault(i => (i as Encuesta).ID == item.ID);
+                        Encuesta e = (Encuesta)itemTab.Datos.FirstOrDefault(i => (i as Encuesta).ID == item.ID);
                         if (e != null)
                         {
                             e.EsContestada = item.EsContestada;

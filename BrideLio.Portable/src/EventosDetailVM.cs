@@ -444,7 +444,7 @@ namespace BrideLio.Portable
                             // get their own task.
                             if (first)
                             {
-                                Imagen imDatos = repository.GetImagensForSize(imagen, App.ScreenWidth2, 50000);
+                                Imagen imDatos = repository.GetImagensForSize(imagen, App.ScreenWidthPixels, 50000);
                                 item.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imDatos.Datos));
                                 item.IsVisibleCargando = false;
                                 first = false;
@@ -453,7 +453,7 @@ namespace BrideLio.Portable
                             {
                                 tasks.Add(Task.Factory.StartNew(() =>
                                 {
-                                    Imagen imDatos = repository.GetImagensForSize(imagen, App.ScreenWidth2, 50000);
+                                    Imagen imDatos = repository.GetImagensForSize(imagen, App.ScreenWidthPixels, 50000);
 
                                     item.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imDatos.Datos));
                                     item.IsVisibleCargando = false;
