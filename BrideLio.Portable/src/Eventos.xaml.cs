@@ -27,8 +27,8 @@ namespace BrideLio.Portable
 
         protected override bool OnBackButtonPressed()
         {
-            // Runs the view model's return action before the base handler closes the page. If
-            // CallBack is cleared or never set, the page still closes normally.
+            // Runs the view model's return action, which closes the detail or the page itself, so
+            // the base handler runs only when CallBack is cleared or never set.
             CallBack?.Invoke();
             return CallBack != null || base.OnBackButtonPressed();
         }

@@ -24,8 +24,8 @@ namespace BrideLio.Portable
         {
             var uri = new Uri(Conexion.ObtenerEventoClick);
 
-            // These are the same filter keys as the survey list, but numEmpleado is sent as a
-            // string and comes before fecha.
+            // These are the same filter keys as the survey list, with numEmpleado placed before
+            // fecha.
             var lista = new Dictionary<string, object>()
             {
                 { "empresa", App.Empresa },

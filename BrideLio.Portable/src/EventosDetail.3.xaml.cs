@@ -22,7 +22,8 @@ namespace BrideLio.Portable
             // page's name scope once the XAML has been applied.
             global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(((Xamarin.Forms.ContentPage)(this)), typeof(EventosDetail));
             EventosDetailPage = global::Xamarin.Forms.NameScopeExtensions.FindByName<Xamarin.Forms.ContentPage>(((Xamarin.Forms.Element)(this)), "EventosDetailPage");
-            // Gives null if the layout has no element named "Lista" or it is not a ListView.
+            // Gives null if the layout has no element named "Lista"; an element of another type
+            // makes the cast throw.
             Lista = global::Xamarin.Forms.NameScopeExtensions.FindByName<Xamarin.Forms.ListView>(((Xamarin.Forms.Element)(this)), "Lista");
         }
     }

@@ -341,7 +341,7 @@ namespace BrideLio.Portable
         /// <summary>
         /// Cell content binds to the item it shows. This binding instead targets the named page
         /// element, so paths beginning with "BindingContext." reach the page's
-        /// EventosDetailViewModel, which holds the commands, font sizes and totals.
+        /// EventosDetailVM, which holds the commands, font sizes and totals.
         /// </summary>
         private Binding PageBinding(string path)
         {

@@ -13,8 +13,8 @@ namespace BrideLio.Portable {
         }
 
         private void Image_SizeChanged(object sender, System.EventArgs e) {
-            // Climbs five fixed parent levels to reach the row's ViewCell; changing the nesting of
-            // the row's XAML template breaks this cast.
+            // Climbs five fixed parent levels to reach the row's ViewCell; changing the nesting
+            // built by CreateImageCell breaks this cast.
             var cell = ((sender as Image).Parent.Parent.Parent.Parent.Parent as ViewCell);
             // Rows size once on creation, so without this a loaded image stays cropped to the
             // initial row height.

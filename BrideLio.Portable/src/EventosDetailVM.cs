@@ -262,13 +262,12 @@ namespace BrideLio.Portable
                 SizeLetra = (int)(App.ScreenHeight * 35) / 1280;
                 // This width grows as the screen shrinks. A height of 1280 gives 0.1*, and a
                 // height of 640 gives 0.2*.
-                double size = (1280.0 / App.ScreenHeight) * 0.1;
-                Ancho = new GridLength(size, GridUnitType.Star);
-                // Offsets scale with height and are computed as whole numbers. A height of 1280
+                Ancho = new GridLength((1280.0 / App.ScreenHeight) * 0.1, GridUnitType.Star);
+                // Offsets scale with height. A height of 1280
                 // gives a left offset of 5 and top and bottom offsets of -275.
                 MarginRegresar = new Thickness(App.ScreenHeight * 5 / 1280 , App.ScreenHeight * -275 / 1280, 0, App.ScreenHeight * -275 / 1280);
                 // PaginaImagenes must already be set, because it is the divisor. With 25 images at
-                // 10 per page this gives 25 / 10 + 1 = 3. A page size of 0 throws here, so the
+                // 10 per page this gives (25 - 1) / 10 + 1 = 3. A page size of 0 throws here, so the
                 // catch skips the font sizes and footer below.
                 TotalPaginas = (totalImagenes - 1) / PaginaImagenes + 1;
                 Pagina = 1;
@@ -276,14 +275,14 @@ namespace BrideLio.Portable
                 // The scale factor is screen area relative to 720 × 400, clamped to 0.75–1.60. A
                 // 720 × 400 screen gives 1.0, so the body text is 16. A 1280 × 720 screen gives
                 // 3.2, clamped to 1.60, so the body text is 25.6.
-                var height = App.ScreenHeight * App.ScreenWidth / (720d * 400);
-                if (height < 0.75) height = 0.75;
-                if (height > 1.60) height = 1.60;
-                SizeBody = height * 16;
-                SizeSmall = height * 11.5;
-                SizeTitle = height * 24;
-                SizeSubtitle = height * 15;
-                FSize18 = height * 18;
+                var escala = App.ScreenHeight * App.ScreenWidth / (720d * 400);
+                if (escala < 0.75) escala = 0.75;
+                if (escala > 1.60) escala = 1.60;
+                SizeBody = escala * 16;
+                SizeSmall = escala * 11.5;
+                SizeTitle = escala * 24;
+                SizeSubtitle = escala * 15;
+                FSize18 = escala * 18;
 
 
                 ParametrosRepository p = new ParametrosRepository();
@@ -337,7 +336,7 @@ namespace BrideLio.Portable
         {
             try
             {
-                EventoImgBin eventoImgBin = eventoImgBins.FirstOrDefault(i => i.IsVisibleImage == true);
+                EventoImgBin eventoImgBin = eventoImgBins.FirstOrDefault(i => i.IsVisibleImage);
                 // Null-conditional comparisons are false when no visible image exists. An empty
                 // page therefore leaves both arrow flags unchanged.
                 if (eventoImgBin?.Row == 1)
@@ -401,13 +400,13 @@ namespace BrideLio.Portable
                 await Task.Run(() => { 
                 IsBusy = true;
                 EventosImgBinRepository r = new EventosImgBinRepository();
-                EventoImgBin eventoImgBin = EventosImg.FirstOrDefault(i => i.IsVisibleImage == true);
+                EventoImgBin eventoImgBin = EventosImg.FirstOrDefault(i => i.IsVisibleImage);
                 if (eventoImgBin != null)
                 {
                     // The previous page ends one row before the first visible image. With a first
                     // visible row of 11 and a page size of 10, rows 1 to 10 are requested.
-                    int numFrom = eventoImgBin.Row - 1;
-                    List<EventoImgBin> eventoImgBins = r.GetEventosImgBinRango(eventoGeneral.Planta, eventoGeneral.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, numFrom - (PaginaImagenes - 1), numFrom);
+                    int numHasta = eventoImgBin.Row - 1;
+                    List<EventoImgBin> eventoImgBins = r.GetEventosImgBinRango(eventoGeneral.Planta, eventoGeneral.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, numHasta - (PaginaImagenes - 1), numHasta);
                     CargarPagina(eventoImgBins);
                     Pagina -= 1;
                     IsBusy = false;
@@ -461,7 +460,7 @@ namespace BrideLio.Portable
                             }
                         }
                         var memoria = GC.GetTotalMemory(true);
-                        var ss = memoria.ToString("#,#");
+                        var txt = memoria.ToString("#,#");
                         // Every fifth item, counting items with and without a URL, blocks until
                         // the queued downloads finish. This caps parallel downloads at about five.
                         // Tasks queued after the last multiple of five are never waited on.
@@ -528,8 +527,8 @@ namespace BrideLio.Portable
                     Malo = vistas.Count(i => i.Vista == 3),
                     Total = vistas.Count()
                 };
-                EventosLike eventosDetail = new EventosLike(vistas, EventoVista);
-                await Application.Current.MainPage.Navigation.PushModalAsync(eventosDetail);
+                EventosLike eventosLike = new EventosLike(vistas, EventoVista);
+                await Application.Current.MainPage.Navigation.PushModalAsync(eventosLike);
             }
             catch (Exception ex)
             {
@@ -712,11 +711,11 @@ namespace BrideLio.Portable
             }
         }
 
-        private void SimplePress(object id)
+        private void SimplePress(object celda)
         {
             try
             {
-                EventoImgBin eventoImg = (EventoImgBin)id;
+                EventoImgBin eventoImg = (EventoImgBin)celda;
                 if (eventoImg == null)
                     return;
                 EventoImgBin evento = EventosImg.FirstOrDefault(i => i.Id == eventoImg.Id && i.IsVisibleImage == eventoImg.IsVisibleImage);
@@ -724,9 +723,9 @@ namespace BrideLio.Portable
                     return;
                 // Any existing rating clears to 0. No rating becomes 1 (Bueno).
                 if (evento.Seleccion > 0)
-                    SetImage(id, 0);
+                    SetImage(celda, 0);
                 else
-                    SetImage(id, 1);
+                    SetImage(celda, 1);
             }
             catch (Exception ex)
             {

@@ -23,12 +23,12 @@ namespace BrideLio.Portable
     public partial class EventosImagen : ContentPage
     {
         /// <summary>
-        /// Code-behind for the page declared in EventosImagen.xaml; the carousel is marked public
+        /// Code-behind for the page declared in EventosImagen.2.xaml; the carousel is marked public
         /// there, so other classes can set its items from outside this page.
         /// </summary>
         public EventosImagen()
         {
-            // Must run before any access to walletCarousel, because that field stays null until
+            // Must run before any access to imagenesCarousel, because that field stays null until
             // the XAML is loaded here.
             InitializeComponent();
         }

@@ -374,7 +374,8 @@ namespace BrideLio.Portable {
             }
             
             /// <summary>
-            /// Same 40x40 icon as the inline "Bueno" image, except for its vertical placement.
+            /// Same 40x40 icon as the inline "Bueno" image, except for its horizontal and vertical
+            /// placement.
             /// </summary>
             private static Image ImagenReaccion(string source) {
                 return new Image {

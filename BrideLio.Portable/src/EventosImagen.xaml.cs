@@ -10,13 +10,14 @@ namespace BrideLio.Portable
     public partial class EventosImagen : ContentPage
     {
         /// <summary>
-        /// Code-behind only builds the XAML; header, carousel and busy state come from bindings.
+        /// Code-behind builds the XAML and sets the carousel's item template (CeldaTemplate);
+        /// header, carousel items and busy state come from bindings.
         /// </summary>
         public EventosImagen(int eventoId, int id, int totalFotos, string titulo, System.Action callBack)
         {
-            // Must run first so named elements like walletCarousel exist.
+            // Must run first so named elements like imagenesCarousel exist.
             InitializeComponent();
-            walletCarousel.ItemTemplate = new DataTemplate(new CeldaTemplate { root = this }.LoadDataTemplate);
+            imagenesCarousel.ItemTemplate = new DataTemplate(new CeldaTemplate { root = this }.LoadDataTemplate);
             BindingContext = new EventosImagenVM(eventoId, id, totalFotos, titulo, callBack);
         }
     }

@@ -107,7 +107,7 @@ namespace BrideLio.Portable
                 // Scale factor is screen area over 288000, clamped to 0.8–1.6. A 720×400 screen
                 // gives 1.0, so body text is 16. A 1080×1920 screen gives 7.2, which clamps to
                 // 1.6, so body text is 25.6.
-                var size = ((double)App.ScreenHeight * (double)App.ScreenWidth) / 288000;
+                var size = (App.ScreenHeight * App.ScreenWidth) / 288000;
                 if (size < 0.8)
                     size = 0.8;
                 if (size > 1.6)

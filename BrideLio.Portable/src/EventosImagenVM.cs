@@ -247,14 +247,14 @@ namespace BrideLio.Portable
                 SizeSubtitle = scale*15;
                 FSize18 = scale*18;
                 ParametrosRepository repoParam = new ParametrosRepository();
-                Parametro tiempo = repoParam.GetParametro(App.DPreferencias.Planta,"CONFIG", "FHeight");
+                Parametro fHeight = repoParam.GetParametro(App.DPreferencias.Planta,"CONFIG", "FHeight");
                 // The footer height is overridden only when the FHeight parameter exists with a
                 // non-blank Codigo and Parametro3 >= 0. Otherwise the 0.32 star default stays.
-                if (tiempo != null && !string.IsNullOrWhiteSpace(tiempo.Codigo))
+                if (fHeight != null && !string.IsNullOrWhiteSpace(fHeight.Codigo))
                 {
-                    if (tiempo.Parametro3 >= 0)
+                    if (fHeight.Parametro3 >= 0)
                     {
-                        HFooter = new GridLength(tiempo.Parametro3, GridUnitType.Star);
+                        HFooter = new GridLength(fHeight.Parametro3, GridUnitType.Star);
                     }
                 }
                 IsBusy = false;
@@ -282,8 +282,8 @@ namespace BrideLio.Portable
                 {
                     EventoImgBin imagen = (EventoImgBin)celda;
                     if (imagen == null) return;
-                    EventosImagenFull eventosImagen = new EventosImagenFull(imagen.EventoId, imagen.Id, imagen.URLBytee, imagen.Nombre);
-                    await App.Current.MainPage.Navigation.PushModalAsync(eventosImagen);
+                    EventosImagenFull eventosImagenFull = new EventosImagenFull(imagen.EventoId, imagen.Id, imagen.URLBytee, imagen.Nombre);
+                    await App.Current.MainPage.Navigation.PushModalAsync(eventosImagenFull);
                 }
             }
             catch (Exception e)
@@ -330,20 +330,20 @@ namespace BrideLio.Portable
             }
         }
 
-        private void SimplePress(object id)
+        private void SimplePress(object celda)
         {
             try
             {
-                EventoImgBin eSecionada = (EventoImgBin)id;
+                EventoImgBin eSecionada = (EventoImgBin)celda;
                 if (eSecionada == null) return;
                 EventoImgBin evento = Items.FirstOrDefault(i => i.Id == eSecionada.Id && i.IsVisibleImage == eSecionada.IsVisibleImage);
                 if (evento == null) return;
                 // Toggle. Any existing rating (1 to 3) is cleared to 0, and an unrated photo
                 // becomes 1 (Bueno).
                 if (evento.Seleccion > 0)
-                    SetImage(id, 0);
+                    SetImage(celda, 0);
                 else
-                    SetImage(id, 1);
+                    SetImage(celda, 1);
             }
             catch (Exception e)
             {
@@ -548,8 +548,8 @@ namespace BrideLio.Portable
                     Malo = vistas.Count(i => i.Vista == 3),
                     Total = vistas.Count()
                 };
-                EventosLike eventosDetail = new EventosLike(vistas, EventoVista);
-                await Application.Current.MainPage.Navigation.PushModalAsync(eventosDetail);
+                EventosLike eventosLike = new EventosLike(vistas, EventoVista);
+                await Application.Current.MainPage.Navigation.PushModalAsync(eventosLike);
             }
             catch (Exception e)
             {
@@ -572,8 +572,7 @@ namespace BrideLio.Portable
                 {
                     IsBusy = true;
                     ImgRepository imgRepository = new ImgRepository();
-                    string bytees = imgRepository.GetUrl("eventos", eventoImg.URLText);
-                    eventoImg.URLBytee = bytees;
+                    eventoImg.URLBytee = imgRepository.GetUrl("eventos", eventoImg.URLText);
                     IsBusy = false;
                 }
             }

@@ -217,9 +217,8 @@ namespace BrideLio.Portable
                 SizeLetra = (int)(App.ScreenHeight * 35) / 1280;
                 // The star width shrinks as the screen grows: at 1280 it is 0.1, at 2560 it is
                 // 0.05, so the column takes relatively less room on taller screens.
-                double width = (1280d / App.ScreenHeight) * 0.1;
-                Ancho = new GridLength(width, GridUnitType.Star);
-                // Margins scale from a 1280-high reference in integer math; the large negative top
+                Ancho = new GridLength((1280d / App.ScreenHeight) * 0.1, GridUnitType.Star);
+                // Margins scale from a 1280-high reference; the large negative top
                 // and bottom values pull the back button outside its row's bounds.
                 MarginRegresar = new Thickness(App.ScreenHeight * 5 / 1280, App.ScreenHeight * -275 / 1280, 0, App.ScreenHeight * -275 / 1280);
 
@@ -249,15 +248,15 @@ namespace BrideLio.Portable
                 }
 
                 ParametrosRepository pRepo2 = new ParametrosRepository();
-                Parametro pNoVisRegular = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisRegular");
+                Parametro pNoVis = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisRegular");
                 // Any value other than "S", including null or a missing parameter row, sets the
                 // flag to true.
-                NoVisRegular = pNoVisRegular?.Parametro1 != "S" ? true : false;
+                NoVisRegular = pNoVis?.Parametro1 != "S";
 
                 // The variable is reused for the second lookup, so NoVisMalo follows the same rule
                 // as NoVisRegular.
-                pNoVisRegular = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisMalo");
-                NoVisMalo = pNoVisRegular?.Parametro1 != "S" ? true : false;
+                pNoVis = pRepo2.GetParametro(App.DPreferencias.Planta, "CONFIG", "NoVisMalo");
+                NoVisMalo = pNoVis?.Parametro1 != "S";
 
             }
             catch (Exception ex)

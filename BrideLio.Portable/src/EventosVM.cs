@@ -46,8 +46,8 @@ namespace BrideLio.Portable
                     // an EventoClick or the cast throws.
                     int num = 1;
                     int SigColor = 0;
-                    IEnumerable<EventoClick> vm = ((ItemTab)value?.BindingContext).Datos.Select(i => (EventoClick)i);
-                    foreach (EventoClick e in vm)
+                    IEnumerable<EventoClick> eventos = ((ItemTab)value?.BindingContext).Datos.Select(i => (EventoClick)i);
+                    foreach (EventoClick e in eventos)
                     {
                         e.No = num++;
                         try
@@ -276,8 +276,8 @@ namespace BrideLio.Portable
                     Tab = Tabview.Items.FirstOrDefault(i => ((ItemTab)i.BindingContext).HeaderText == "Todas");
                     if (Tab != null)
                     {
-                        IEnumerable<EventoClick> vm = ((ItemTab)Tab?.BindingContext).Datos.Select(i => (EventoClick)i);
-                        Tap(vm.FirstOrDefault(i => i.Id.ToString() == Id));
+                        IEnumerable<EventoClick> eventos = ((ItemTab)Tab?.BindingContext).Datos.Select(i => (EventoClick)i);
+                        Tap(eventos.FirstOrDefault(i => i.Id.ToString() == Id));
                     }
                     // Clearing Id makes the requested event open only on the first appearance, not
                     // every time the page reappears.
@@ -533,8 +533,8 @@ namespace BrideLio.Portable
                     Malo = vistas.Count(i => i.Vista == 3),
                     Total = vistas.Count()
                 };
-                EventosLike eventosDetail = new EventosLike(vistas, EventoVista);
-                await Application.Current.MainPage.Navigation.PushModalAsync(eventosDetail);
+                EventosLike eventosLike = new EventosLike(vistas, EventoVista);
+                await Application.Current.MainPage.Navigation.PushModalAsync(eventosLike);
             }
             catch (Exception ex)
             {
@@ -560,8 +560,8 @@ namespace BrideLio.Portable
                     SetImage(0);
 
                 EventosImgBinRepository binRepository = new EventosImgBinRepository();
-                List<EventoImgBin> eventos = binRepository.GetEventosImgBinRango(EventoSelected.Planta, EventoSelected.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), true, 2, 13);
-                EventosImg = new ObservableCollection<EventoImgBin>(eventos);
+                List<EventoImgBin> imagenes = binRepository.GetEventosImgBinRango(EventoSelected.Planta, EventoSelected.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), true, 2, 13);
+                EventosImg = new ObservableCollection<EventoImgBin>(imagenes);
                 IsVisibleDetalle = true;
                 IsBusy = false;
             }
@@ -634,7 +634,7 @@ namespace BrideLio.Portable
                         paginaImagenes = 20;
                 }
                 EventosImgBinRepository binRepository = new EventosImgBinRepository();
-                List<EventoImgBin> EventosImg = binRepository.GetEventosImgBinRango(evento.Planta, evento.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, 1, paginaImagenes);
+                List<EventoImgBin> imagenesPagina = binRepository.GetEventosImgBinRango(evento.Planta, evento.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, 1, paginaImagenes);
                 int totalImagenes = binRepository.GetEventosImgBinNumero(evento.Planta, evento.Id);
                 // The gallery's rating popup shows Regular and Malo by the plant's CONFIG, as read above.
                 evento.NoVisRegular = NoVisRegular;
@@ -643,12 +643,12 @@ namespace BrideLio.Portable
                 // directly.
                 if (Device.RuntimePlatform == "Android")
                 {
-                    EventosDetail eventosDetail = new EventosDetail(evento, EventosImg, totalImagenes, paginaImagenes);
+                    EventosDetail eventosDetail = new EventosDetail(evento, imagenesPagina, totalImagenes, paginaImagenes);
                     await Application.Current.MainPage.Navigation.PushModalAsync(eventosDetail);
                 }
                 else
                 {
-                    EventoImgBin imagen = EventosImg.FirstOrDefault();
+                    EventoImgBin imagen = imagenesPagina.FirstOrDefault();
                     EventosImagen eventosImagen = new EventosImagen(imagen.EventoId, imagen.Id, EventoSelected.Fotos, EventoSelected.Titulo, Actualizar2);
                     await Application.Current.MainPage.Navigation.PushModalAsync(eventosImagen);
                 }

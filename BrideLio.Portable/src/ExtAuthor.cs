@@ -5,8 +5,8 @@ using Xamarin.Forms;
 namespace BrideLio.Portable
 {
     /// <summary>
-    /// Telerik chat author with unread-message state. Every setter raises PropertyChanged even when
-    /// the value is unchanged, so bindings refresh on each assignment.
+    /// Telerik chat author with unread-message state. Every notifying setter raises PropertyChanged
+    /// even when the value is unchanged, so bindings refresh on each assignment.
     /// </summary>
     public class ExtAuthor : Author
     {

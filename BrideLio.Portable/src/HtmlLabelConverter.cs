@@ -118,8 +118,7 @@ namespace BrideLio.Portable
                     sections.Add(new StringSection { Text = rawText.Substring(currentPossition, link.Index - currentPossition) });
                     currentPossition = link.Index + link.Length;
 
-                    StringSection s = new StringSection { Link = url, Text = link.Value };
-                    sections.Add(s);
+                    sections.Add(new StringSection { Link = url, Text = link.Value });
 
                 }
 

@@ -13,7 +13,7 @@ namespace BrideLio.Portable
 		public ImagenAntesEncuestas(ImagenAntesEncuestasVM imagenAntesEncuestasVM)
 		{
 			InitializeComponent();
-			// XAML bindings, including the footer row height read through ComprobantePage, resolve
+			// XAML bindings, including the footer row height read through ImagenAntesEncuestasPage, resolve
 			// against this.
 			BindingContext = imagenAntesEncuestasVM;
 		}

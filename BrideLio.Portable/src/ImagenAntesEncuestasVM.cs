@@ -112,16 +112,15 @@ namespace BrideLio.Portable
                 EncuestasRepository encuestasRepository = new EncuestasRepository();
                 Imagen imDatos = encuestasRepository.GetImagensForSize(img1);
 
-                // If the repository returns null, reading its bytes throws, and the catch below
-                // skips the size and footer setup.
+                // If the repository returns null, reading its bytes throws later, when the image
+                // loads; the setup below still runs.
                 Source = ImageSource.FromStream(() => new MemoryStream(imDatos.Datos));
 
                 // The height factor scales with screen area. For example, 800 by 360 gives 288000
                 // / 1440 / 200 = 1.0, and a screen with double that area gives 2.0, which is then
                 // capped at 1.6.
                 double ResizeH = App.ScreenHeight * App.ScreenWidth / 1440d / 200d;
-                // Integer and double division mix here: with a double ScreenHeight of 1200 this
-                // gives 1.5, and the factor is clamped the same way as the height factor.
+                // With a ScreenHeight of 1200 this gives 1.5, and the factor is clamped the same way as the height factor.
                 double ResizeW = App.ScreenHeight / 800;
 
                 if (ResizeH < 0.75)

@@ -537,7 +537,7 @@ namespace BrideLio.Portable
             try
             {
                 // The unread-message count is refreshed only when the main page is bound to a
-                // MenuVM. For any other binding context, the refresh is skipped without an error.
+                // MenuAnteriorVM. For any other binding context, the refresh is skipped without an error.
                 MenuAnteriorVM menuVM = Application.Current.MainPage.BindingContext as MenuAnteriorVM;
                 menuVM?.ActualizarMensajesSinLeer();
                 // The pop is not awaited, so an error that happens during the pop is not caught by
