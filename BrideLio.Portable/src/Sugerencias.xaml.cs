@@ -221,7 +221,7 @@ namespace BrideLio.Portable
             listsug.ItemTemplate = new DataTemplate(() =>
             {
 
-                Grid gridSeparador, gridSuge;
+                Grid gridSeparador;
                 // Thin star columns at both edges act as side margins. The two star columns around
                 // the three Auto columns center the date, the color chip and the time.
                 gridSeparador = new Grid
@@ -255,23 +255,23 @@ namespace BrideLio.Portable
                 Grid.SetColumn(separador, 1);
                 Grid.SetColumnSpan(separador, 7);
 
-                Label nombre = new Label()
+                Label fecha = new Label()
                 {
                     FontFamily = "Helvetica"
                 };
-                Grid.SetRow(nombre, 1);
-                Grid.SetColumn(nombre, 3);
+                Grid.SetRow(fecha, 1);
+                Grid.SetColumn(fecha, 3);
                 // The source is the page, so the font size comes from the page's BindingContext
                 // rather than the item. A page without SizeSubtitle leaves the default size.
-                nombre.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeSubtitle", source: this));
-                nombre.FontAttributes = FontAttributes.None;
-                nombre.HorizontalOptions = LayoutOptions.Center;
+                fecha.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeSubtitle", source: this));
+                fecha.FontAttributes = FontAttributes.None;
+                fecha.HorizontalOptions = LayoutOptions.Center;
                 // The backslashes make "de" and "del" literal text; unescaped, "d" would be read
                 // as a day specifier. The month name follows the current culture.
-                nombre.SetBinding(Label.TextProperty, new Binding("FechaCaptura", stringFormat: "{0:dd \\de MMMM \\del yyyy}"));
-                nombre.SetDynamicResource(Label.TextColorProperty, "ColorTema8");
+                fecha.SetBinding(Label.TextProperty, new Binding("FechaCaptura", stringFormat: "{0:dd \\de MMMM \\del yyyy}"));
+                fecha.SetDynamicResource(Label.TextColorProperty, "ColorTema8");
                 gridSeparador.Children.Add(separador);
-                gridSeparador.Children.Add(nombre);
+                gridSeparador.Children.Add(fecha);
 
                 Frame Fechag = new Frame()
                 {
@@ -282,40 +282,41 @@ namespace BrideLio.Portable
                 Grid.SetRow(Fechag, 1);
                 Grid.SetColumn(Fechag, 4);
 
-                Label Fecha = new Label()
+                Label hora = new Label()
                 {
                     FontFamily = "Helvetica"
                 };
-                Grid.SetRow(Fecha, 1);
-                Grid.SetColumn(Fecha, 5);
-                Fecha.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeSubtitle", source: this));
-                Fecha.FontAttributes = FontAttributes.None;
-                Fecha.HorizontalOptions = LayoutOptions.Center;
+                Grid.SetRow(hora, 1);
+                Grid.SetColumn(hora, 5);
+                hora.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeSubtitle", source: this));
+                hora.FontAttributes = FontAttributes.None;
+                hora.HorizontalOptions = LayoutOptions.Center;
                 // hh is the 12-hour clock and tt the AM/PM marker, so 14:05 shows as 02:05 PM.
-                Fecha.SetBinding(Label.TextProperty, new Binding("FechaCaptura", stringFormat: "{0:hh:mm tt}"));
-                Fecha.SetDynamicResource(Label.TextColorProperty, "ColorTema8");
+                hora.SetBinding(Label.TextProperty, new Binding("FechaCaptura", stringFormat: "{0:hh:mm tt}"));
+                hora.SetDynamicResource(Label.TextColorProperty, "ColorTema8");
                 gridSeparador.Children.Add(Fechag);
-                gridSeparador.Children.Add(Fecha);
+                gridSeparador.Children.Add(hora);
 
-                Label fechasuge = new Label()
+                Label comentario = new Label()
                 {
                     FontFamily = "Helvetica"
                 };
-                Grid.SetRow(fechasuge, 2);
-                Grid.SetColumn(fechasuge, 2);
-                Grid.SetColumnSpan(fechasuge, 5);
-                fechasuge.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeBody", source: this));
-                fechasuge.HorizontalOptions = LayoutOptions.Start;
+                Grid.SetRow(comentario, 2);
+                Grid.SetColumn(comentario, 2);
+                Grid.SetColumnSpan(comentario, 5);
+                comentario.SetBinding(Label.FontSizeProperty, new Binding("BindingContext.SizeBody", source: this));
+                comentario.HorizontalOptions = LayoutOptions.Start;
                 // Long comments are cut after two lines; the full text is reached through the
                 // details link.
-                fechasuge.MaxLines = 2;
-                fechasuge.SetBinding(Label.TextProperty, new Binding("Comentario"));
-                fechasuge.SetDynamicResource(Label.TextColorProperty, "ColorTema7");
-                fechasuge.VerticalOptions = LayoutOptions.Center;
-                gridSeparador.Children.Add(fechasuge);
+                comentario.MaxLines = 2;
+                comentario.SetBinding(Label.TextProperty, new Binding("Comentario"));
+                comentario.SetDynamicResource(Label.TextColorProperty, "ColorTema7");
+                comentario.VerticalOptions = LayoutOptions.Center;
+                gridSeparador.Children.Add(comentario);
 
-                // BadgePosition.TopLeft puts the TRespuesta count on the corner of the "LEER MAS"
-                // chip, because the chip becomes the badge's content below.
+                // BadgePosition.TopLeft puts the TRespuesta marker ("R" when the suggestion has a
+                // reply) on the corner of the "LEER MAS" chip, because the chip becomes the badge's
+                // content below.
                 BadgeView BVista = new BadgeView()
                 {
                     Margin = new Thickness(0, 0, 0, 0),
@@ -362,22 +363,18 @@ namespace BrideLio.Portable
 
 
 
-                gridSuge = gridSeparador;
-
-
-
                 var tgr = new TapGestureRecognizer();
                 // The command is looked up on the page's BindingContext. The parameter comes from
                 // the item, so the handler receives that suggestion's ID.
                 tgr.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.TapCommand", source: this));
                 tgr.SetBinding(TapGestureRecognizer.CommandParameterProperty, "ID");
-                // A single tap fires the command, whatever the handler's name suggests.
+                // A single tap fires the command.
                 tgr.NumberOfTapsRequired = 1;
                 gridSeparador.GestureRecognizers.Add(tgr);
 
                 return new ViewCell
                 {
-                    View = gridSuge
+                    View = gridSeparador
                 };
             });
         }

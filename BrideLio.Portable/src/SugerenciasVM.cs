@@ -485,10 +485,10 @@ namespace BrideLio.Portable
                     return int.TryParse(i.Codigo, out iv);
                 }).ToList();
                 SugerenciasRepository sugerenciasRepository = new SugerenciasRepository();
-                var array = sugerenciasRepository.GetSugerencias(App.DPreferencias.Planta, App.DPreferencias.NumeroEmpleado);
+                var lista = sugerenciasRepository.GetSugerencias(App.DPreferencias.Planta, App.DPreferencias.NumeroEmpleado);
                 var i = 1;
                 var j = 0;
-                foreach (var item in array)
+                foreach (var item in lista)
                 {
                     item.No = i++;
                     try
@@ -496,9 +496,9 @@ namespace BrideLio.Portable
                         // Colors are used in turn. Once every color has been used, the index goes
                         // back to 0. With no colors at all, the index throws, the empty catch
                         // skips the colors for that item, and the loop continues.
-                        var colores2 = colores[j++];
-                        item.TColor = colores2.Parametro1.ToColor();
-                        item.TColor2 = colores2.Parametro2.ToColor();
+                        var color = colores[j++];
+                        item.TColor = color.Parametro1.ToColor();
+                        item.TColor2 = color.Parametro2.ToColor();
                         if (!(j < colores.Count)) j = 0;
                     }
                     catch { }
@@ -508,7 +508,7 @@ namespace BrideLio.Portable
                     // The R marker is set only when a reply exists.
                     if (!string.IsNullOrWhiteSpace(item.Respuesta)) item.TRespuesta = "R";
                 }
-                Sugerencias = new ObservableCollection<Sugerencia>(array);
+                Sugerencias = new ObservableCollection<Sugerencia>(lista);
             }
             catch (Exception error)
             {
@@ -685,8 +685,8 @@ namespace BrideLio.Portable
                 GetMinutos();
                 Sugerencia sugerencia = Sugerencias.FirstOrDefault(i => i.ID == Id);
                 DateTime PBorrar = sugerencia.FechaCaptura.AddMinutes(MinutosBorrar);
-                // Uses the same boundary as Tap: at exactly capture time plus MinutosBorrar,
-                // deleting is refused.
+                // Unlike Tap, which still offers editing and deleting at exactly capture time plus
+                // MinutosBorrar, deleting is refused at that instant.
                 if (PBorrar <= App.Now)
                 {
                     await Application.Current.MainPage.DisplayAlert("Información", $"No se puede eliminar sugerencia " +

@@ -9,8 +9,8 @@ namespace BrideLio.Portable
         public Temperaturas()
         {
             InitializeComponent();
-            // InitializeComponent must run first so the view model, which receives this page, sees
-            // its XAML-defined elements already built.
+            // InitializeComponent (Temperaturas.2.xaml.cs) builds the page in code; the view model is
+            // set after it.
             BindingContext = new TemperaturasVM(this);
         }
     }

@@ -37,7 +37,8 @@ namespace BrideLio.Portable
             StringContent content = new StringContent(parametrosJson, System.Text.Encoding.UTF8, "application/json");
             var response = client.PostAsync(uri, content).Result;
 
-            // A non-2xx status throws with the response text. A success returns the list from
+            // A non-2xx status throws with the response's status and headers
+            // (HttpResponseMessage.ToString()), not its body. A success returns the list from
             // Conexion.GetDatosZona.
             if (response.IsSuccessStatusCode)
             {

@@ -18,13 +18,13 @@ namespace BrideLio.Portable
             var resources = new ResourceDictionary();
             Resources = resources;
 
-            var headerLoader = new jl();
+            var headerLoader = new HeaderLoader();
             var navHeaderTemplate = new ControlTemplate(headerLoader.LoadDataTemplate);
             headerLoader.parentValues = new object[] { navHeaderTemplate, resources, this };
             headerLoader.root = this;
             resources.Add("navHeaderTemplate", navHeaderTemplate);
 
-            var contentLoader = new jm();
+            var contentLoader = new ContentLoader();
             var navContentTemplate = new ControlTemplate(contentLoader.LoadDataTemplate);
             contentLoader.parentValues = new object[] { navContentTemplate, resources, this };
             contentLoader.root = this;
@@ -136,7 +136,7 @@ namespace BrideLio.Portable
             tabHeader.SetValue(RadToolbarBase<TabViewHeaderItem>.BackgroundColorProperty, Color.Transparent);
             tabHeader.SetDynamicResource(RadToolbarBase<TabViewHeaderItem>.OverflowPopupBackgroundColorProperty, "ColorTema2");
 
-            var overflowLoader = new jo();
+            var overflowLoader = new OverflowLoader();
             var overflowButtonTemplate = new DataTemplate(overflowLoader.LoadDataTemplate);
             overflowLoader.parentValues = new object[] { overflowButtonTemplate, tabHeader, tabView, mainGrid, rootGrid, this };
             overflowLoader.root = this;
@@ -179,7 +179,7 @@ namespace BrideLio.Portable
         /// <summary>
         /// Tab header: the page's CreateTabHeaderTemplate, built inside the tab's ControlTemplate.
         /// </summary>
-        private sealed class jl
+        private sealed class HeaderLoader
         {
             internal object[] parentValues;
             internal Vacantes root;
@@ -193,7 +193,7 @@ namespace BrideLio.Portable
         /// <summary>
         /// Overflow button "Mas...": the page's CrearPlantillaMas.
         /// </summary>
-        private sealed class jo
+        private sealed class OverflowLoader
         {
             internal object[] parentValues;
             internal Vacantes root;
@@ -208,7 +208,7 @@ namespace BrideLio.Portable
         /// Tab content: the list of the tab's vacancies (ItemTab.Datos). Sizes and commands come
         /// from the page's BindingContext; texts, colours and the button from each Vacante.
         /// </summary>
-        private sealed class jm
+        private sealed class ContentLoader
         {
             internal object[] parentValues;
             internal Vacantes root;

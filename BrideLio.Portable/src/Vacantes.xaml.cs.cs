@@ -11,13 +11,14 @@ namespace BrideLio.Portable
 	public partial class Vacantes : ContentPage
 	{
         #region Declaration
-        string urlReportes2 = "https://www.portal-rh.example/assets/Logo.png";
+        string urlLogo = "https://www.portal-rh.example/assets/Logo.png";
         string txtBtnMas = "Mas...";
         DataTable dt;
 
 
         /// <summary>
-        /// These are the starting filters: open vacancies with internal recruitment.
+        /// Another program's starting filters (open vacancies, internal recruitment); nothing
+        /// reads them.
         /// </summary>
         string vacantestatus = "Abierta";
         string tiporeclutamiento = "INTERNO";
@@ -45,11 +46,12 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// Builds the template for the extra "More..." item that loads further results.
+        /// Builds the tab strip's overflow button ("Mas..."), which opens the tabs that do not fit.
         /// </summary>
         DataTemplate CrearPlantillaMas()
         {
-            // The factory runs once per displayed item, so each item gets its own Label.
+            // The factory runs each time the template is used, so each overflow button gets its own
+            // Label.
             return new DataTemplate(() =>
             {
                 var label = new Label

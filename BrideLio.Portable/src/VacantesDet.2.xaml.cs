@@ -11,7 +11,7 @@ namespace BrideLio.Portable
     public partial class VacantesDet : ContentPage
     {
         /// <summary>
-        /// Builds the vacancies page; every binding resolves against the BindingContext assigned
+        /// Builds the vacancy detail page; every binding resolves against the BindingContext assigned
         /// later.
         /// </summary>
         public VacantesDet()
@@ -20,7 +20,8 @@ namespace BrideLio.Portable
         }
 
         /// <summary>
-        /// Registers the name scope first so the page is findable as "VacantesPage" by templates.
+        /// Registers the page in its name scope as "VacantesPage"; the slide template reaches the
+        /// page through SlideLoader.root, not by name.
         /// </summary>
         private void InitializeComponent()
         {
@@ -134,7 +135,7 @@ namespace BrideLio.Portable
             slideView.SetBinding(RadSlideView.ItemsSourceProperty, "Items");
             slideView.SetBinding(RadSlideView.SelectedIndexProperty, "Index", BindingMode.TwoWay);
 
-            var templateLoader = new jp { root = this };
+            var templateLoader = new SlideLoader { root = this };
             var itemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { itemTemplate, slideView, slideGrid, layoutGrid, rootGrid, this };
             slideView.ItemTemplate = itemTemplate;

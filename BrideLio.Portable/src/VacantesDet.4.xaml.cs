@@ -13,7 +13,7 @@ namespace BrideLio.Portable
         /// links, HR's comment, and the apply button that passes the vacancy's Id). Sizes and the
         /// command come from the page's BindingContext.
         /// </summary>
-        private sealed class jp
+        private sealed class SlideLoader
         {
             internal object[] parentValues;
             internal VacantesDet root;

@@ -61,8 +61,8 @@ namespace BrideLio.Portable
                             vacante.Color = Color.Red;
 
                         // The apply button shows only when the stored employee number is non-zero.
-                        vacante.IsVisibleBoton = (App.DPreferencias.NumeroEmpleado == 0) ? false : true;
-                        vacante.VibleComentario = (string.IsNullOrWhiteSpace(vacante.ComentarioEstatus)) ? false : true;
+                        vacante.IsVisibleBoton = App.DPreferencias.NumeroEmpleado != 0;
+                        vacante.VibleComentario = !string.IsNullOrWhiteSpace(vacante.ComentarioEstatus);
                     }
                     return datos;
                 }

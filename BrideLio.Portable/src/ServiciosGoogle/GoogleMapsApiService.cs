@@ -38,9 +38,9 @@ namespace BrideLio.Portable.ServiciosGoogle
         private bool IsSeguirRuta { get; set; }
         private Pin pinSelected;
         private string CamionID { get; set; }
-        public Action<string> CallBack { get; set; }
-        public Action<string> CallBack2 { get; set; }
-        public Action CallBack3 { get; set; }
+        public Action<string> ActualizarDistancia { get; set; }
+        public Action<string> ActualizarCamion { get; set; }
+        public Action IniciarSeguimiento { get; set; }
 
         /// <summary>
         /// The three callbacks may be null; every call site uses ?.Invoke.
@@ -51,9 +51,9 @@ namespace BrideLio.Portable.ServiciosGoogle
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-            CallBack = actualizar;
-            CallBack2 = camionId;
-            CallBack3 = iniciar;
+            ActualizarDistancia = actualizar;
+            ActualizarCamion = camionId;
+            IniciarSeguimiento = iniciar;
         }
 
         public static GoogleMapsApiService ServiceClientInstance
@@ -89,7 +89,7 @@ namespace BrideLio.Portable.ServiciosGoogle
         /// </example>
         public async Task<GoogleMatrix> Calculardistanciatiempo(string origen, string destino)
         {
-            GoogleMatrix adp = null;
+            GoogleMatrix matriz = null;
 
 
             using (var httpClient = CreateClient())
@@ -99,20 +99,19 @@ namespace BrideLio.Portable.ServiciosGoogle
                 var response = await httpClient.GetAsync($"api/distancematrix/json?origins={origen}&destinations={destino}&key=YOUR_GOOGLE_MAPS_API_KEY").ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
-                    string responseData = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    string json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                    var json = responseData;
 
                     // An empty body or the literal "ERROR" leaves the result null, and callers
                     // then read Rows from null.
                     if (!string.IsNullOrWhiteSpace(json) && json != "ERROR")
                     {
-                        adp = await Task.Run(() => JsonConvert.DeserializeObject<GoogleMatrix>(json)).ConfigureAwait(false);
+                        matriz = await Task.Run(() => JsonConvert.DeserializeObject<GoogleMatrix>(json)).ConfigureAwait(false);
                     }
                 }
 
             }
-            return adp;
+            return matriz;
         }
 
         public async Task<List<Position>> Cargarrutas(string porigen, string pdestino)
@@ -121,8 +120,7 @@ namespace BrideLio.Portable.ServiciosGoogle
             GoogleDirection googleDirection = await ServiceClientInstance.Direcciones(porigen, pdestino);
             if (googleDirection.Routes != null && googleDirection.Routes.Count > 0)
             {
-                var positions = (Enumerable.ToList(PolylineHelper.Decode(googleDirection.Routes.First().OverviewPolyline.Points)));
-                return positions;
+                return PolylineHelper.Decode(googleDirection.Routes.First().OverviewPolyline.Points).ToList();
             }
             else
             {
@@ -137,22 +135,21 @@ namespace BrideLio.Portable.ServiciosGoogle
         public async Task<GoogleDirection> Direcciones(string porigen, string pdestino)
         {
             // Starts from an empty object so a failed request gives no routes instead of null.
-            GoogleDirection adp = new GoogleDirection();
+            GoogleDirection direccion = new GoogleDirection();
 
             HttpResponseMessage response = await client.GetAsync($"api/directions/json?mode=driving&transit_routing_preference=less_driving&origin={porigen}&destination={pdestino}&key=YOUR_GOOGLE_MAPS_API_KEY").ConfigureAwait(false);
             if (response.IsSuccessStatusCode)
             {
-                string responseData = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                string json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                var json = responseData;
 
                 if (!string.IsNullOrWhiteSpace(json))
                 {
-                    adp = await Task.Run(() => JsonConvert.DeserializeObject<GoogleDirection>(json)).ConfigureAwait(false);
+                    direccion = await Task.Run(() => JsonConvert.DeserializeObject<GoogleDirection>(json)).ConfigureAwait(false);
                 }
             }
 
-            return adp;
+            return direccion;
         }
 
         public void SetTipo(string tipo)
@@ -242,8 +239,8 @@ namespace BrideLio.Portable.ServiciosGoogle
                 if (distancia == null)
                     return parametrosmatrix;
                 distanciavalor = distancia.Rows[0].Elements[0].Distance.Value;
-                CallBack2?.Invoke($"Siguiendo {idCamion}");
-                CallBack?.Invoke($"a {distancia.Rows[0].Elements[0].Duration.Text} a {distancia.Rows[0].Elements[0].Distance.Text} de distancia");
+                ActualizarCamion?.Invoke($"Siguiendo {idCamion}");
+                ActualizarDistancia?.Invoke($"a {distancia.Rows[0].Elements[0].Duration.Text} a {distancia.Rows[0].Elements[0].Distance.Text} de distancia");
             }
             // Zero or negative distance leaves the map region unchanged.
             if (distanciavalor > 0)
@@ -282,7 +279,7 @@ namespace BrideLio.Portable.ServiciosGoogle
                 // one keeps firing too.
                 timer = new System.Timers.Timer(5000) { Enabled = true };
                 timer.Elapsed += Timer_Elapsed;
-                CallBack3?.Invoke();
+                IniciarSeguimiento?.Invoke();
                 Actualizar();
             }
         }
@@ -307,14 +304,14 @@ namespace BrideLio.Portable.ServiciosGoogle
         {
             try
             {
-                string pinLabel = string.Empty;
+                string idCamion = string.Empty;
                 // With no selected pin the truck comes from CamionID; otherwise from the label
                 // text before its first space, which is the truck id because labels are built as
                 // id plus a space plus the time.
                 if (pinSelected == null)
-                    pinLabel = CamionID.Replace("Camion-", string.Empty);
+                    idCamion = CamionID.Replace("Camion-", string.Empty);
                 else
-                    pinLabel = pinSelected.Label.Substring(0, pinSelected.Label.IndexOf(" "));
+                    idCamion = pinSelected.Label.Substring(0, pinSelected.Label.IndexOf(" "));
                 // Map pins and elements must be changed on the UI thread; exceptions inside this
                 // lambda are handled by its own try.
                 MainThread.BeginInvokeOnMainThread(async () =>
@@ -324,8 +321,7 @@ namespace BrideLio.Portable.ServiciosGoogle
                     IsSeguirRuta = true;
                     CoordenadasRepository coordenadasRepository = new CoordenadasRepository();
                     List<Coordenadas> listDeCoordenadas = coordenadasRepository.Obtener(App.DPreferencias.Planta);
-                    string camion = pinLabel;
-                    camion = camion.Replace("Camion-", "");
+                    string camion = idCamion.Replace("Camion-", "");
                     // A truck without stored coordinates is skipped silently and the map keeps its
                     // last drawing.
                     Coordenadas camionCoor = listDeCoordenadas.FirstOrDefault(i => i.IdCamion == camion);

@@ -135,7 +135,7 @@ namespace BrideLio.Portable.ViewModel
                 // 37.5–80.
                 double FactorF = App.ScreenHeight*App.ScreenWidth / 288000;
                 double FactorH = App.ScreenWidth / 360;
-                double FactorW = App.ScreenHeight / 800;
+                double FactorV = App.ScreenHeight / 800;
                 if (FactorF < 0.75) FactorF = 0.75;
                 if (FactorF > 1.6) FactorF = 1.6;
 

@@ -268,7 +268,7 @@ namespace BrideLio.Portable.ViewModel
 
                 double FactorF = App.ScreenHeight*App.ScreenWidth / 288000;
                 double FactorH = App.ScreenWidth / 360;
-                double FactorW = App.ScreenHeight / 800;
+                double FactorV = App.ScreenHeight / 800;
                 if (FactorF < 0.75) FactorF = 0.75;
                 if (FactorF > 1.6) FactorF = 1.6;
 
@@ -278,12 +278,12 @@ namespace BrideLio.Portable.ViewModel
 
                 // Unclamped height factor: an 800-high screen gives a 0.5* row, a 1600-high screen
                 // a 1* row.
-                HeightAgregar = new GridLength(0.5 * FactorW, GridUnitType.Star);
-                // On a 360-wide screen FactorM is 22, giving a margin of -22 on the left and 22 on
+                HeightAgregar = new GridLength(0.5 * FactorV, GridUnitType.Star);
+                // On a 360-wide screen margen is 22, giving a margin of -22 on the left and 22 on
                 // the right. The clamp keeps it within 16.5–35.2 before rounding.
-                int FactorM = Convert.ToInt32(FactorH * 22);
+                int margen = Convert.ToInt32(FactorH * 22);
                 FSize33 = FactorF * 25;
-                MargenTitulo = new Thickness(FactorM* -1, 0, FactorM, 0);
+                MargenTitulo = new Thickness(margen* -1, 0, margen, 0);
                 SizeTitle = FactorF * 24;
                 Size19 = FactorF * 19;
                 Size18 = FactorF * 18;
@@ -329,7 +329,7 @@ namespace BrideLio.Portable.ViewModel
                 // once Visto or Descargado. With a 30-minute window, a document created 20 minutes
                 // ago can be deleted, but an Enviado one created 45 minutes ago cannot.
                 double MinutosDif = (App.Now - doc.Fecha).TotalMinutes;
-                doc.IsVisibleBorrar = (MinutosDif <= TiempoBorrar || doc.Estatus == EstatusDocumento.Visto) || doc.Estatus == EstatusDocumento.Descargado ? true:false;
+                doc.IsVisibleBorrar = (MinutosDif <= TiempoBorrar || doc.Estatus == EstatusDocumento.Visto) || doc.Estatus == EstatusDocumento.Descargado;
                 // Viewable only when Enviado, Visto or Descargado and a Url is present. Viewable
                 // rows are green and the rest light sea green; Cancelado overrides both with red.
                 doc.IsVisibleVer = (doc.Estatus == EstatusDocumento.Enviado || doc.Estatus == EstatusDocumento.Visto || doc.Estatus == EstatusDocumento.Descargado) &&
@@ -356,12 +356,12 @@ namespace BrideLio.Portable.ViewModel
                 string path = string.Empty;
                 if (Device.RuntimePlatform.Equals("Android"))
                 {
-                    IFileHelper _settmp = DependencyService.Get<IFileHelper>();
+                    IFileHelper fileHelper = DependencyService.Get<IFileHelper>();
                     string filename = Guid.NewGuid().ToString();
                     using (var client = new HttpClient())
                     {
                         var stream = Task.Run(() => client.GetStreamAsync(url)).Result;
-                        path = Task.Run(() => _settmp.SaveFileToDisk(stream, filename+".pdf")).Result;
+                        path = Task.Run(() => fileHelper.SaveFileToDisk(stream, filename+".pdf")).Result;
                     }
                     Url = "file:///android_asset/pdfjs/web/viewer.html?file=file:///" + WebUtility.UrlEncode(path);
                 }            
@@ -439,7 +439,7 @@ namespace BrideLio.Portable.ViewModel
                 // The rule is checked again at tap time, because the window may have closed since
                 // the list was built.
                 double MinutosDif = (App.Now - documento.Fecha).TotalMinutes;
-                documento.IsVisibleBorrar = (MinutosDif <= TiempoBorrar || documento.Estatus == EstatusDocumento.Visto) || documento.Estatus == EstatusDocumento.Descargado ? true : false;
+                documento.IsVisibleBorrar = (MinutosDif <= TiempoBorrar || documento.Estatus == EstatusDocumento.Visto) || documento.Estatus == EstatusDocumento.Descargado;
                 if (!documento.IsVisibleBorrar)
                 {
                     await Application.Current.MainPage.DisplayAlert("Confirmación", "No se puede borrar, tiempo excedido.", "Ok");
@@ -450,8 +450,8 @@ namespace BrideLio.Portable.ViewModel
                 {
                     IsBusy = true;
                     DocumentosRepository documentosRepository = new DocumentosRepository();
-                    // The record is removed first. The local file is removed afterwards, only when
-                    // Url names one present under "documentos".
+                    // The record is removed first. The file in the web service's "documentos" store is
+                    // removed afterwards, only when Url names one that exists there.
                     documentosRepository.Eliminar(documento);
                     // se elimina archivo
                     ImgRepository imgRepository = new ImgRepository();
@@ -533,8 +533,8 @@ namespace BrideLio.Portable.ViewModel
                     // being viewed keeps its status.
                     if (await CheckMyPermissionAsync())
                     {
-                        IFileHelper _settmp = DependencyService.Get<IFileHelper>();
-                        _settmp.DownloadFile(Url, "Jaldavan", nombre, "application/pdf");
+                        IFileHelper fileHelper = DependencyService.Get<IFileHelper>();
+                        fileHelper.DownloadFile(Url, "Jaldavan", nombre, "application/pdf");
 
                         if (documento.Estatus == EstatusDocumento.Visto)
                         {
@@ -576,8 +576,8 @@ namespace BrideLio.Portable.ViewModel
                 {
                     if (await CheckMyPermissionAsync())
                     {
-                        IFileHelper _settmp = DependencyService.Get<IFileHelper>();
-                        _settmp.DownloadFile(urlDescarga, "Jaldavan", nombre, "application/pdf");
+                        IFileHelper fileHelper = DependencyService.Get<IFileHelper>();
+                        fileHelper.DownloadFile(urlDescarga, "Jaldavan", nombre, "application/pdf");
 
                         if (SelectedDocumento.Estatus == EstatusDocumento.Visto)
                         {

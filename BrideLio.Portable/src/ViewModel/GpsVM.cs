@@ -207,20 +207,20 @@ namespace BrideLio.Portable.ViewModel
 
             // Scale factors relative to a 360-wide, 288000-area screen, clamped to 0.75–1.6; e.g.
             // 720x1280 gives 3.2 and 2.0, both capped to 1.6, so the margin is 67.
-            double FTransTitf = (App.ScreenHeight * App.ScreenWidth) / 288000;
-            double FTransTit1f = (App.ScreenWidth / 360);
-            if (FTransTitf < 0.75) FTransTitf = 0.75;
-            if (FTransTitf > 1.6) FTransTitf = 1.6;
-            if (FTransTit1f < 0.75) FTransTit1f = 0.75;
-            if (FTransTit1f > 1.6) FTransTit1f = 1.6;
-            int mar = Convert.ToInt32(FTransTit1f * 42);
+            double escala = (App.ScreenHeight * App.ScreenWidth) / 288000;
+            double escalaAncho = (App.ScreenWidth / 360);
+            if (escala < 0.75) escala = 0.75;
+            if (escala > 1.6) escala = 1.6;
+            if (escalaAncho < 0.75) escalaAncho = 0.75;
+            if (escalaAncho > 1.6) escalaAncho = 1.6;
+            int mar = Convert.ToInt32(escalaAncho * 42);
 
             // The default title gets a larger font than a title read from parameters.
-            FSize33 = Titulo == "Transporte" ? FTransTitf * 29 : FTransTitf * 20;
+            FSize33 = Titulo == "Transporte" ? escala * 29 : escala * 20;
             MargenTitulo = new Thickness(mar * -1, 0, mar, 0);
-            SizeTitle = FTransTitf * 24;
-            Size19 = FTransTitf * 19;
-            Size18 = FTransTitf * 18;
+            SizeTitle = escala * 24;
+            Size19 = escala * 19;
+            Size18 = escala * 18;
 
             if (IsVisibleGoogleMaps)
             {
@@ -253,10 +253,10 @@ namespace BrideLio.Portable.ViewModel
             List<HorariosGPS> hrs = horariosRepository.ObtenerHorariosGPSDisponble(App.DPreferencias.Planta, App.DPreferencias.Turno);
 
             // Keeps today's rows plus every overnight row (end before start), whatever its day.
-            List<HorariosGPS> torig = hrs.Where(i => i.Hr_dia == diaSem || i.Hr_fin < i.Hr_ini).ToList();
+            List<HorariosGPS> candidatos = hrs.Where(i => i.Hr_dia == diaSem || i.Hr_fin < i.Hr_ini).ToList();
             try
             {
-                foreach (HorariosGPS hor in torig)
+                foreach (HorariosGPS hor in candidatos)
                 {
                     // Hr_planta is read as yyyyMMdd to date-stamp each window; a shorter or
                     // non-numeric value throws and aborts the whole adjustment, leaving diaSem as
@@ -270,7 +270,7 @@ namespace BrideLio.Portable.ViewModel
                     // 06:00 the following day.
                     if (hor.Hr_ini > hor.Hr_fin) hor.Hr_fin = hor.Hr_fin.AddDays(1);
                 }
-                HorariosGPS hora = torig.FirstOrDefault(i => App.Now >= i.Hr_ini && App.Now <= i.Hr_fin);
+                HorariosGPS hora = candidatos.FirstOrDefault(i => App.Now >= i.Hr_ini && App.Now <= i.Hr_fin);
                 // With no matching window hora is null, which throws into the empty catch and
                 // keeps today's weekday.
                 diaSem = hora.Hr_dia;
@@ -281,7 +281,7 @@ namespace BrideLio.Portable.ViewModel
             HorariosGPSDisp = hrs.Where(i => i.Hr_dia == diaSem).ToList();
         }
 
-        void IniciaIPS()
+        void IniciarRevisionHorario()
         {
             // Re-checks the schedule every second so the screen closes as soon as the window ends.
             timer?.Dispose();
@@ -309,8 +309,8 @@ namespace BrideLio.Portable.ViewModel
         #region Métodos
 
         /// <summary>
-        /// Uses the last known position when available and only then waits up to 30 s for a fresh
-        /// high-accuracy fix; on failure the map keeps its region.
+        /// Uses the last known position when available; only when there is none does it wait up to
+        /// 30 s for a fresh high-accuracy fix. On failure the map keeps its region.
         /// </summary>
         public async void LocalizacionActual()
         {
@@ -384,9 +384,7 @@ namespace BrideLio.Portable.ViewModel
             ParametrosMatrix = await _googleMapsApi.Calculardistanciatiempo(origen, destino);
             // Assumes one origin and one destination, so the answer is always the first element of
             // the first row.
-            var resultado = ParametrosMatrix.Rows[0].Elements[0];
-
-            return resultado;
+            return ParametrosMatrix.Rows[0].Elements[0];
         }
 
         #endregion Métodos
@@ -499,7 +497,7 @@ namespace BrideLio.Portable.ViewModel
                         if (inicializar)
                         {
                             SetIdCamion();
-                            IniciaIPS();
+                            IniciarRevisionHorario();
                         }
                     }
                 }

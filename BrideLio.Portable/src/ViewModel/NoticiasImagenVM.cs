@@ -63,14 +63,14 @@ namespace BrideLio.Portable.ViewModel
 
                 // Text scale relative to a 288000-pixel area, clamped to 0.8–1.6; e.g. 480x800
                 // gives 1.33, so body text is about 21.3.
-                double FTransBzf = (App.ScreenHeight * App.ScreenWidth) / 288000;
-                if (FTransBzf < 0.8) FTransBzf = 0.8;
-                if (FTransBzf > 1.6) FTransBzf = 1.6;
+                double escala = (App.ScreenHeight * App.ScreenWidth) / 288000;
+                if (escala < 0.8) escala = 0.8;
+                if (escala > 1.6) escala = 1.6;
 
-                SizeBody = FTransBzf * 16;
-                SizeSmall = FTransBzf * 11.5;
-                SizeTitle = FTransBzf * 24;
-                SizeSubtitle = FTransBzf * 15;
+                SizeBody = escala * 16;
+                SizeSmall = escala * 11.5;
+                SizeTitle = escala * 24;
+                SizeSubtitle = escala * 15;
 
                 WidthReq = 300;
                 HeightReq = 300;

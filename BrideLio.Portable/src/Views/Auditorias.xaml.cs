@@ -13,9 +13,9 @@ namespace BrideLio.Portable.Views
 
             // The view model takes the named web view directly, so InitializeComponent must run
             // first or Calificaciones is still null here.
-            AuditoriasVM _control = new AuditoriasVM(id, extra, Calificaciones);
-            CallBack = _control.Regresar;
-            BindingContext = _control;
+            AuditoriasVM vm = new AuditoriasVM(id, extra, Calificaciones);
+            CallBack = vm.Regresar;
+            BindingContext = vm;
 
         }
 
