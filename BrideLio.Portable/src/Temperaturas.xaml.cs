@@ -9,7 +9,7 @@ namespace BrideLio.Portable
         public Temperaturas()
         {
             InitializeComponent();
-            // InitializeComponent (Temperaturas.2.xaml.cs) builds the page in code; the view model is
+            // InitializeComponent (Temperaturas.Layout.cs) builds the page in code; the view model is
             // set after it.
             BindingContext = new TemperaturasVM(this);
         }

@@ -23,7 +23,7 @@ namespace BrideLio.Portable
     public partial class EventosImagen : ContentPage
     {
         /// <summary>
-        /// Code-behind for the page declared in EventosImagen.2.xaml; the carousel is marked public
+        /// Code-behind for the page declared in EventosImagen.Stub.xaml; the carousel is marked public
         /// there, so other classes can set its items from outside this page.
         /// </summary>
         public EventosImagen()

@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace BrideLio.Portable
-{
-    public partial class Eventos : ContentPage
-    {
-    }
-}
