@@ -156,7 +156,7 @@ namespace BrideLio.Portable
         protected override bool OnBackButtonPressed()
         {
             // Same back action as the header button, which closes the page; the default back
-            // handling only when it is unset.
+            // handling runs only when it is unset.
             CallBack?.Invoke();
             return CallBack != null || base.OnBackButtonPressed();
         }
