@@ -409,8 +409,8 @@ namespace BrideLio.Portable
                     List<EventoImgBin> eventoImgBins = r.GetEventosImgBinRango(eventoGeneral.Planta, eventoGeneral.Id, App.DPreferencias.NumeroEmpleado == 0 ? App.DPreferencias.Usuario : App.DPreferencias.NumeroEmpleado.ToString(), false, numHasta - (PaginaImagenes - 1), numHasta);
                     CargarPagina(eventoImgBins);
                     Pagina -= 1;
-                    IsBusy = false;
                 }
+                IsBusy = false;
                 });
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
@@ -84,7 +85,10 @@ namespace BrideLio.Portable
         public Command CommandMostrarPassword { get; set; }
         #endregion
 
-        double Intentos { get; set; }
+        // The attempts left are counted for each user name; a name not tried yet has the plant's allowance.
+        readonly Dictionary<string, double> intentosUsuario = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
+        double intentosPermitidos;
+        double Intentos { get => intentosUsuario.TryGetValue(Username, out var restantes) ? restantes : intentosPermitidos; set => intentosUsuario[Username] = value; }
         bool IntentosActivo { get; set; }
 
         double sTitulo;
@@ -186,11 +190,12 @@ namespace BrideLio.Portable
                 var r = new ParametrosRepository();
                 var p = r.GetParametro(App.DPreferencias.Planta, "segacceso", "int_acceso");
 
-                Intentos = 3;
+                intentosUsuario.Remove(Username ?? string.Empty);
+                intentosPermitidos = 3;
                 IntentosActivo = true;
                 if (p != null)
                 {
-                    Intentos = p.Parametro3;
+                    intentosPermitidos = p.Parametro3;
                     IntentosActivo = p.Parametro1 == "A";
                 }
                 var cp = r.GetParametro(App.DPreferencias.Planta, "segacceso", "VOLVCONTR");

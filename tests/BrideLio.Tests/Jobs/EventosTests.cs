@@ -165,6 +165,30 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void PreviousOnAGalleryPageLeftWithoutPhotosEndsTheWait()
+        {
+            using var portal = new Portal();
+            var vm = AbrirEventos(portal, out var app);
+            TocarEvento(vm, "Posada de fin de año");
+            vm.TapFotoCommand.Execute(null);
+            var galeria = Encima<EventosDetailVM>(app, 2);
+            galeria.SiguienteCommand.Execute(null);
+            Esperar(() => galeria.Pagina == 2 && galeria.EventosImg.Single().Source != null);
+            var fotos = portal.Servidor.Almacen.Tabla("EventosImg");
+            foreach (var foto in portal.Servidor.Almacen.Filas("EventosImg").Where(f => (int)f["EventoId"] == 1).ToList())
+                fotos.Remove(foto);
+            galeria.AnteriorCommand.Execute(null);
+            Esperar(() => galeria.Pagina == 1 && !galeria.IsBusy);
+            var ocupado = new System.Collections.Generic.List<bool>();
+            galeria.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(galeria.IsBusy)) lock (ocupado) ocupado.Add(galeria.IsBusy); };
+
+            galeria.AnteriorCommand.Execute(null);
+
+            Esperar(() => { lock (ocupado) return ocupado.SequenceEqual(new[] { true, false }); });
+            Assert.True(galeria.IsVisibleInicio);
+        }
+
+        [Fact]
         public void RatingAPhotoInTheViewerStoresItAndBackRefreshesTheGallery()
         {
             using var portal = new Portal();

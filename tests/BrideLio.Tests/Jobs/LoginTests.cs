@@ -57,6 +57,20 @@ namespace BrideLio.Tests.Jobs
         }
 
         [Fact]
+        public void EachUserNameHasItsOwnAttempts()
+        {
+            var app = Arrancar(portal.Servidor.BaseAddress);
+            Page login = app.MainPage;
+
+            Entrar(login, "Monterrey", "jperez", "otra");
+            Entrar(login, "Monterrey", "jperez", "otra");
+            Entrar(login, "Monterrey", "rh.mty", "otra");
+
+            Assert.Equal(new[] { "Usuario o Password incorrectos. 2 intentos restantes.", "Usuario o Password incorrectos. 1 intentos restantes.", "Usuario o Password incorrectos. 2 intentos restantes." }, Alertas());
+            Assert.Equal(0, (int)portal.Fila("Usuarios", u => (string)u["Clave"] == "rh.mty")["EstatusPassword"]);
+        }
+
+        [Fact]
         public void LogoutReturnsToTheLoginPageWithTheUserName()
         {
             var app = Arrancar(portal.Servidor.BaseAddress);
